@@ -1,0 +1,8 @@
+namespace IXVEVO.Server.LANRAVAN.Common
+{
+    internal class Globals
+    {
+        public Globals() {
+        }
+    }
+}

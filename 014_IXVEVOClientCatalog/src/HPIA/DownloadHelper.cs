@@ -1,0 +1,6 @@
+namespace IXVEVO.Client.Catalog.HPIA
+{
+    internal class DownloadHelper
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using IXVEVO.Client.Common;
+
+namespace IXVEVO.Client.Catalog.HPIA
+{
+    internal class HPIAProvider
+    {
+    }
+}

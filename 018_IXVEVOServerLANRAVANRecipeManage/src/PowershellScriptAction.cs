@@ -1,0 +1,11 @@
+namespace IXVEVO.Server.LANRAVAN.Recipe.Management
+{
+    class PowershellScriptAction
+    {
+        public PowershellScriptAction()
+        {
+
+        }
+
+    }
+}

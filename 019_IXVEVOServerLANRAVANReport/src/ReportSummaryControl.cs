@@ -1,0 +1,3 @@
+namespace IXVEVO.Server.LANRAVAN.Report
+{
+}

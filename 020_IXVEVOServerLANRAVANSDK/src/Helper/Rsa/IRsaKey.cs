@@ -1,0 +1,7 @@
+namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
+{
+    public interface IRsaKey
+    {
+        byte[] modulus();
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
+namespace IXVEVO.Server.LANRAVAN.SDK
+{
+    class PublicKeyFromCertBin : IRsaKey
+    {
+        private byte[] content = null;
+
+        public PublicKeyFromCertBin(byte[] content)
+        {
+            this.content = content;
+        }
+
+        public Byte[] modulus()
+        {
+            byte[] result = null;
+            try
+            {
+                X509Certificate2 certificate = new X509Certificate2(this.content);
+                byte[] publicKey = certificate.GetPublicKey();
+                RSACryptoServiceProvider rsaKey = certificate.PublicKey.Key as RSACryptoServiceProvider;
+                if (rsaKey != null)
+                {
+                    RSAParameters rsaParameters = rsaKey.ExportParameters(false);
+                    byte[] module = rsaParameters.Modulus;
+                    return module;
+                }
+            }
+            catch (Exception e)
+            {
+            }
+            return result;
+        }
+
+    }
+}
