@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using IXVEVO.ManageabilityData.Interfaces;
-using IXVEVO.ManageabilityData.RawXml.PlatformListXml;
-using IXVEVO.ManageabilityData.RawXml.ReferenceFileXml;
+using static IXVEVO.ManageabilityData.RawXml.PlatformListXml;
+using static IXVEVO.ManageabilityData.RawXml.ReferenceFileXml;
 
 namespace IXVEVO.ManageabilityData
 {

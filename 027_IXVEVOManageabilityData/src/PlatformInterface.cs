@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using IXVEVO.ManageabilityData.Interfaces;
-using IXVEVO.ManageabilityData.RawXml.PlatformListXml;
+using static IXVEVO.ManageabilityData.RawXml.PlatformListXml;
 
 namespace IXVEVO.ManageabilityData
 {

@@ -1,6 +1,4 @@
 using System;
-using Ixvevo.Bridge.Client.SDKs.RpcClient;
-using Ixvevo.Bridge.Client.SDKs.WMISDK;
 using Newtonsoft.Json.Linq;
 
 namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper

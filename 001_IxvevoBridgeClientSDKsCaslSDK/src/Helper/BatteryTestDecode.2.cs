@@ -5,7 +5,7 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
     /// <summary>
     /// Holds only the nested struct below; the class has no members of its own.
     /// </summary>
-    public class BatteryTestDecode
+    public partial class BatteryTestDecode
     {
         public struct SYSDIAGBATTERIESTYPE
         {
