@@ -23,11 +23,11 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
             object[] arguments = new object[] { };
             switch (featureType)
             {
-                case FeatureType.BIOSConfigurationNG:
+                case FeatureType.BCU_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.BCU.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.BCU.BIOSConfigurationUI";
                     break;
-                case FeatureType.ClientSecurity:
+                case FeatureType.CLIENT_SECURITY_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.ClientSecurityUI3";
                     arguments = new object[] { lanravanCore };
@@ -39,45 +39,45 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
                         throw new Exception("Unable to initialze plugin. HP Sure Run Missing Manifest File.");
                     }
                     break;
-                case FeatureType.ClientManagementIntegration:
+                case FeatureType.SURE_VIEW_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.SureView.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.SureView.SureView2";
                     break;
-                case FeatureType.SureClick:
+                case FeatureType.SURE_CLICK_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.SureClick.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.SureClick.SureClick";
                     break;
-                case FeatureType.Velocity:
+                case FeatureType.VELOCITY_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.Velocity.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.Velocity.VelocityUI2";
                     break;
-                case FeatureType.SureStart:
+                case FeatureType.SURE_START_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.SureStart.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.SureStart.SureStartUI3";
                     break;
-                case FeatureType.TpmFirmwareUpdate:
+                case FeatureType.TPM_FIRMWARE_UPDATE_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.TPMFirmwareUpgrade.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.TPMFirmwareUpgrade.TPMUI2";
                     break;
-                case FeatureType.WindowsDefenderDeviceGuard:
+                case FeatureType.DEVICE_GUARD_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.DeviceGuard.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.DeviceGuard.DeviceGuard2";
                     break;
 
-                case FeatureType.ConferencingKeyboard:
+                case FeatureType.CONFERENCING_KEYBOARD_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.ConferencingKeyboard.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.ConferencingKeyboard.ConferencingKeyboard";
                     break;
 
-                case FeatureType.BIOSPassword:
+                case FeatureType.BIOS_PASSWORD_POLICY:
                     return new BiosPasswordPluginUIClass(lanravanCore, isEditPolicy);
 
-                case FeatureType.PowerManagement:
+                case FeatureType.POWER_MGMT_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.PowerManagement.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.PowerManagement.PowerManagementUI2";
                     break;
 
-                case FeatureType.Audio:
+                case FeatureType.AUDIO_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.Audio.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.Audio.AudioUI2";
                     break;
@@ -90,11 +90,11 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.SureShield.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.SureShield.SureShieldUI";
                     break;
-                case FeatureType.ProgrammableKey:
+                case FeatureType.PROGRAMMABLE_KEY_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.ProgrammableKey.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.ProgrammableKey.ProgrammableKey";
                     break;
-                case FeatureType.TimeOfFlightSensor:
+                case FeatureType.TIME_OF_FLIGHT_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.TimeOfFlight.dll";
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.TimeOfFlight.TimeOfFlight";
                     break;

@@ -67,10 +67,10 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio
             };
             navController.Nodes.Add(audioNode);
             // Configure with default setting.
-            pluginInfoManager = new CommonInformationManager(FeatureType.Audio, new Dictionary<string, object>());
+            pluginInfoManager = new CommonInformationManager(FeatureType.AUDIO_POLICY, new Dictionary<string, object>());
             // Loads the defaults before the first population so that
             // PopulateUIFromPluginDictionary has the lock key to read.
-            pluginInfoManager.SetDictionary(pluginDefaultDictionary, FeatureType.Audio);
+            pluginInfoManager.SetDictionary(pluginDefaultDictionary, FeatureType.AUDIO_POLICY);
             // Initialize the UI with the contents of pluginInfoManager.
             PopulateUIFromPluginDictionary(pluginInfoManager);
 
@@ -126,7 +126,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio
         {
             // Later writes by PopulatePluginDictionaryFromUI go to whatever dictionary object this
             // indexer returned.
-            pluginDictionary = plginInformationManager[FeatureType.Audio];
+            pluginDictionary = plginInformationManager[FeatureType.AUDIO_POLICY];
             AudioControlPage _audioCtrl = navController.PageControls[0] as AudioControlPage;
 
             // When the stored dictionary lacks a default key, the failure is logged and both
@@ -259,7 +259,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio
                 Dictionary<string, object> returnValue = new Dictionary<string, object>();
                 // Reads the value back through pluginInfoManager, keyed by the display label
                 // rather than the setting ID; with the lock on, the value is "True".
-                returnValue.Add("Lock IXVEVO Audio defaults", pluginInfoManager[FeatureType.Audio][HPAudioKey.RestoreHPAudioDefault]);
+                returnValue.Add("Lock IXVEVO Audio defaults", pluginInfoManager[FeatureType.AUDIO_POLICY][HPAudioKey.RestoreHPAudioDefault]);
                 return returnValue;
             }
         }

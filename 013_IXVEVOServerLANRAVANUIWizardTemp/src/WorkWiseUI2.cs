@@ -2,7 +2,7 @@
  * Shows one wizard page of on/off switches for six workplace features in four groups, and converts
  * between the page's item collection and a dictionary of "ENABLED"/"DISABLED" strings. The
  * constructor builds the page, a default dictionary and a starting dictionary with the same eleven
- * keys, then hands both to a CommonInformationManager under FeatureType.Wellbeing.
+ * keys, then hands both to a CommonInformationManager under FeatureType.WORK_WISE_POLICY.
  * PopulateUIFromPluginDictionary reads a manager's dictionary, fills in missing keys from the
  * defaults and rebuilds the page items. PopulatePluginDictionaryFromUI writes item and group
  * states back. SummaryPageData turns the current items into "On"/"Off" rows, and every member
@@ -45,9 +45,9 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
         private WorkWiseUserControl2 wwUserControl = new WorkWiseUserControl2();
         /// <summary>
         /// Key under which the manager keeps this plugin's dictionary; the populate methods use
-        /// FeatureType.Wellbeing directly, which is the same value.
+        /// FeatureType.WORK_WISE_POLICY directly, which is the same value.
         /// </summary>
-        private FeatureType featureType = FeatureType.Wellbeing;
+        private FeatureType featureType = FeatureType.WORK_WISE_POLICY;
 
         public WorkWiseUI2()
         {
@@ -151,7 +151,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
             {
                 // Writes go into the dictionary returned by the manager for this feature type, so
                 // the manager sees the page state.
-                pluginDictionary = pluginInfoManager[FeatureType.Wellbeing];
+                pluginDictionary = pluginInfoManager[FeatureType.WORK_WISE_POLICY];
 
                 // A local with the same name hides the field; the control used is the one held by
                 // the navigation node.
@@ -210,7 +210,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
         {
             // Reads from the manager that is passed in, not from the field, and replaces the
             // working dictionary with that result.
-            pluginDictionary = plginInformationManager[FeatureType.Wellbeing];
+            pluginDictionary = plginInformationManager[FeatureType.WORK_WISE_POLICY];
             WorkWiseUserControl2 wwUserControl = navController.PageControls[0] as WorkWiseUserControl2;
 
             var tempColl = new ObservableCollection<PropertyItemsWorkWise>();

@@ -99,12 +99,12 @@ namespace IXVEVO.Logging.Serilog
             var batchFormatter = new ArrayBatchFormatter();
             var batchPostingLimit = (int)config[Constants.BatchPostingLimit];
 
-            return log.WriteTo.DurableHttp((string)config[Constants.LogStashUrl],
-                bufferBaseFileName: "Buffer-{Date}.json",
+            return log.WriteTo.DurableHttpUsingTimeRolledBuffers((string)config[Constants.LogStashUrl],
+                bufferBaseFileName: "Buffer",
                  bufferFileSizeLimitBytes: (long)config[Constants.BufferFileSizeLimitBytes],
                  bufferFileShared: false,
                  retainedBufferFileCountLimit: (int)config[Constants.RetainedBufferFileCountLimit],
-                 batchPostingLimit: batchPostingLimit,
+                 logEventsInBatchLimit: batchPostingLimit,
                  textFormatter: textFormatter,                 
                  batchFormatter: batchFormatter, 
                  restrictedToMinimumLevel: LogEventLevel.Verbose

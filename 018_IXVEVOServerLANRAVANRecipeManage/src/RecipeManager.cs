@@ -1468,7 +1468,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             var task = Task.Run(delegate
             {
                 BaselineConfigurationItem baselineGroup = null;
-                var res = LANRAVANResult.LANRAVAN_FAIL;
+                var res = LANRAVANResult.FAILED;
                 try
                 {
                     res = lanravanCore.CreateEmptyBaseline(baselineName, out baselineGroup);
@@ -1483,7 +1483,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 dict["id"] = id;
                 dict["Name"] = baselineName;
                 dict["status"] = res;
-                if (res == LANRAVANResult.LANRAVAN_OK)
+                if (res == LANRAVANResult.SUCCESS)
                 {
                     dict["UniqueID"] = baselineGroup.UniqueID;
                 }
@@ -1520,7 +1520,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                     var configurationBaseline = lanravanCore.GetSpecificConfigurationBaseline(baselineName);
 
                     var res = lanravanCore.CreateRecipePolicy(configurationBaseline, recipeName, discoveryPath, remediationPath, providerDetails, jObject);
-                    if (res == IXVEVO.Server.LANRAVAN.SDK.LANRAVANResult.LANRAVAN_OK)
+                    if (res == IXVEVO.Server.LANRAVAN.SDK.LANRAVANResult.SUCCESS)
                     {
                         lanravanRes = true;
                     }
@@ -1574,7 +1574,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                     var configurationBaseline = lanravanCore.GetConfigurationBaseline(cbp);
 
                     var res = lanravanCore.ModifyRecipePolicy(configurationBaseline, recipeName, discoveryPath, remediationPath, providerDetails, jObject);
-                    if (res == IXVEVO.Server.LANRAVAN.SDK.LANRAVANResult.LANRAVAN_OK)
+                    if (res == IXVEVO.Server.LANRAVAN.SDK.LANRAVANResult.SUCCESS)
                     {
                         lanravanRes = true;
                     }

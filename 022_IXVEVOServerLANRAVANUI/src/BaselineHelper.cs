@@ -108,7 +108,7 @@ namespace  IXVEVO.Server.LANRAVAN.UI
 
                 Dictionary<string, object> bcuData;
                 // bcuData is only read after a Success result.
-                if (objLANRAVANCore.RetrievePluginProperties(FeatureType.SecurityToolPluginFactory, objConfigurationBaselineProperties, out bcuData, true) == LANRAVANResult.Success)
+                if (objLANRAVANCore.RetrievePluginProperties(FeatureType.SecurityToolPluginFactory, objConfigurationBaselineProperties, out bcuData, true) == LANRAVANResult.SUCCESS)
                 {
                     LogService.GetInstance().Info(string.Format("{0}: Successfully retrieved baseline password.", MethodBase.GetCurrentMethod().Name));
 

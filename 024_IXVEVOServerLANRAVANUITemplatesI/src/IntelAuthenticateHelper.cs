@@ -30,7 +30,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
             {
                 return _lanravanCore.StoreIACertificate(pfxPath, password);
             }
-            return LANRAVANResult.UnknownError;
+            return LANRAVANResult.FAILED;
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
             }
 
             policyVersion = "";
-            return LANRAVANResult.UnknownError;
+            return LANRAVANResult.FAILED;
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
             {
                 return _lanravanCore.UpdateIAPolicyVersion();
             }
-            return LANRAVANResult.UnknownError;
+            return LANRAVANResult.FAILED;
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
             {
                 return _lanravanCore.RetrieveIACertificate();
             }
-            return LANRAVANResult.UnknownError;
+            return LANRAVANResult.FAILED;
         }
     }
 }

@@ -110,7 +110,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
         /// </summary>
         void ITabbedPluginPage.PopulateUIFromPluginDictionary(IPluginInformationManager pluginInfoManager)
         {
-            Dictionary<string, object> dictionary = pluginInfoManager[FeatureType.ClientSecurity];
+            Dictionary<string, object> dictionary = pluginInfoManager[FeatureType.CLIENT_SECURITY_POLICY];
             // The dynamic cast defers == to runtime, and with a string value it binds to string
             // equality. Only exactly "1" checks the box, while "0", "true" or an empty string all
             // leave it unchecked. Assigning false to a box that is already unchecked raises no
@@ -165,7 +165,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
         /// </summary>
         void ITabbedPluginPage.PopulatePluginDictionaryFromUI(IPluginInformationManager pluginInfoManager)
         {
-            Dictionary<string, object> dictionary = pluginInfoManager[FeatureType.ClientSecurity];
+            Dictionary<string, object> dictionary = pluginInfoManager[FeatureType.CLIENT_SECURITY_POLICY];
             // Example: a checked administrator biometric box stores "1" here, and on reload the
             // comparison with "1" succeeds, so the box is checked again.
             dictionary["BiometricAccessAdmin"] = BiometricAccessAdmin ? "1" : "0";

@@ -295,9 +295,9 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
 
             certSaveStatusLabel.Visibility = Visibility.Visible;
 
-            // Only LANRAVANResult.Success counts as saved. Any other result shows the failure message
+            // Only LANRAVANResult.SUCCESS counts as saved. Any other result shows the failure message
             // in red.
-            if (result == LANRAVANResult.Success)
+            if (result == LANRAVANResult.SUCCESS)
             {
                 certificateSaved = true;
                 certSaveStatusLabel.Foreground = Brushes.Green;

@@ -17,7 +17,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
         public AudioPlugin(MIKSCCM lanravanSCCM, string sBaselineName = "")
             : base(lanravanSCCM, sBaselineName)
         {
-            featureType = IClientFeatureType.FeatureType.AUDIO_POLICY;
+            featureType = FeatureType.AUDIO_POLICY;
             SetPluginName(featureType, sBaselineName);
             sPluginDescription = "LANRAVAN Audio Policy";
             sProgressMessageSubString = "Audio Policy";
