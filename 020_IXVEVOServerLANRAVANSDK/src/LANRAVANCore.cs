@@ -4,7 +4,6 @@ using System.Linq;
 using System.Management;
 
 using Microsoft.ConfigurationManagement.ApplicationManagement;
-using Microsoft.ConfigurationManagement.ApplicationManagement.MsiInstaller;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;

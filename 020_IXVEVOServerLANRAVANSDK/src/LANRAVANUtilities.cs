@@ -6,7 +6,6 @@ using IXVEVO.Server.LANRAVAN.Common;
 using IXVEVO.Server.LANRAVAN.Logger;
 using Microsoft.ConfigurationManagement.AdminConsole.AppManFoundation;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
-using Microsoft.ConfigurationManagement.ApplicationManagement.MsiInstaller;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 

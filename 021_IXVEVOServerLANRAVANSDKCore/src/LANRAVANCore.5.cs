@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Management;
 using IXVEVO.Server.LANRAVAN.Common;
 using IXVEVO.Server.LANRAVAN.Logger;
-using DcmObjectModel;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
 using Newtonsoft.Json;
 

@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
-using AdminUI.AdminConsole.AppManFoundation;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using IXVEVO.Server.LANRAVAN.Common;
@@ -20,7 +19,6 @@ using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using IXVEVO.Server.LANRAVAN.Logger;
-using Microsoft.ConfigurationManagement.ApplicationManagement.Serialization;
 using IXVEVO.Server.LANRAVAN.BCUCore;
 using System.Management;
 

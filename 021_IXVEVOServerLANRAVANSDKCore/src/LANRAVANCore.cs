@@ -6,7 +6,6 @@ using System.Linq;
 
 using Microsoft.ConfigurationManagement.AdminConsole.AppManFoundation;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
-using Microsoft.ConfigurationManagement.ApplicationManagement.Serialization;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
@@ -18,6 +17,8 @@ using Application = Microsoft.ConfigurationManagement.ApplicationManagement.Appl
 using IXVEVO.Server.LANRAVAN.Logger;
 
 using DataType = Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.DataType;
+using Expression = Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.Expression;
+using ExpressionOperators = Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ExpressionOperators;
 using System.Threading;
 using System.Windows;
 

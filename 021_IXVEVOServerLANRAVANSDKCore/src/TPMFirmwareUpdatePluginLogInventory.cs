@@ -1,7 +1,4 @@
 using System;
-using Microsoft.ConfigurationManagement.Messaging.Framework;
-using Microsoft.ConfigurationManagement.Messaging.Sender.Http;
-using Microsoft.ConfigurationManagement.Utilities;
 using IXVEVO.Server.LANRAVAN.Logger;
 using System.Management;
 
