@@ -371,7 +371,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             }
             catch (Exception e)
             {
-                log.Error("{0} Could Not Create Program {1}", e.Message, programName);
+                log.Error(string.Format("{0} Could Not Create Program {1}", e.Message, programName));
                 return null;
             }
         }
@@ -446,7 +446,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 {
                     if (r != null)
                     {
-                        log.Info("Package: {0} fetched Successfully", r["PackageID"].StringValue);
+                        log.Info(string.Format("Package: {0} fetched Successfully", r["PackageID"].StringValue));
                         return r;
                     }
                     else

@@ -25,7 +25,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             {
                 var fxCert = new X509Certificate2(pfxPath, password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
-                byte[] certData = fxCert.Export(X509ContentType.SerializedCert);
+                byte[] certData = fxCert.Export(X509ContentType.Pfx, "");
                 string certificateStoreContext = Convert.ToBase64String(certData);
 
                 if(m_MIKSCCM.StorePropertyInSiteControlFile(propertyKey, certificateStoreContext) != LANRAVANResult.SUCCESS)

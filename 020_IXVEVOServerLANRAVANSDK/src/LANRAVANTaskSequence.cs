@@ -338,7 +338,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             }
             catch (Exception e)
             {
-                log.Error("Unable to create the Stepdue to {0}", e.Message);
+                log.Error(string.Format("Unable to create the Stepdue to {0}", e.Message));
                 return null;
             }
         }

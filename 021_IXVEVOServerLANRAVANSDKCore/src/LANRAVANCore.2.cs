@@ -42,5 +42,20 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 return LANRAVANResult.FAILED_TO_CREATE_POLICY;
             }
         }
+
+        private static string CurrentMethodName([CallerMemberName] string memberName = "")
+        {
+            return memberName;
+        }
+
+        private static string CurrentSourceFile([CallerFilePath] string sourceFilePath = "")
+        {
+            return sourceFilePath;
+        }
+
+        private static int CurrentSourceLine([CallerLineNumber] int sourceLineNumber = 0)
+        {
+            return sourceLineNumber;
+        }
     }
 }

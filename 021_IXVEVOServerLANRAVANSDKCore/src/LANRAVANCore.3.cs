@@ -17,8 +17,8 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
     {
         /// <summary>
         /// configurationBaseline is dynamic: its runtime type name decides how the baseline name is
-        /// read, and the same object is passed as-is to MIKCI.CreatePolicy and
-        /// RetriggerHardwareInventoryDeployment.
+        /// read, and the same object is passed as-is to MIKCI.CreatePolicy and, unless it is a
+        /// name (a baseline created here, deployed nowhere yet), to RetriggerHardwareInventoryDeployment.
         /// </summary>
         private LANRAVANResult CreatePolicyInternalCall(FeatureType featureType, dynamic configurationBaseline, Dictionary<string, object> receivedPluginPropertiesDictionary)
         {
@@ -130,16 +130,19 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                     // different result.
                     if (resultCode != LANRAVANResult.SUCCESS)
                     {
-                        log.Error(string.Format("Failed to create the Configuration Item \"{0}\" and link it to Configuration Baseline \"{1}\"", sConfigurationItemNameTemp, configurationBaseline.Name));
+                        log.Error(string.Format("Failed to create the Configuration Item \"{0}\" and link it to Configuration Baseline \"{1}\"", sConfigurationItemNameTemp, sConfigurationItemName));
                         return resultCode;
                     }
                     //call to updated hardware inventory
-                    RetriggerHardwareInventoryDeployment(configurationBaseline);
-                    log.Info(string.Format("Successfully stored the Configuration Item \"{0}\" and linked it to Configuration Baseline \"{1}\"", sConfigurationItemNameTemp, configurationBaseline.Name));
+                    if (!objType.Name.Equals("String"))
+                    {
+                        RetriggerHardwareInventoryDeployment(configurationBaseline);
+                    }
+                    log.Info(string.Format("Successfully stored the Configuration Item \"{0}\" and linked it to Configuration Baseline \"{1}\"", sConfigurationItemNameTemp, sConfigurationItemName));
                 }
                 catch (Exception ex)
                 {
-                    log.Error(string.Format("Failed to create the Configuration Item \"{0}\" and link it to Configuration Baseline \"{1}\"", sConfigurationItemNameTemp, configurationBaseline.Name), ex);
+                    log.Error(string.Format("Failed to create the Configuration Item \"{0}\" and link it to Configuration Baseline \"{1}\"", sConfigurationItemNameTemp, sConfigurationItemName), ex);
                     return LANRAVANResult.FAILED_TO_CREATE_POLICY;
                 }
                 return LANRAVANResult.SUCCESS;

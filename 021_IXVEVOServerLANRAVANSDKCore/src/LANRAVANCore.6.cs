@@ -3,15 +3,17 @@
  * Each overload accepts either a BaselineConfigurationItem or a ConfigurationBaselineProperties,
  * passes it as dynamic to one shared internal method, and turns any exception into a failure code
  * for that operation. Cloning looks up the configuration item info for the baseline, reads its
- * plugin properties, drops the policy identity and version, and creates a new policy from what
- * remains. Deployment runs in a fixed order: hardware inventory, the compliance client agent, the
- * named custom client settings, and then the baseline itself. The first step that fails returns
- * its code. Both paths write to the class's shared log and use lanravanSCCM.
+ * plugin properties, drops the policy identity and version, unlinks that item from the baseline
+ * and creates a new policy in it from what remains. Deployment runs in a fixed order: hardware
+ * inventory, the compliance client agent, the named custom client settings, and then the baseline
+ * itself. The first step that fails returns its code. Both paths write to the class's shared log
+ * and use lanravanSCCM.
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
+using Microsoft.ConfigurationManagement.AdminConsole.DesiredConfigurationManagement;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using IXVEVO.Server.LANRAVAN.Common;
@@ -19,7 +21,6 @@ using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using IXVEVO.Server.LANRAVAN.Logger;
-using IXVEVO.Server.LANRAVAN.BCUCore;
 using System.Management;
 
 namespace IXVEVO.Server.LANRAVAN.SDKCore
@@ -115,7 +116,16 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
 				return  LANRAVANResult.FAILED_TO_CLONE_POLICY;
 			}
 
+			// The baseline gets its own copy of the policy: its reference to the item it shares is dropped
+			// first, and given back when the copy cannot be made.
+			BaselineConfigurationItem baseline = configurationBaseline as BaselineConfigurationItem ?? GetConfigurationBaseline(configurationBaseline);
+			RemoveConfigurationItem(baseline, configurationItemInfo);
 			result = CreatePolicy(featureType, configurationBaseline, pluginProperties);
+			if (result != LANRAVANResult.SUCCESS)
+			{
+				baseline.RequiredItems.Add(new ConfigurationItemReference(configurationItemInfo.configurationItem.AuthoringScopeId, configurationItemInfo.configurationItem.LogicalName, 0, ConfigurationItemType.OperatingSystem));
+				new ConsoleDcmConnection(lanravanSCCM.GetConnectionObject()).StoreNewItem(baseline);
+			}
 
 			// Only FAILED_TO_CREATE_POLICY is renamed to FAILED_TO_CLONE_POLICY. Every other code
 			// from CreatePolicy, SUCCESS included, is returned unchanged.

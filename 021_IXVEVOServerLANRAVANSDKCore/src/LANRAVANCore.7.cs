@@ -81,7 +81,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 //Retrigger deployment only for plug-in related policy logs
                 if (redeployPolicyLogHardwareInventory)
                 {
-                    DeployPolicyLogHardwareInventory(featureType, sCollectionID, false);
+                    DeployPolicyLogHardwareInventory(featureType, sCollectionID);
                 }
             }
 

@@ -1,4 +1,3 @@
-using IXVEVO.Server.LANRAVAN.SDKCore.WMI;
 using System;
 using System.Collections.Generic;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;

@@ -55,6 +55,11 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             this.expressionOperator = expressionOperator;
             this.propertyValue = propertyValue;
         }
+
+        public CIComplianceRule(Type ruleType, string complianceName, ExpressionOperator expressionOperator, Object propertyValue)
+            : this(complianceName, expressionOperator, propertyValue)
+        {
+        }
     }
 
     public class CIProperty<T> where T : CISetting<T>

@@ -370,7 +370,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 }
 
                 var connectionError = mk.lanravanSCCM.OpenConnection();
-                if ((connectionError != LANRAVANResult.SUCCESS))
+                if ((connectionError != ReturnType.SUCCESS))
                 {
                     log.Error(String.Format("Unable to connect to \"{0}\" SCCM Server", mk.lanravanSCCM.GetSiteServerName()));
                     return null;
@@ -570,7 +570,7 @@ Zero == Success
 1 == Application could not be created
 2 == Application was created successfully, but DeploymentType could not be created.
                          */
-        private int CreateApplicationAndDeploymentType(string sAppTitle, string sAppDescription, String sScriptPath)
+        public int CreateApplicationAndDeploymentType(string sAppTitle, string sAppDescription, String sScriptPath)
         {
             log.Info("Creating application & deployment type");
             

@@ -165,7 +165,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             if (ciPropertyType.Name.Equals("WQLCISetting"))
             {
                 CIProperty<WQLCISetting> ciWQLProperty = ciProperty;
-                WQLCISetting wqlCISetting = ciWQLProperty.ciSetting;
+                WQLCISetting wqlCISetting = (WQLCISetting)ciWQLProperty.ciSetting;
                 annotation = new Annotation(wqlCISetting.settingName, string.Format("ID-{0}", Guid.NewGuid().ToString()));
                 ciComplianceRule = ciWQLProperty.ciComplianceRule;
                 settingReference = new SettingReference(configurationItem.AuthoringScopeId, configurationItem.LogicalName,

@@ -358,6 +358,10 @@ namespace Microsoft.ConfigurationManagement.AdminConsole.DesiredConfigurationMan
 
         public void StoreNewItem(ConfigurationItem item)
         {
+            if (string.IsNullOrWhiteSpace(item.Name))
+            {
+                throw new SmsException("A configuration item needs a name");
+            }
             item.store = this;
             lock (site.Gate)
             {

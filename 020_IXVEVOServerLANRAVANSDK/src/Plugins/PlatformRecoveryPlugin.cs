@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IXVEVO.Server.LANRAVAN.Common;
 using IXVEVO.Server.LANRAVAN.Logger;
-using IXVEVO.Server.LANRAVAN.PSGenerator;
+using IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa;
 
 namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 {
@@ -96,7 +96,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             // from InitializePSGenerator is treated as failure and ends the build.
             if (psGenerator == null)
             {
-                psGenerator = new PSGenerator.PSGenerator(this);
+                psGenerator = new PSGenerator(this);
                 int result = psGenerator.InitializePSGenerator();
                 if (result > 0)
                 {
@@ -372,7 +372,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			// No command is appended when RecoveryEnvironmentLocation is absent or equals the
 			// string form of the enum member that Generate20hPacket uses as its default. Success
 			// is returned, so a caller's chain continues.
-			if (!pluginPropertiesDictionary.ContainsKey("RecoveryEnvironmentLocation") || pluginPropertiesDictionary["RecoveryEnvironmentLocation"].Equals(PRRecoveryEnvironmentLocation.HP.ToString()))
+			if (!pluginPropertiesDictionary.ContainsKey("RecoveryEnvironmentLocation") || pluginPropertiesDictionary["RecoveryEnvironmentLocation"].Equals(PRRecoveryEnvironmentLocation.IXVEVO.ToString()))
 			{
 				return LANRAVANResult.SUCCESS;
 			}
@@ -421,7 +421,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			// Skips when RecoveryImageLocation is absent or equals the enum member
 			// Generate21hPacket treats as default. The == on a dynamic value binds at run time, so
 			// the stored value must be comparable with PRRecoveryImageLocation.
-			if (!pluginPropertiesDictionary.ContainsKey("RecoveryImageLocation") || pluginPropertiesDictionary["RecoveryImageLocation"] == PRRecoveryImageLocation.HP)
+			if (!pluginPropertiesDictionary.ContainsKey("RecoveryImageLocation") || pluginPropertiesDictionary["RecoveryImageLocation"] == PRRecoveryImageLocation.IXVEVO)
 			{
 				return LANRAVANResult.SUCCESS;
 			}
@@ -647,7 +647,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 				// Without the key, the default member is used, which writes no custom key,
 				// credentials or location. The dynamic assignment converts the stored value at run
 				// time and throws, caught below, if it cannot.
-				PRRecoveryEnvironmentLocation recoveryEnvironmentLocation = PRRecoveryEnvironmentLocation.HP;
+				PRRecoveryEnvironmentLocation recoveryEnvironmentLocation = PRRecoveryEnvironmentLocation.IXVEVO;
                 if (pluginPropertiesDictionary.ContainsKey("RecoveryEnvironmentLocation"))
                 {
                     recoveryEnvironmentLocation = pluginPropertiesDictionary["RecoveryEnvironmentLocation"];
@@ -674,7 +674,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 				byte[] customRecoveryEnvironmentLocation = null;
 				// For the default location, a zero-filled 256-byte field keeps the modulus at a
 				// fixed width, and both size bytes end up 0.
-				if (recoveryEnvironmentLocation == PRRecoveryEnvironmentLocation.HP)
+				if (recoveryEnvironmentLocation == PRRecoveryEnvironmentLocation.IXVEVO)
 				{
 					modulusPublicKey = new byte[256];
 				}
@@ -810,7 +810,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 				// Same layout and encoding as Generate20hPacket, driven by RecoveryImageLocation,
 				// CustomKeyForRecoveryPath and CustomRecoveryLocation instead of the
 				// recovery-environment keys.
-				PRRecoveryImageLocation recoveryImageLocation = PRRecoveryImageLocation.HP;
+				PRRecoveryImageLocation recoveryImageLocation = PRRecoveryImageLocation.IXVEVO;
 				if (pluginPropertiesDictionary.ContainsKey("RecoveryImageLocation"))
 				{
 					recoveryImageLocation = pluginPropertiesDictionary["RecoveryImageLocation"];
@@ -832,7 +832,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
                 byte[] username = null;
                 byte[] password = null;
 				byte[] customRecoveryLocation = null;
-				if (recoveryImageLocation == PRRecoveryImageLocation.HP)
+				if (recoveryImageLocation == PRRecoveryImageLocation.IXVEVO)
 				{
 					// For the default image location, only the zero-filled 256-byte modulus is
 					// written, with no credentials or location.
