@@ -137,7 +137,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         foreach (PackageDigitalSignature s in pkgDsm.Signatures)
 
                         {
-                            if (PackageDigitalSignatureManager.VerifyCertificate(cert) != VerifyCertificateResult.Valid)
+                            if (PackageDigitalSignatureManager.VerifyCertificate(cert) != X509ChainStatusFlags.NoError)
                             {
                                 s.Verify(cert);
                                 log.Error("Invalid Package Signature.");

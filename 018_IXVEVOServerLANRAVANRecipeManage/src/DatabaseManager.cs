@@ -65,7 +65,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
 
                 foreach (String s in diff)
                 {
-                    pkgCollection.Delete(Query.EQ("pkgId", s));
+                    pkgCollection.DeleteMany(Query.EQ("pkgId", s));
                 }
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IXVEVO.Server.LANRAVAN.SDK;
+using IXVEVO.Server.LANRAVAN.SDKCore;
 using System.Windows;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using IXVEVO.Server.LANRAVAN.Logger;

@@ -287,7 +287,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 foreach (string file in Directory.GetFiles(CertPath))
                 {
 
-                    Package PackageFile = Package.Open(PkgPath);
+                    System.IO.Packaging.Package PackageFile = System.IO.Packaging.Package.Open(PkgPath);
                     PackageDigitalSignatureManager SignatureManager = new PackageDigitalSignatureManager(PackageFile);
                     X509Certificate2 publicRootUserCert = new X509Certificate2(file);
                     foreach (PackageDigitalSignature signature in SignatureManager.Signatures)

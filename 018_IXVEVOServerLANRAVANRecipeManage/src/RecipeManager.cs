@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using IXVEVO.Server.LANRAVAN.Logger;
 using IXVEVO.Server.LANRAVAN.SDK;
+using IXVEVO.Server.LANRAVAN.SDKCore;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.CSharp.RuntimeBinder;

@@ -1,5 +1,6 @@
 using System.Security;
 using IXVEVO.Server.LANRAVAN.SDKCore;
+using IXVEVO.Server.LANRAVAN.SDK;
 
 namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
 {

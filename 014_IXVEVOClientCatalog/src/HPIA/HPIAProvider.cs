@@ -1,4 +1,3 @@
-using IXVEVO.Client.Common;
 
 namespace IXVEVO.Client.Catalog.HPIA
 {
