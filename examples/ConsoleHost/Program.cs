@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security;
 using System.Text;
+using Examples;
 using IXVEVO.Server.LANRAVAN;
 using IXVEVO.Server.LANRAVAN.SDK;
 using IXVEVO.Server.LANRAVAN.SDKCore;
@@ -14,7 +15,7 @@ using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 
 namespace ConsoleHost
 {
-    public static class Program
+    public static partial class Program
     {
         private const string Usage =
             "commands (names with spaces in double quotes; feature = FeatureType name, e.g. AUDIO_POLICY):\n" +
@@ -28,7 +29,7 @@ namespace ConsoleHost
             "  list                                          the baselines and their configuration items\n" +
             "  hwinv <feature> <collection>                  create and deploy the feature's hardware inventory classes\n" +
             "  cert <IA|SIGN|KEY_ENFORCEMENT> <pfx> <pwd>    store a signing certificate in the site\n" +
-            "a value Type.Member (e.g. P21Commands.INITIAL_PROVISION) is handed over as that SDK enum value";
+            "a value Type.Member (e.g. P21Commands.INITIAL_PROVISION) is handed over as that SDK enum value\n";
 
         public static int Main(string[] args)
         {
@@ -44,7 +45,7 @@ namespace ConsoleHost
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                List<string> words = Split(line);
+                List<string> words = Words.Split(line);
                 if (words.Count == 0 || words[0].StartsWith("#"))
                 {
                     continue;
@@ -115,7 +116,9 @@ namespace ConsoleHost
                     return words[1] == "IA" ? "StoreIACertificate: " + core.StoreIACertificate(words[2], password)
                                             : "StoreP21Certificate: " + core.StoreP21Certificate((P21Certificate)Enum.Parse(typeof(P21Certificate), words[1]), words[2], password);
                 default:
-                    return Usage;
+                    return RunSecrets(core, words) ?? RunApplications(core, words) ?? RunRecipes(core, words) ?? RunReports(core, words)
+                        ?? RunWizards(core, words) ?? RunClientSecurity(core, words)
+                        ?? Usage + SecretsUsage + ApplicationsUsage + RecipesUsage + ReportsUsage + WizardsUsage + ClientSecurityUsage;
             }
         }
 
@@ -149,34 +152,7 @@ namespace ConsoleHost
         /// <summary>Words split at spaces; double quotes group a word (and "" gives an empty one).</summary>
         public static List<string> Split(string line)
         {
-            List<string> words = new List<string>();
-            StringBuilder word = null;
-            bool quoted = false;
-            foreach (char c in line)
-            {
-                if (c == '"')
-                {
-                    quoted = !quoted;
-                    word = word ?? new StringBuilder();
-                }
-                else if (c == ' ' && !quoted)
-                {
-                    if (word != null)
-                    {
-                        words.Add(word.ToString());
-                    }
-                    word = null;
-                }
-                else
-                {
-                    word = (word ?? new StringBuilder()).Append(c);
-                }
-            }
-            if (word != null)
-            {
-                words.Add(word.ToString());
-            }
-            return words;
+            return Words.Split(line);
         }
     }
 }
