@@ -1,4 +1,4 @@
-// ClientHost commands for BIOS configuration: the WMI providers' get/put/exec and the BIOS WMI and alias libraries.
+// ClientHost commands for BIOS configuration: the BIOS WMI library and the BIOS alias layer.
 using System.Collections.Generic;
 
 namespace ClientHost

@@ -36,8 +36,8 @@ namespace ClientHost
 
         public static string Run(List<string> words)
         {
-            return RunBios(words) ?? RunFirmware(words) ?? RunData(words) ?? RunDownloads(words)
-                ?? Usage + BiosUsage + FirmwareUsage + DataUsage + DownloadsUsage;
+            return RunBios(words) ?? RunProviders(words) ?? RunFirmware(words) ?? RunData(words) ?? RunDownloads(words)
+                ?? Usage + BiosUsage + ProvidersUsage + FirmwareUsage + DataUsage + DownloadsUsage;
         }
     }
 }
