@@ -4,7 +4,7 @@ using System.Text;
 
 namespace com.hp.dfm.biosalias
 {
-    public class AliasSetting
+    public partial class AliasSetting
     {
         public string Name { get; internal set; }
         public AccessEnumeration AccessPermissions { get; internal set; }

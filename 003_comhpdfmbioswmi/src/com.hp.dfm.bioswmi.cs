@@ -68,7 +68,7 @@ namespace com.hp.dfm.bioswmi
                 { "HP_BIOSString", BiosSettingType.String },
                 { "HP_BIOSEnumeration", BiosSettingType.Enumeration },
                 { "HP_BIOSPassword", BiosSettingType.Password },
-                { "HP_BIOSOrderedList", BiosSettingType.List },
+                { "HP_BIOSOrderedList", BiosSettingType.OrderedList },
                 { "HP_BIOSInteger", BiosSettingType.Integer },
             };
 
@@ -208,7 +208,7 @@ namespace com.hp.dfm.bioswmi
 
             switch ((BiosSettingType)getIfExists(BiosDatatypes, obj.SystemProperties["__SUPERCLASS"].Value as string, BiosSettingType.Unknown))
             {
-                case BiosSettingType.List:
+                case BiosSettingType.OrderedList:
                     readback = new BiosOrderedListSetting();
                     (readback as BiosOrderedListSetting).PossibleValues.AddRange((string[])obj.Properties["Elements"].Value);
                     if (obj.Properties["Value"].Value != null)

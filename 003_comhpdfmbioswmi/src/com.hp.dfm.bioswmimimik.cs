@@ -87,7 +87,7 @@ namespace com.hp.dfm.bioswmi
                             value = iCandidateValue.ToString();
                             break;
 
-                        case BiosSettingType.List:
+                        case BiosSettingType.OrderedList:
                             value = (readback as BiosOrderedListSetting).CurrentValueFormatted.ToString();
                             break;
 
@@ -135,7 +135,7 @@ namespace com.hp.dfm.bioswmi
 
                     switch (type)
                     {
-                        case BiosSettingType.List:
+                        case BiosSettingType.OrderedList:
 
                             string[] astrCandidateValues = (readback as BiosOrderedListSetting).CurrentValueFormatted.ToString().Split(',');
                             int iIndex = astrCandidateValues.Length;

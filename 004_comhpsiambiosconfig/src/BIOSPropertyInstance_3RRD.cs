@@ -13,6 +13,7 @@ using com.hp.siam.core;
 using com.hp.siam.models;
 using com.hp.dfm.biosalias;
 using com.hp.dfm.bioswmi.Models;
+using BiosSetting = com.hp.dfm.bioswmi.Models.BiosSetting;
 
 namespace com.hp.siam.biosconfig
 {

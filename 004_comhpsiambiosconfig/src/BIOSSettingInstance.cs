@@ -204,8 +204,8 @@ namespace com.hp.siam.biosconfig
             DocumentParser documentParser = new DocumentParser();
             List<SiamDirective> directives;
             bool rollbackreq = false;
-            DocumentDispositionCode dispositionCode = documentParser.DecodeRequestDirectives(xmlDocument, out directives, out rollbackreq, SiamRequestDirectiveType.get);
-            if (dispositionCode != DocumentDispositionCode.success)
+            DocumentDispositionCode dispositionCode = documentParser.DecodeRequestDirectives(xmlDocument, out directives, out rollbackreq, SiamRequestDirectiveType.Get);
+            if (dispositionCode != DocumentDispositionCode.Success)
             {
                 State.logger.verbose("getRequestDirective failed to process input");
                 xmlResponse = "";
@@ -228,7 +228,7 @@ namespace com.hp.siam.biosconfig
                 response.responses.Add(evaluateGetOperation(operation));
             }
 
-            return (int)response.toXml(DocumentDispositionCode.success, out xmlResponse);
+            return (int)response.toXml(DocumentDispositionCode.Success, out xmlResponse);
         }
 
         [ManagementTask]
@@ -238,8 +238,8 @@ namespace com.hp.siam.biosconfig
 
             bool rollbackreq = false;
             List<SiamDirective> directives;
-            DocumentDispositionCode dispositionCode = new DocumentParser().DecodeRequestDirectives(xmlDocument, out directives, out rollbackreq, SiamRequestDirectiveType.put);
-            if (dispositionCode != DocumentDispositionCode.success)
+            DocumentDispositionCode dispositionCode = new DocumentParser().DecodeRequestDirectives(xmlDocument, out directives, out rollbackreq, SiamRequestDirectiveType.Put);
+            if (dispositionCode != DocumentDispositionCode.Success)
             {
                 State.logger.verbose("putRequestDirectives failed to process input");
                 xmlResponse = "";
@@ -262,7 +262,7 @@ namespace com.hp.siam.biosconfig
                 response.responses.Add(evaluatePutOperation(operation));
             }
 
-            return (int)response.toXml(DocumentDispositionCode.success, out xmlResponse);
+            return (int)response.toXml(DocumentDispositionCode.Success, out xmlResponse);
         }
 
         [ManagementTask]
@@ -272,9 +272,9 @@ namespace com.hp.siam.biosconfig
             DocumentParser documentParser = new DocumentParser();
             State.logger.verbose("Received I0 - exec");
             List<SiamDirective> Directives;
-            DocumentDispositionCode dispositionCode = documentParser.DecodeRequestDirectives(xmlDocument, out Directives, out commitreq, SiamRequestDirectiveType.exec);
+            DocumentDispositionCode dispositionCode = documentParser.DecodeRequestDirectives(xmlDocument, out Directives, out commitreq, SiamRequestDirectiveType.Exec);
             
-            if (dispositionCode != DocumentDispositionCode.success)
+            if (dispositionCode != DocumentDispositionCode.Success)
             {
                 State.logger.verbose("execRequestDirectives failed to process input");
                 xmlResponse = "";
@@ -297,7 +297,7 @@ namespace com.hp.siam.biosconfig
                 response.responses.Add(evaluateExecOperation(stexec));
             }
 
-            return (int)response.toXml(DocumentDispositionCode.success, out xmlResponse);
+            return (int)response.toXml(DocumentDispositionCode.Success, out xmlResponse);
         }
 
         #endregion
@@ -323,14 +323,14 @@ namespace com.hp.siam.biosconfig
             {
                 case "NAME":
                     {    
-                        ItemDispositionCode code = ItemDispositionCode.success;
+                        ItemDispositionCode code = ItemDispositionCode.Success;
                         return new SiamGetItemResponse()
                         {
                             Code = (int)code,
                             Name = operation.Name,
                             Value = _setname,
                             InterpretAs = "string",
-                            Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.success]
+                            Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Success]
                         };
                     }
 

@@ -386,6 +386,7 @@ namespace com.hp.siam.biosconfig
                 {
                     State.logger.verbose("SetBiosSettingValue(), Its Boot Order Setting, name = '{0}'  sName = {1}", sSettingName, actualName);
                     string nativeCommaSepratedVal = string.Empty;
+                    GetBiosSettingValue(sSettingName); // caches this BIOS's devices in AliasValuesToNativeValuesDictionary
 
                     foreach (String value in sSettingValue.Split(','))
                     {
@@ -514,7 +515,7 @@ namespace com.hp.siam.biosconfig
             int iRet;
             List<SiamDirective> requestDirectives;
             bool rollback = false;
-            DocumentDispositionCode ec = documentParser.DecodeRequestDirectives(xmlDocument, out requestDirectives, out rollback, SiamRequestDirectiveType.fsget);
+            DocumentDispositionCode ec = documentParser.DecodeRequestDirectives(xmlDocument, out requestDirectives, out rollback, SiamRequestDirectiveType.Get);
 
             if (ec != DocumentDispositionCode.Success)
             {
@@ -562,7 +563,7 @@ namespace com.hp.siam.biosconfig
             int iRet;
             List<SiamDirective> requestDirectives;
             bool rollback = false;
-            DocumentDispositionCode ec = documentParser.DecodeRequestDirectives(xmlDocument, out requestDirectives, out rollback, SiamRequestDirectiveType.fsput);
+            DocumentDispositionCode ec = documentParser.DecodeRequestDirectives(xmlDocument, out requestDirectives, out rollback, SiamRequestDirectiveType.Put);
 
             if (ec != DocumentDispositionCode.Success)
             {
@@ -611,7 +612,7 @@ namespace com.hp.siam.biosconfig
             int iRet;
             List<SiamDirective> requestDirectives;
             bool rollback = false;
-            DocumentDispositionCode ec = documentParser.DecodeRequestDirectives(xmlDocument, out requestDirectives, out rollback, SiamRequestDirectiveType.fsexec);
+            DocumentDispositionCode ec = documentParser.DecodeRequestDirectives(xmlDocument, out requestDirectives, out rollback, SiamRequestDirectiveType.Exec);
 
             if (ec != DocumentDispositionCode.Success)
             {

@@ -1,5 +1,6 @@
 using IXVEVO.Server.LANRAVAN.UI.Controls;
 using Xceed.Wpf.Toolkit;
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -30,15 +31,15 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.PowerManagement
             DependencyProperty.Register("ShowHeader",
                 typeof(bool), typeof(DailyTimeSpan));
 
-        public Datetime Value
+        public DateTime Value
         {
-            get { return (Datetime)GetValue(DailyTimeSpan.ValueProperty); }
+            get { return (DateTime)GetValue(DailyTimeSpan.ValueProperty); }
             set { SetValue(DailyTimeSpan.ValueProperty, value); }
         }
 
         public static readonly DependencyProperty ValueProperty =
             DependencyProperty.Register("Value",
-                typeof(Datetime), typeof(DailyTimeSpan));
+                typeof(DateTime), typeof(DailyTimeSpan));
 
         public DailyTimeSpan()
         {

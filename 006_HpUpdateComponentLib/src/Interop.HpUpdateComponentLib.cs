@@ -83,6 +83,10 @@ namespace HpUpdateComponentLib {
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         [DispIdAttribute(13)]
         public virtual extern void SendLogs();
+        
+        public virtual extern event _IHpUpdateEvents_OnHpUpdateStatusEventHandler OnHpUpdateStatus;
+        
+        public virtual extern event _IHpUpdateEvents_OnQueryLogsCompleteEventHandler OnQueryLogsComplete;
     }
     
     [GuidAttribute("14160CD3-EC2D-4E01-9D3F-9F8F091B646D")]

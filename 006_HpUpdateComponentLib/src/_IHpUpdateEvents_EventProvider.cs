@@ -116,11 +116,11 @@ namespace HpUpdateComponentLib {
             m_ConnectionPointContainer = (IConnectionPointContainer) container;
         }
         /// <summary>
-        /// Calls Finalize directly, then suppresses the finalizer so the garbage collector does not
+        /// Does the finalizer's release, then suppresses the finalizer so the garbage collector does not
         /// run it a second time.
         /// </summary>
         public void Dispose() {
-            Finalize();
+            Release();
             GC.SuppressFinalize(this);
         }
     }

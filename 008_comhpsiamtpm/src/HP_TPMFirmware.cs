@@ -162,7 +162,7 @@ namespace com.hp.siam.tpm
             // Is rollback enabled (must be false for a "get" request.
             bool bRollbackEnabled = false;
             DocumentDispositionCode response = siamDocumentParser.DecodeRequestDirectives(xmlDocument, out directives, out bRollbackEnabled, SiamRequestDirectiveType.Get);
-            if (response != DocumentDispositionCode.HP_Success)
+            if (response != DocumentDispositionCode.Success)
             {
                 State.logger.verbose("DecodeRequestDirectives() failed to process input.  response = {0}", response);
                 xmlResponse = "";
@@ -194,7 +194,7 @@ namespace com.hp.siam.tpm
                         siamGetResponse.responses.Add(evaluateGetOperation(getDirective));
                     }
 
-                    iRet = (int)siamGetResponse.toXml(DocumentDispositionCode.HP_Success, out xmlResponse);
+                    iRet = (int)siamGetResponse.toXml(DocumentDispositionCode.Success, out xmlResponse);
                 }
             }
 
@@ -321,7 +321,7 @@ namespace com.hp.siam.tpm
             // Is rollback enabled (must be false for a put request.
             bool bRollbackEnabled = false;
             DocumentDispositionCode response = siamDocumentParser.DecodeRequestDirectives(xmlDocument, out directives, out bRollbackEnabled, SiamRequestDirectiveType.Put);
-            if (response != DocumentDispositionCode.HP_Success)
+            if (response != DocumentDispositionCode.Success)
             {
                 State.logger.verbose("DecodeRequestDirectives failed to process input. Response = {0}", response);
                 xmlResponse = "";
@@ -353,7 +353,7 @@ namespace com.hp.siam.tpm
                         siamPutResponse.responses.Add(evaluatePutOperation(putDirective));
                     }
 
-                    iRet = (int)siamPutResponse.toXml(DocumentDispositionCode.HP_Success, out xmlResponse);
+                    iRet = (int)siamPutResponse.toXml(DocumentDispositionCode.Success, out xmlResponse);
                 }
             }
 
@@ -411,7 +411,7 @@ namespace com.hp.siam.tpm
             // Is rollback enabled (must be false for an exec request.
             bool bRollbackEnabled = false;
             DocumentDispositionCode response = siamDocumentParser.DecodeRequestDirectives(xmlDocument, out directives, out bRollbackEnabled, SiamRequestDirectiveType.Exec);
-            if (response != DocumentDispositionCode.HP_Success)
+            if (response != DocumentDispositionCode.Success)
             {
                 State.logger.verbose("DecodeRequestDirectives failed to process input. Response = {0}", response);
                 xmlResponse = "";
@@ -481,7 +481,7 @@ namespace com.hp.siam.tpm
                         siamExecResponse.responses.Add(evaluateExecOperation(execDirective));
                     }
 
-                    iRet = (int)siamExecResponse.toXml(DocumentDispositionCode.HP_Success, out xmlResponse);
+                    iRet = (int)siamExecResponse.toXml(DocumentDispositionCode.Success, out xmlResponse);
                 }
 
 

@@ -16,6 +16,11 @@ namespace IXVEVO.Manageability.Compression
         private IPackStreamContext _packStreamContext;
         private bool _disposedValue;
 
+        static CompressionStream()
+        {
+            Interop.DosDateTime.UseManagedWhereMissing();
+        }
+
         protected CompressionStream(Stream archiveStream)
         {
             ArchiveStream = archiveStream;
@@ -63,7 +68,16 @@ namespace IXVEVO.Manageability.Compression
         public static ICompressionUnpackStream Unpack(Stream archiveStream)
         {
             // try cab first because it is the most picky
-            return CompressionStreamCab.Unpack(archiveStream) ?? CompressionStreamZip.Unpack(archiveStream);
+            ICompressionUnpackStream cabStream = null;
+            try
+            {
+                cabStream = CompressionStreamCab.Unpack(archiveStream);
+            }
+            catch (DllNotFoundException)
+            {
+                // cabinet.dll is Windows-only: where it is missing no archive is taken for a cabinet
+            }
+            return cabStream ?? CompressionStreamZip.Unpack(archiveStream);
         }
 
         public static ICompressionUnpackStream Unpack(string archivePath)

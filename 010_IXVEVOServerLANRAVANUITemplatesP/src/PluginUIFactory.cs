@@ -13,7 +13,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
     {
         public static string HEPManifestPath = AppDomain.CurrentDomain.BaseDirectory + "HEPManifest.xml";
         
-        public static IPluginWizardUI CreatePluginUI2(FeatureType featureType, LANRAVANCore lanravanCore, bool isEditPolicy)
+        public static IPolicyWizardUI CreatePluginUI2(FeatureType featureType, LANRAVANCore lanravanCore, bool isEditPolicy)
         {
             LogService.GetInstance().Info($"{MethodInfo.GetCurrentMethod().Name}:FeatureType = {featureType} Edit Policy = {isEditPolicy}");
 
@@ -28,8 +28,8 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.BCU.BIOSConfigurationUI";
                     break;
                 case FeatureType.CLIENT_SECURITY_POLICY:
-                    dllName = "HP.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.dll";
-                    className = "HP.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.ClientSecurityUI3";
+                    dllName = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.dll";
+                    className = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.ClientSecurityUI3";
                     arguments = new object[] { lanravanCore };
                     paramTypes = new Type[] { typeof(LANRAVANCore) };
 
@@ -52,8 +52,8 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
                     className = "HP.Server.LANRAVAN.UIWizardTemplate.Velocity.VelocityUI2";
                     break;
                 case FeatureType.SURE_START_POLICY:
-                    dllName = "HP.Server.LANRAVAN.UIWizardTemplate.SureStart.dll";
-                    className = "HP.Server.LANRAVAN.UIWizardTemplate.SureStart.SureStartUI3";
+                    dllName = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.SureStart.dll";
+                    className = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.SureStart.SureStartUI3";
                     break;
                 case FeatureType.TPM_FIRMWARE_UPDATE_POLICY:
                     dllName = "HP.Server.LANRAVAN.UIWizardTemplate.TPMFirmwareUpgrade.dll";
@@ -73,13 +73,13 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
                     return new BiosPasswordPluginUIClass(lanravanCore, isEditPolicy);
 
                 case FeatureType.POWER_MGMT_POLICY:
-                    dllName = "HP.Server.LANRAVAN.UIWizardTemplate.PowerManagement.dll";
-                    className = "HP.Server.LANRAVAN.UIWizardTemplate.PowerManagement.PowerManagementUI2";
+                    dllName = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.PowerManagement.dll";
+                    className = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.PowerManagement.PowerManagementUI2";
                     break;
 
                 case FeatureType.AUDIO_POLICY:
-                    dllName = "HP.Server.LANRAVAN.UIWizardTemplate.Audio.dll";
-                    className = "HP.Server.LANRAVAN.UIWizardTemplate.Audio.AudioUI2";
+                    dllName = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio.dll";
+                    className = "IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio.AudioUI2";
                     break;
 
                 case FeatureType.HPIA:
@@ -126,7 +126,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory
                 }
                 return null;
             }
-            return obj as IPluginWizardUI;
+            return obj as IPolicyWizardUI;
         }
     }
 }

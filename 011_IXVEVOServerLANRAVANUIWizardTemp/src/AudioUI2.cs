@@ -207,7 +207,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio
         {
             get
             {
-                return IXVEVO.Server.LANRAVAN.UI.Properties.Resources.Audio_Icon;
+                return IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio.Properties.Resources.Audio_Icon;
             }
         }
 

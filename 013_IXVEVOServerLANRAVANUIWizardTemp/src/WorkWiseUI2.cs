@@ -344,7 +344,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
         {
             get
             {
-                return IXVEVO.Server.LANRAVAN.UI.Properties.Resources.Icon_300p;
+                return UIWizardTemplate.WorkWise.Properties.Resources.icon_300p;
             }
         }
 

@@ -9,7 +9,8 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using IXVEVO.Manageability.BiosAlias;
+using com.hp.dfm.biosalias;
+using SettingDefinition = com.hp.dfm.biosalias.AliasSetting.SettingDefinition;
 using IXVEVO.Server.LANRAVAN.BCU.UI.Entities;
 using IXVEVO.Server.LANRAVAN.BCU.UI.ViewModel;
 using IXVEVO.Server.LANRAVAN.Logger;
@@ -69,35 +70,7 @@ namespace IXVEVO.Server.LANRAVAN.BCU.UI
         /// <returns>true if all settings validate else returns false.</returns>
         public bool ValidateSettings()
         {
-            bool isValidSetting = true;
-
-            foreach (AliasSetting aliasSetting in _aliasSettings)
-            {
-                if (aliasSetting.Settings[0].IsSelected == true)
-                {
-                    if (aliasSetting.Settings[0].Type == DatatypeEnumeration.String)
-                    {
-                        if (string.IsNullOrWhiteSpace(aliasSetting.DisplayMask) || Regex.IsMatch(aliasSetting.Settings[0].SelectedValue.ToString(),aliasSetting.DisplayMask))
-                            continue;
-                        else
-                        {
-                            isValidSetting = false;
-                            break;
-                        }
-                    }
-
-                    if (aliasSetting.Settings[0].Type == DatatypeEnumeration.Password)
-                    {
-                        if (!string.IsNullOrWhiteSpace(aliasSetting.DisplayMask) && !Regex.IsMatch(aliasSetting.Settings[0].SelectedValue.ToString(), aliasSetting.DisplayMask))
-                        {
-                            isValidSetting = false;
-                            break;
-                        }
-                    }
-                }
-            }
-
-            return isValidSetting;
+            return SettingsValidator.ValidateSettings(_aliasSettings);
         }
 
         #endregion
@@ -529,6 +502,7 @@ namespace IXVEVO.Server.LANRAVAN.BCU.UI
                 if (sender is PasswordBox obj)
                 {
                     ValidateUserPasswordInput(obj, obj.Password);
+                    (obj.DataContext as AliasSetting).Settings[0].SelectedValue = obj.Password;
                 }
             }
             catch (Exception ex)
@@ -966,7 +940,7 @@ namespace IXVEVO.Server.LANRAVAN.BCU.UI
             {
                 if (_aliasSettings != null)
                 {
-                    foreach (AliasSetting aliasSetting in lvSettings.ItemsSource)
+                    foreach (BcuSetting aliasSetting in lvSettings.ItemsSource)
                     {
                         // Count only visible selected items
                         if ((aliasSetting.SettingVisible) && (aliasSetting.Settings[0].IsSelected == true))

@@ -31,7 +31,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 var programData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 Directory.CreateDirectory(Path.Combine(programData, "IXVEVO", "Recipe", "LiteDb"));
 
-                var connectionString = new ConnectionString(Path.Combine(programData, "IXVEVO", "Recipe", "LiteDb", db)) { Password = password };
+                var connectionString = new ConnectionString(Path.Combine(programData, "IXVEVO", "Recipe", "LiteDb", db)) { Password = password, Connection = ConnectionType.Shared };
                 database = new LiteDatabase(connectionString);
                 this.collection = collection;
                 CreateUUID();

@@ -174,7 +174,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (UnauthorizedAccessException ex)
             {
                 log.Error(ex.ToString());
-                System.Windows.MessageBox.Show("The current security roles are not sufficient to perform the requested operation");
+                ShowMessage("The current security roles are not sufficient to perform the requested operation");
             }
             catch (Exception ex)
             {
@@ -264,7 +264,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (UnauthorizedAccessException ex)
             {
                 log.Error(ex.ToString());
-                System.Windows.MessageBox.Show("The current security roles are not sufficient to perform the requested operation");
+                ShowMessage("The current security roles are not sufficient to perform the requested operation");
             }
             catch (Exception ex)
             {
@@ -313,7 +313,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (UnauthorizedAccessException ex)
             {
                 log.Error(ex.ToString());
-                System.Windows.MessageBox.Show("The current security roles are not sufficient to perform the requested operation");
+                ShowMessage("The current security roles are not sufficient to perform the requested operation");
             }
             catch (Exception ex)
             {
@@ -357,7 +357,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (UnauthorizedAccessException ex)
             {
                 log.Error(ex.ToString());
-                System.Windows.MessageBox.Show("The current security roles are not sufficient to perform the requested operation");
+                ShowMessage("The current security roles are not sufficient to perform the requested operation");
             }
             catch (Exception ex)
             {
@@ -393,13 +393,21 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (UnauthorizedAccessException ex)
             {
                 log.Error(ex.ToString());
-                System.Windows.MessageBox.Show("The current security roles are not sufficient to perform the requested operation");
+                ShowMessage("The current security roles are not sufficient to perform the requested operation");
             }
             catch (Exception ex)
             {
                 log.Error("Could not delete file filepath=" + filePath + " : " + ex.ToString());
             }
             return ret;
+        }
+
+        /// <summary>
+        /// WPF's message box, in a method of its own so that the methods above load where WPF does not run
+        /// </summary>
+        private static void ShowMessage(string message)
+        {
+            System.Windows.MessageBox.Show(message);
         }
 
         /// <summary>

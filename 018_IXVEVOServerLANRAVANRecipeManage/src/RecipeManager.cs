@@ -258,7 +258,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             return 1;
         }
 
-        private string GetEnvURI()
+        public string GetEnvURI()
         {
             var default_url = "https://service.example/";
             try

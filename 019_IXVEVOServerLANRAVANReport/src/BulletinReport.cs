@@ -8,9 +8,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 using IXVEVO.Server.LANRAVAN.Logger;
 using IXVEVO.ManageabilityData.Interfaces;
 using IXVEVO.Server.LANRAVAN.Report;
-using IXVEVO.ManageabilityData.Core;
 using IXVEVO.ManageabilityData.Factory;
-using WPFUserControls.Helper;
+using IXVEVO.Server.LANRAVAN.UI;
 
 namespace IXVEVO.Server.LANRAVAN.Report
 {

@@ -59,7 +59,10 @@ namespace IXVEVO.Server.LANRAVAN.Report
         [System.ComponentModel.Description("Sure Sense")]
         SURE_SENSE_POLICY = 22,
         [System.ComponentModel.Description("None")]
-        NONE = 0        
+        NONE = 0,
+        // The report over no policy (every member, no compliance check): the same value as NONE
+        [System.ComponentModel.Description("None")]
+        NoPolicyReport = NONE
     }
 
     public enum HardwareInventoryCondition

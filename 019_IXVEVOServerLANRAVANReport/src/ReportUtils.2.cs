@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using IXVEVO.Server.LANRAVAN.Common;
 using IXVEVO.Server.LANRAVAN.Logger;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using Microsoft.ConfigurationManagement.ManagementProvider;
@@ -39,7 +40,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
                 return null;
             }
 
-            List<string> baselineAssignmentList = GetBaselineAssignments(collectionID, reportType);
+            List<string> baselineAssignmentList = GetBaselineAssignments(collectionID, (FeatureType)reportType);
             List<DeviceInformation> deviceInventory = new List<DeviceInformation>();
             foreach (string deviceId in collectionMembers)
             {
@@ -80,7 +81,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
                 return new List<DeviceComplianceInformation>();
             }
 
-            List<string> baselineAssignmentList = GetBaselineAssignments(collectionID, reportType);
+            List<string> baselineAssignmentList = GetBaselineAssignments(collectionID, (FeatureType)reportType);
             List<DeviceComplianceInformation> DeviceComplianceInformationList = new List<DeviceComplianceInformation>();
             foreach (string deviceId in collectionMembers)
             {

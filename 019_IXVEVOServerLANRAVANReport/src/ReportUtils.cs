@@ -126,9 +126,11 @@ namespace IXVEVO.Server.LANRAVAN.Report
                     }
 
                     System.Collections.IEnumerator complianceHistoryListEnumerator = complianceHistoryList.GetEnumerator();
-                    while (complianceHistoryListEnumerator.MoveNext()) ;
-
-                    IResultObject complianceHistory = complianceHistoryListEnumerator.Current as IResultObject;
+                    IResultObject complianceHistory = null;
+                    while (complianceHistoryListEnumerator.MoveNext())
+                    {
+                        complianceHistory = complianceHistoryListEnumerator.Current as IResultObject;
+                    }
                     if (complianceHistory != null)
                     {
                         DateTime complianceDate = System.Convert.ToDateTime(complianceHistory.PropertyList["ComplianceStartDate"]);
@@ -190,9 +192,11 @@ namespace IXVEVO.Server.LANRAVAN.Report
                     }
 
                     System.Collections.IEnumerator complianceHistoryListEnumerator = complianceHistoryList.GetEnumerator();
-                    while (complianceHistoryListEnumerator.MoveNext()) ;
-
-                    IResultObject complianceHistory = complianceHistoryListEnumerator.Current as IResultObject;
+                    IResultObject complianceHistory = null;
+                    while (complianceHistoryListEnumerator.MoveNext())
+                    {
+                        complianceHistory = complianceHistoryListEnumerator.Current as IResultObject;
+                    }
                     if (complianceHistory != null)
                     {
                         DateTime complianceDate = System.Convert.ToDateTime(complianceHistory.PropertyList["ComplianceStartDate"]);

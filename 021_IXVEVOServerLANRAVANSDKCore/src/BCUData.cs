@@ -8,7 +8,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
         public bool propertyEnforcement;
         public PropertyAccessMode propertyAccessMode;
         public dynamic propertyValue;
-        public List<Manageability.BiosAlias.SettingDefinition> propertyBIOSName;
+        public List<com.hp.dfm.biosalias.AliasSetting.SettingDefinition> propertyBIOSName;
         public bool BiosAuthentication;
 
         public BCUData()

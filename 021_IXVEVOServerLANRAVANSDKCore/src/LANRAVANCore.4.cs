@@ -27,6 +27,27 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             return LANRAVANResult.SUCCESS;
         }
 
+        public LANRAVANResult ModifyRecipePolicy(BaselineConfigurationItem configurationBaseline, string recipeName, string discoveryScriptPath, string remediationScriptPath,
+            Dictionary<string, string> providerDetails, Dictionary<string, object> recipeProperties)
+        {
+            try
+            {
+                LANRAVANPlugin recipeCIPlugin = GetRecipeCIPlugin(configurationBaseline, recipeName, discoveryScriptPath, remediationScriptPath, providerDetails, recipeProperties);
+                ConfigurationItemInfo configurationItemInfo = recipeCIPlugin == null ? null : GetAllConfigurationItemsFromBaseline(configurationBaseline)
+                    .configurationItemInfoList.Find(item => item.configurationItemName == recipeCIPlugin.sPluginName);
+                if (configurationItemInfo == null)
+                {
+                    return LANRAVANResult.FAILED_TO_MODIFY_POLICY;
+                }
+                return new MIKCI(lanravanSCCM).ModifyPolicy(configurationBaseline, configurationItemInfo, recipeProperties, recipeCIPlugin);
+            }
+            catch (Exception ex)
+            {
+                log.Error("Exception occurred", ex);
+                return LANRAVANResult.FAILED_TO_MODIFY_POLICY;
+            }
+        }
+
         public LANRAVANResult ModifyPolicy(FeatureType featureType, BaselineConfigurationItem configurationBaseline, Dictionary<string, object> pluginPropertiesDictionary)
         {
             try

@@ -78,6 +78,11 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore {
             return (mikci.CheckIfConfigurationBaselineExists(configurationBaselineName));
         }
 
+        public BaselineConfigurationItem GetSpecificConfigurationBaseline(string configurationBaselineName)
+        {
+            return GetAllConfigurationBaselines().Find(configurationBaseline => configurationBaseline.Name == configurationBaselineName);
+        }
+
         public BaselineConfigurationItem GetConfigurationBaseline(ConfigurationBaselineProperties configurationBaselineProperties)
         {
             // UniqueID is split on '/', for example "ScopeA/BaselineB" gives scope "ScopeA" and

@@ -27,8 +27,8 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
     public partial class LANRAVANCore
     {
         // private app wrappers that hold application factory for creating instances of application eg script type, wim type etc
-        private static AppManWrapper appWrapper;
-        private static ApplicationFactory appFactory;
+        private AppManWrapper appWrapper;
+        private ApplicationFactory appFactory;
 
         private static bool isLogInitialized = false;
         private static ILogger log;

@@ -312,7 +312,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 {
                     foreach (IResultObject resource in results)
                     {
-                        if (propertyName.Equals(""))
+                        if (propertyValue.Equals(""))
                         {
                             if (!WriteScfEmbeddedProperty(resource, propertyName, 0, propertyValue, ""))
                             {

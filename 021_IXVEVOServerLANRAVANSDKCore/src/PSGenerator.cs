@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Linq;
+using System.IO;
 using Microsoft.Win32;
 
 using IXVEVO.Server.LANRAVAN.Common;
@@ -15,6 +16,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
 
         private static ILogger log;
         private LANRAVANPlugin m_LANRAVANPlugin;
+        private IXVEVO.Server.LANRAVAN.SDK.Plugins.RecipePlugin m_RecipePlugin;
         private string m_sPluginLogFolder = "$Env:ProgramData + '\\IXVEVO\\IXVEVO LANRAVAN\\Logs'";
         private bool bIsInstanceInitialized = false;
 
@@ -23,6 +25,13 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             log = LogService.GetInstance();
             //set the values 
             m_LANRAVANPlugin = lanravanPlugin;
+            bIsInstanceInitialized = false;
+        }
+
+        public PSGenerator(IXVEVO.Server.LANRAVAN.SDK.Plugins.RecipePlugin recipePlugin)
+        {
+            log = LogService.GetInstance();
+            m_RecipePlugin = recipePlugin;
             bIsInstanceInitialized = false;
         }
 
@@ -180,9 +189,50 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             return scriptContent;
         }
 
+        // The recipe's own script templates (the package's discovery and remediation files) are filled as the
+        // embedded ones are: {0} log folder, {1} configuration item name, {2} provider namespace, {3} provider
+        // class, {4} provider method, then the values below in their order.
+        public string GenerateDiscoveryScriptContent(string sXMLPayload, string sPropertyName, object sPropertyValue)
+        {
+            return GenerateRecipeScriptContent(m_RecipePlugin.DiscoveryScriptPath, sPropertyName, (object)EscapeQuotes(sPropertyValue), sXMLPayload);
+        }
+
+        public string GenerateRemediationScriptContent(string sXMLDiscoveryPayload, string sXMLRemediationPayload, string sPropertyName, object sPropertyValue)
+        {
+            return GenerateRecipeScriptContent(m_RecipePlugin.RemediationScriptPath, sXMLDiscoveryPayload, sXMLRemediationPayload, sPropertyName, (object)EscapeQuotes(sPropertyValue));
+        }
+
         #endregion
 
         #region Private methods
+
+        private string GenerateRecipeScriptContent(string sScriptPath, params object[] recipeData)
+        {
+            if (!bIsInstanceInitialized || m_RecipePlugin == null)
+            {
+                log.Error("Instance is not initialized");
+                return null;
+            }
+            try
+            {
+                string sConfigurationItemName = ConfirmToFolderNameConventions(m_RecipePlugin.GetConfigurationItemName());
+                Dictionary<string, string> providerInfo = m_RecipePlugin.ProviderInfo;
+                object[] recipeContextData = new object[]
+                {
+                    GetClientLogFolder(sConfigurationItemName),
+                    sConfigurationItemName,
+                    providerInfo["ProviderNamespace"],
+                    providerInfo["ProviderClassName"],
+                    providerInfo["ProviderMethodName"]
+                };
+                return string.Format(File.ReadAllText(sScriptPath), recipeContextData.Concat(recipeData).ToArray());
+            }
+            catch (Exception ex)
+            {
+                log.Error("Error while generating recipe script \"" + ex.Message + "\"");
+                return null;
+            }
+        }
 
         private bool VerifyInitialization()
         {

@@ -7,6 +7,7 @@
  * collection. Every lookup goes through the LANRAVANCore passed in, and the class holds no state beyond
  * the three registry path and value-name strings.
  */
+using IXVEVO.Server.LANRAVAN.SDK;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using System;
 using System.Collections.Generic;

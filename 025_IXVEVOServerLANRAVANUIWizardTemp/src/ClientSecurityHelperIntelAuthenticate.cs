@@ -242,6 +242,26 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
             return;
         }
 
+        /// <summary>
+        /// The IA policy for a Client Security dictionary: its administrators' logon, session (runtime)
+        /// and VPN credential lists, stored as numbers ("3,128"), and its minimum PIN length (the PIN
+        /// factor's default 5 when it has none).
+        /// </summary>
+        public static string GetIAPolicyString(Dictionary<string, object> clientSecurityDictionary)
+        {
+            object minPinLength;
+            return GetIAPolicyString(Credentials(clientSecurityDictionary, "LogonPolicyAdmin"),
+                                     Credentials(clientSecurityDictionary, "RuntimePolicyAdmin"),
+                                     Credentials(clientSecurityDictionary, "VPNPolicyAdmin"),
+                                     Convert.ToInt32(clientSecurityDictionary.TryGetValue("PinMinLength", out minPinLength) ? minPinLength : 5));
+        }
+
+        private static List<CredentialTuple> Credentials(Dictionary<string, object> dictionary, string key)
+        {
+            object value;
+            return CredentialConverter.ConvertStringToCredentialList(dictionary.TryGetValue(key, out value) ? value.ToString() : "", true);
+        }
+
         public static string GetIAPolicyString(List<CredentialTuple> logonPolicyFactors
                                         , List<CredentialTuple> sessionPolicyFactors
                                         , List<CredentialTuple> vpnPolicyFactors

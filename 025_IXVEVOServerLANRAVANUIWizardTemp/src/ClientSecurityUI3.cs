@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Input;
 using IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces;
+using IXVEVO.Server.LANRAVAN.SDK;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.Properties;
 
@@ -14,6 +15,211 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
 {
     public partial class ClientSecurityUI3 : TabbedPluginUIBase2, ITabPageNavigationNotifier, ISummaryViewEditHandler
     {
+        private const string HardwareTitle = "Hardware";
+        private const string RemovableMediaTitle = "Removable Media";
+        private const string DAMTitle = "Device Access Manager";
+        private const string IATitle = "Intel Authenticate";
+
+        private readonly WindowsLogonPage2 wlPage = new WindowsLogonPage2();
+        private readonly WindowsSessionPage2 wsPage = new WindowsSessionPage2();
+        private readonly IAPage2 iaPage = new IAPage2();
+        private readonly HardwarePage2 hardwarePage = new HardwarePage2();
+        private readonly RemovableMediaPage2 removableMediaPage = new RemovableMediaPage2();
+        private readonly DAMPage2 damPage = new DAMPage2();
+        private readonly SecurityProvisioningPage2 spPage = new SecurityProvisioningPage2();
+        private readonly SureRecoverPage2 recoveryPage = new SureRecoverPage2();
+        private readonly SureRunPage2 hepPage = new SureRunPage2();
+
+        /// <summary>Set by the Intel Authenticate page; when set, the IA policy is built on saving.</summary>
+        private bool intelAuthenticateEnabled;
+
+        /// <summary>The keys the hardware page and the DAM page read, off by default.</summary>
+        private static readonly Dictionary<string, object> clientSecurityDefaults = new Dictionary<string, object>
+        {
+            { "BiometricAccessAdmin", "0" }, { "BiometricAccessUser", "0" },
+            { "BluetoothAccessAdmin", "0" }, { "BluetoothAccessUser", "0" },
+            { "ImagingDevicesAccessAdmin", "0" }, { "ImagingDevicesAccessUser", "0" },
+            { "NetworkAccessAdmin", "0" }, { "NetworkAccessUser", "0" },
+            { "PortsAccessAdmin", "0" }, { "PortsAccessUser", "0" },
+            { "DAMEnable", false }
+        };
+
+        /// <summary>The keys the removable media page reads: full access, no just-in-time duration.</summary>
+        private static readonly Dictionary<string, object> removableMediaDefaults = new Dictionary<string, object>
+        {
+            { "RemovableStorageAccessAdmin", "0" }, { "RemovableStorageAccessUser", "0" },
+            { "CdDvdAccessAdmin", "0" }, { "CdDvdAccessUser", "0" },
+            { "RemovableStorageJitaDurationAdmin", "0" }, { "RemovableStorageJitaDurationUser", "0" },
+            { "CdDvdJitaDurationAdmin", "0" }, { "CdDvdJitaDurationUser", "0" }
+        };
+
+        /// <summary>
+        /// Called by PluginUIFactory with the console's connection, which the Intel Authenticate
+        /// page's certificate and the IA policy version go through.
+        /// </summary>
+        public ClientSecurityUI3(LANRAVANCore lanravanCore)
+        {
+            IntelAuthenticateHelper.Init(lanravanCore);
+            iaPage.IntelAuthenticateCertificateSaved = IntelAuthenticateHelper.RetrieveIACertificate() == LANRAVANResult.SUCCESS;
+
+            navController = new NavigationController2();
+            NavigationNode2 authentication = Node(null, "Authentication", null);
+            authentication.Children = new List<NavigationNode2>
+            {
+                Node(authentication, "Windows Logon Policy", wlPage),
+                Node(authentication, "Windows Session Policy", wsPage),
+                Node(authentication, IATitle, iaPage)
+            };
+            navController.Nodes.Add(authentication);
+            navController.Nodes.Add(Node(null, HardwareTitle, hardwarePage));
+            navController.Nodes.Add(Node(null, RemovableMediaTitle, removableMediaPage));
+            navController.Nodes.Add(Node(null, DAMTitle, damPage));
+            navController.Nodes.Add(Node(null, "Security Provisioning", spPage));
+            navController.Nodes.Add(Node(null, "IXVEVO Sure Recover", recoveryPage));
+            navController.Nodes.Add(Node(null, "IXVEVO Sure Run", hepPage));
+
+            ((IPluginDictionaryChangeNotifier)iaPage).KeyValueChanged += PageKeyValueChanged;
+            ((IPluginDictionaryChangeNotifier)damPage).KeyValueChanged += PageKeyValueChanged;
+
+            pluginInfoManager = new ClientSecurityInformationManager();
+            PopulateUIFromPluginDictionary(pluginInfoManager);
+            pluginInfoManager.FeatureDictionaryChanged += FeatureDictionaryChanged;
+        }
+
+        private static NavigationNode2 Node(NavigationNode2 parent, string title, System.Windows.Controls.UserControl page)
+        {
+            return new NavigationNode2 { Parent = parent, Title = title, Icon = Resources.ClientSecurity_Icon, PageControl = page };
+        }
+
+        /// <summary>The Intel Authenticate page reports "IA", the DAM page "DAMEnable".</summary>
+        private void PageKeyValueChanged(string key, object value)
+        {
+            if (key == "IA")
+                intelAuthenticateEnabled = value as bool? == true;
+            else
+                pluginInfoManager[FeatureType.CLIENT_SECURITY_POLICY][key] = value;
+        }
+
+        protected override void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
+        {
+            base.PopulateUIFromPluginDictionary(pluginInformationManager);
+            Dictionary<string, object> dictionary = pluginInfoManager[FeatureType.CLIENT_SECURITY_POLICY];
+            damPage.DAMEnabled = Convert.ToBoolean(dictionary["DAMEnable"]);
+            iaPage.IntelAuthenticateEnabled = dictionary.ContainsKey("IA");
+        }
+
+        /// <summary>
+        /// After the pages, the Intel Authenticate policy is built from the dictionary's credential
+        /// lists (a new policy version each time), or dropped when the page is off.
+        /// </summary>
+        protected override void PopulatePluginDictionaryFromUI()
+        {
+            base.PopulatePluginDictionaryFromUI();
+            Dictionary<string, object> dictionary = pluginInfoManager[FeatureType.CLIENT_SECURITY_POLICY];
+            if (intelAuthenticateEnabled)
+                dictionary["IA"] = IntelAuthenticate.GetIAPolicyString(dictionary);
+            else
+                dictionary.Remove("IA");
+        }
+
+        public override System.Drawing.Image PluginImage
+        {
+            get { return Resources.ClientSecurity_Icon; }
+        }
+
+        public override string PluginTitle
+        {
+            get { return Resources.ClientSecurity_Title; }
+        }
+
+        public override Dictionary<string, object> SummaryDataDictionary
+        {
+            get { return PluginDataManager[FeatureType.CLIENT_SECURITY_POLICY]; }
+        }
+
+        public override int Width
+        {
+            get { return 730; }
+        }
+
+        public override int Height
+        {
+            get { return 430; }
+        }
+
+        public override bool BiosPasswordRequired
+        {
+            get { return false; }
+        }
+
+        public override DictionaryCompareHandler DictionaryComparer
+        {
+            get { return TestCSDictForEquality; }
+        }
+
+        string ISummaryViewEditHandler.GetTabPageTitleFromSettingID(string settingID)
+        {
+            if (removableMediaDefaults.ContainsKey(settingID))
+                return RemovableMediaTitle;
+            if (settingID == "DAMEnable")
+                return DAMTitle;
+            if (settingID == "IA")
+                return IATitle;
+            return clientSecurityDefaults.ContainsKey(settingID) ? HardwareTitle : "Authentication";
+        }
+
+        /// <summary>The Client Security and Removable Media dictionaries, each a copy completed from its defaults.</summary>
+        private class ClientSecurityInformationManager : IPluginInformationManager
+        {
+            private readonly Dictionary<FeatureType, Dictionary<string, object>> defaults = new Dictionary<FeatureType, Dictionary<string, object>>
+            {
+                { FeatureType.CLIENT_SECURITY_POLICY, clientSecurityDefaults },
+                { FeatureType.RemovableMedia, removableMediaDefaults }
+            };
+
+            private readonly Dictionary<FeatureType, Dictionary<string, object>> dictionaries = new Dictionary<FeatureType, Dictionary<string, object>>();
+
+            public event DictionaryChangedHndler FeatureDictionaryChanged;
+
+            public ClientSecurityInformationManager()
+            {
+                foreach (KeyValuePair<FeatureType, Dictionary<string, object>> pair in defaults)
+                    dictionaries[pair.Key] = new Dictionary<string, object>(pair.Value);
+            }
+
+            public Dictionary<string, object> this[FeatureType featureType]
+            {
+                get { return GetDictionary(featureType); }
+            }
+
+            public List<FeatureType> SupportedFeatureList
+            {
+                get { return defaults.Keys.ToList(); }
+            }
+
+            public bool Unmanage { get; set; }
+
+            public void SetDictionary(Dictionary<string, object> dictionary, FeatureType featureType)
+            {
+                dictionaries[featureType] = new Dictionary<string, object>(dictionary);
+                FeatureDictionaryChanged?.Invoke(featureType, dictionaries[featureType]);
+            }
+
+            public Dictionary<string, object> GetDictionary(FeatureType featureType)
+            {
+                Dictionary<string, object> dictionary;
+                dictionaries.TryGetValue(featureType, out dictionary);
+                return dictionary;
+            }
+
+            public Dictionary<string, object> GetDefaultDictionary(FeatureType featureType)
+            {
+                Dictionary<string, object> dictionary;
+                defaults.TryGetValue(featureType, out dictionary);
+                return dictionary;
+            }
+        }
+
         bool ITabPageNavigationNotifier.PostValidate(string tabPageName, out string message)
         {
             message = string.Empty;
@@ -51,7 +257,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
                     {
                         return true;
                     }
-                    if (recoveryPage.RecoveryImageURLOption == PRRecoveryImageLocation.Custom && recoveryPage.AgentRecoveryImageURLOption == PRAgentRecoveryImageLocation.Custom)
+                    if (recoveryPage.RecoveryImageURLOption == PRRecoveryImageLocation.CUSTOM && recoveryPage.AgentRecoveryImageURLOption == PRRecoveryEnvironmentLocation.CUSTOM)
                     {
                         if (!recoveryPage.IsCustomRevoveryImageLocationValid && !recoveryPage.IsCustomAgentRevoveryImageLocationValid)
                         {
@@ -73,7 +279,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
 
                     }
 
-                    if (recoveryPage.RecoveryImageURLOption == PRRecoveryImageLocation.Custom)
+                    if (recoveryPage.RecoveryImageURLOption == PRRecoveryImageLocation.CUSTOM)
                     {
 
                         if (!recoveryPage.IsCustomRevoveryImageLocationValid)
@@ -89,7 +295,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
                         }
                     }
 
-                    if (recoveryPage.AgentRecoveryImageURLOption == PRAgentRecoveryImageLocation.Custom)
+                    if (recoveryPage.AgentRecoveryImageURLOption == PRRecoveryEnvironmentLocation.CUSTOM)
                     {
                         if (!recoveryPage.IsCustomAgentRevoveryImageLocationValid)
                         {
@@ -127,7 +333,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
                     proceed = false;
                 }
             }
-            if (P21Commands.OSEncryptionDecrypt == spPage.P21CommandType)
+            if (P21Commands.DE_PROVISION == spPage.P21CommandType)
             {
                 hepPage.EnableHEP = false;
                 recoveryPage.PlatformRecoveryVal = "Disable";

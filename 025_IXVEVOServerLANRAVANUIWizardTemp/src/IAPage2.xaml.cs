@@ -7,6 +7,7 @@
  * IntelAuthenticateHelper.StoreIACertificate and records the outcome in certificateSaved, which
  * the IntelAuthenticateCertificateSaved property also reads and writes.
  */
+using IXVEVO.Server.LANRAVAN.SDK;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces;
 using IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity.Properties;

@@ -64,6 +64,11 @@ namespace IXVEVO.ManageabilityData
         public string UserAgent { get; set; }
 
         /// <summary>
+        /// Address of the reference file data server (e.g. http://127.0.0.1:8000/), ending with '/'.
+        /// </summary>
+        public string ServerUrl { get; set; }
+
+        /// <summary>
         /// Supports string localization for MgmtData assembly.
         /// </summary>
         public ResourceManager ResourceManager { get; set; }

@@ -20,6 +20,10 @@ namespace IXVEVO.ManageabilityData
         /// <summary>
         /// Private AWS eCS data
         /// </summary>
-        AWS
+        AWS,
+        /// <summary>
+        /// Remote data, as the reports ask for it (served like AWS)
+        /// </summary>
+        Remote_Cache
     }
 }

@@ -36,14 +36,14 @@ namespace IXVEVO.ManageabilityData
             {
                 SystemId = systemId;
                 // Any architecture other than the 32-bit marker is treated as x64.
-                PlatformArchitecture = (osInfo.Architecture == OsWindows.Architecture32) ? Platform.Architecture.X86 : Platform.Architecture.X64;
+                PlatformArchitecture = (osInfo.Architecture == OsWindows.Architecture32) ? Platform.Architecture.X32 : Platform.Architecture.X64;
                 Os = OsWindows.FromOsInfo(osInfo);
             }
 
             public Key(IPlatform platform, IOsInfo osInfo)
             {
                 SystemId = platform.SystemId;
-                PlatformArchitecture = (osInfo.Architecture == OsWindows.Architecture32) ? Platform.Architecture.X86 : Platform.Architecture.X64;
+                PlatformArchitecture = (osInfo.Architecture == OsWindows.Architecture32) ? Platform.Architecture.X32 : Platform.Architecture.X64;
                 Os = OsWindows.FromOsInfo(osInfo);
             }
 
@@ -58,7 +58,7 @@ namespace IXVEVO.ManageabilityData
             {
                 SystemId = platform.SystemId;
                 // An unknown architecture falls back to x64 as the other constructors do.
-                PlatformArchitecture = architecture == Platform.Architecture.UNKNOWN ? Platform.Architecture.X64 : architecture;
+                PlatformArchitecture = architecture == Platform.Architecture.Any ? Platform.Architecture.X64 : architecture;
                 Os = os;
             }
 

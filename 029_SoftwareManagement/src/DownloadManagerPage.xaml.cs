@@ -76,7 +76,7 @@ namespace SoftwareManagement
 
         private void UpdateProductCatalog()
         {
-            var links = new string[] { @"ftp://ftp.hp.com/pub/caps-softpaq/ProductCatalogUpdate.xml", @"ftp://ftp.hp.com/pub/caps-softpaq/ProductCatalog.zip" };
+            var links = new string[] { SoftwareManagement.Softpaq.DownloadManager.CatalogUrl + "ProductCatalogUpdate.xml", SoftwareManagement.Softpaq.DownloadManager.CatalogUrl + "ProductCatalog.zip" };
 
             var downloadWindow = new DownloadWindow(links, CacheDirectory) { Owner = Application.Current.MainWindow }; ;
             var ok = downloadWindow.ShowDialog();
@@ -134,7 +134,7 @@ namespace SoftwareManagement
         private bool CheckForUpdates()
         {
             bool update = false;
-            var links = new string[] { @"ftp://ftp.hp.com/pub/caps-softpaq/ProductCatalogUpdate.xml" };
+            var links = new string[] { SoftwareManagement.Softpaq.DownloadManager.CatalogUrl + "ProductCatalogUpdate.xml" };
 
             var downloadWindow = new DownloadWindow(links, NewCacheDirectory) { Owner = Application.Current.MainWindow }; ;
             var ok = downloadWindow.ShowDialog();

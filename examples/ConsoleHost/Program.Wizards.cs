@@ -1,17 +1,117 @@
 // ConsoleHost commands for the plug-in wizards the console creates through the plug-in factory.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using IXVEVO.Server.LANRAVAN;
 using IXVEVO.Server.LANRAVAN.SDKCore;
+using IXVEVO.Server.LANRAVAN.UI;
+using IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces;
+using IXVEVO.Server.LANRAVAN.UI.Templates.PluginFactory;
+using IXVEVO.Server.LANRAVAN.UIWizardTemplate.BiosPasswordPlugin;
+using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 
 namespace ConsoleHost
 {
     public static partial class Program
     {
-        private const string WizardsUsage = "";
+        private const string WizardsUsage =
+            "  wizard <feature> [baseline]                   open the feature's wizard (PluginUIFactory.CreatePluginUI2; shown where WPF runs);\n" +
+            "                                                on finish its dictionary goes to CreatePolicy, or ModifyPolicy when the baseline has the policy\n" +
+            "  wizardpassword <password> <confirmation>      what the BIOS-password wizard does on finish\n";
 
         /// <summary>The command's result, or null when the command is none of these.</summary>
         private static string RunWizards(LANRAVANCore core, List<string> words)
         {
-            return null;
+            switch (words[0].ToLowerInvariant())
+            {
+                case "wizard":
+                    string result = null;
+                    Thread thread = new Thread(() =>
+                    {
+                        try
+                        {
+                            result = ShowWizard(core, Feature(words[1]), words.Count > 2 ? words[2] : null);
+                        }
+                        catch (Exception ex)
+                        {
+                            result = "CreatePluginUI2: " + ex.GetType().Name + ": " + ex.Message;
+                        }
+                    });
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.Start();
+                    thread.Join();
+                    return result;
+                case "wizardpassword":
+                    string message;
+                    bool stored = BiosPasswordStore.Store(core, words[1], words[2], out message);
+                    return "PreSavePolicyCheck: " + stored + " (" + message + ")";
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Does the console's part: creates the wizard, loads the stored policy when editing, shows
+        /// the wizard's pages with a Finish button, and on finish asks the wizard's checks and hands
+        /// its dictionary to the SDK.
+        /// </summary>
+        private static string ShowWizard(LANRAVANCore core, FeatureType feature, string baselineName)
+        {
+            BaselineConfigurationItem baseline = baselineName == null ? null : Baseline(core, baselineName);
+            bool isEdit = baseline != null && BaselineHelper.IsPolicyPresent(feature, baseline, core);
+            IPolicyWizardUI wizard = PluginUIFactory.CreatePluginUI2(feature, core, isEdit);
+            if (wizard == null)
+            {
+                return "CreatePluginUI2: null";
+            }
+            if (isEdit)
+            {
+                Dictionary<string, object> stored;
+                core.RetrievePluginProperties(feature, baseline, out stored);
+                wizard.PluginDataManager.SetDictionary(stored, feature);
+            }
+            ITabPageNavigationNotifier notifier = wizard as ITabPageNavigationNotifier;
+            TabControl tabs = new TabControl();
+            Button finish = new Button { Content = "Finish", HorizontalAlignment = HorizontalAlignment.Right };
+            DockPanel.SetDock(finish, Dock.Bottom);
+            Window window = new Window { Title = wizard.Title, Icon = wizard.HeaderImage, Width = 760, Height = 520, Content = new DockPanel { Children = { finish, tabs } } };
+            AddPages(tabs, wizard.NavigationController.Nodes);
+            bool finished = false;
+            finish.Click += (sender, e) =>
+            {
+                string message = "";
+                finished = notifier == null || (tabs.Items.Cast<TabItem>().All(tab => notifier.PostValidate((string)tab.Header, out message))
+                                                && notifier.PreSavePolicyCheck(out message));
+                if (finished)
+                    window.Close();
+                else
+                    MessageBox.Show(message, wizard.Title);
+            };
+            window.ShowDialog();
+            if (!finished)
+            {
+                return "Wizard cancelled";
+            }
+            Dictionary<string, object> dictionary = wizard.PluginDataManager[feature];
+            if (baselineName == null)
+            {
+                return "Wizard finished:" + string.Concat(dictionary.Select(p => "\n  " + p.Key + "=" + p.Value));
+            }
+            return isEdit ? "ModifyPolicy: " + core.ModifyPolicy(feature, baseline, dictionary)
+                          : "CreatePolicy: " + (baseline != null ? core.CreatePolicy(feature, baseline, dictionary) : core.CreatePolicy(feature, baselineName, dictionary));
+        }
+
+        private static void AddPages(TabControl tabs, List<NavigationNode2> nodes)
+        {
+            foreach (NavigationNode2 node in nodes ?? new List<NavigationNode2>())
+            {
+                if (node.PageControl != null)
+                    tabs.Items.Add(new TabItem { Header = node.Title, Content = node.PageControl });
+                AddPages(tabs, node.Children);
+            }
         }
     }
 }

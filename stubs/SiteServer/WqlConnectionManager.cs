@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Microsoft.ConfigurationManagement.ApplicationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Newtonsoft.Json.Linq;
 
@@ -182,6 +183,10 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             }
             lock (Gate)
             {
+                if (item.className.Equals("SMS_Advertisement", StringComparison.OrdinalIgnoreCase) && Find("SMS_Collection", "CollectionID", item.Value("CollectionID")) == null)
+                {
+                    throw new SmsException("The site has no collection " + item.Value("CollectionID"));
+                }
                 WqlResultObject target = item.stored;
                 JObject spec = classes.GetValue(item.className, StringComparison.OrdinalIgnoreCase) as JObject;
                 if (spec != null)
@@ -215,6 +220,19 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                 target.properties = saved.properties;
                 target.embeddedProperties = saved.embeddedProperties;
                 item.stored = target;
+                AddContentPackage(item);
+            }
+        }
+
+        /// <summary>An application whose deployment types carry content gets the site's content package for it (once).</summary>
+        private void AddContentPackage(WqlResultObjectBase item)
+        {
+            Application application = item.Value("Application") as Application;
+            object modelName = item.Value("ModelName");
+            if (application != null && application.DeploymentTypes.Any(d => d.Installer.Contents.Count > 0)
+                && !All("SMS_ObjectContentInfo").Any(c => WqlQuery.Compare(c.Value("ObjectID"), modelName) == 0))
+            {
+                Add("SMS_ObjectContentInfo", "ObjectID", modelName, "PackageID", NewKey("PackageID", "site"));
             }
         }
 

@@ -229,11 +229,11 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Commands
 
                             // Two bytes are combined, and the mask keeps the low 10 bits, so the
                             // value is capped at 1023.
-                            int maxDownstreamPower = (platformBuffer[portCount * 3] | platformBuffer[portCount * 3 + 1]) & 0x3FF;
+                            int maxDownstreamPower = (platformBuffer[portCount + 3] | platformBuffer[portCount + 3 + 1]) & 0x3FF;
                             // The largest downstream power across ports is kept.
                             usbTypeCInfo.MaxDownstreamPower = (maxDownstreamPower > usbTypeCInfo.MaxDownstreamPower) ? maxDownstreamPower : usbTypeCInfo.MaxDownstreamPower;
 
-                            byte byteDPLaneSupport = platformBuffer[portCount * 3 + 2];
+                            byte byteDPLaneSupport = platformBuffer[portCount + 3 + 2];
 
                             // Lane bits come from a separate byte. Bit 0 maps to the x2 flag and
                             // bit 1 to the x4 flag.

@@ -62,6 +62,24 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
         Manufacturer = 4, ModelName = 5
     }
 
+    /// <summary>
+    /// The privacy panel's state byte (NONE when a write changes only the visibility) and adjustment byte.
+    /// </summary>
+    public enum PRIVACY_PANEL
+    {
+        PRIVACY_PANEL_NONE = 0x00,
+        PRIVACY_PANEL_DECREASE = 0x01,
+        PRIVACY_PANEL_INCREASE = 0x02,
+        PRIVACY_PANEL_RESERVED_1 = 0xF8,
+        PRIVACY_PANEL_RESERVED_2 = 0xF9,
+        PRIVACY_PANEL_NOT_SUPPORTED = 0xFA,
+        PRIVACY_PANEL_FSV_DISABLED = 0xFB,
+        PRIVACY_PANEL_FSV_ENABLED = 0xFC,
+        PRIVACY_PANEL_MAX = 0xFD,
+        PRIVACY_PANEL_ON = 0xFE,
+        PRIVACY_PANEL_OFF = 0xFF
+    }
+
     public enum InitializationType
     {
         NotInitialized = 0,

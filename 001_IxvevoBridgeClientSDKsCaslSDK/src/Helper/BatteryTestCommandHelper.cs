@@ -3,8 +3,6 @@ using System.Xml;
 using System.Threading.Tasks; 
 using Windows.System.Power; 
 using Ixvevo.Bridge.Client.SDKs.CaslSDK.Commands; 
-using Ixvevo.Bridge.Client.SDKs.CaslSDK.Objects; 
-using Ixvevo.Bridge.Client.Ssm.Schema; 
 
 namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper 
 { 

@@ -1,4 +1,5 @@
-using IXVEVO.Client.CompressedFile;
+using IXVEVO.Manageability.Compression;
+using IXVEVO.Manageability.Compression.Interfaces;
 using IXVEVO.Server.LANRAVAN.Logger;
 using System;
 
@@ -9,7 +10,7 @@ namespace IXVEVO.Client.Catalog.SDM
     internal class ArchiveManager
     {
         public static string archive = string.Empty;
-        private CompressedFileAccess compressedFileAccess = null;
+        private ICompressionUnpackStream compressedFileAccess = null;
 
         protected ILogger Log = LogService.GetInstance();
 
@@ -18,8 +19,7 @@ namespace IXVEVO.Client.Catalog.SDM
             try
             {
                 archive = productCatalogArchiveFileSpec;
-                compressedFileAccess = new CompressedFileAccess(archive);
-                compressedFileAccess.Open(true);
+                compressedFileAccess = CompressionStream.Unpack(archive);
             }
             catch (Exception ex)
             {
@@ -45,7 +45,7 @@ namespace IXVEVO.Client.Catalog.SDM
         {
             try
             {
-                compressedFileAccess.Close();
+                compressedFileAccess.Dispose();
             }
             catch (Exception ex)
             {

@@ -1,4 +1,3 @@
-using IXVEVO.Client.Common;
 using IXVEVO.Server.LANRAVAN.Logger;
 using System;
 using System.Collections.Generic;
@@ -17,7 +16,7 @@ namespace IXVEVO.Client.Catalog.SDM
         public event EventHandler<AsyncCompletedEventArgs> OnDownloadComplete;
 
         protected ILogger Log = LogService.GetInstance();
-        private List<WebDownload> clientList = new List<WebDownload>();
+        private List<WebClient> clientList = new List<WebClient>();
 
         public bool DownloadCompleted
         {
@@ -32,7 +31,7 @@ namespace IXVEVO.Client.Catalog.SDM
         {
             try
             {
-                using (WebDownload asyncClient = new WebDownload())
+                using (WebClient asyncClient = new WebClient())
                 {
                     clientList.Add(asyncClient);
                     IWebProxy proxy = WebRequest.DefaultWebProxy;
@@ -85,7 +84,7 @@ namespace IXVEVO.Client.Catalog.SDM
             bool retVal = false;
             try
             {
-                using (WebDownload syncClient = new WebDownload())
+                using (WebClient syncClient = new WebClient())
                 {
                     IWebProxy proxy = WebRequest.DefaultWebProxy;
                     if (proxy != null)
@@ -111,7 +110,7 @@ namespace IXVEVO.Client.Catalog.SDM
         {
             try
             {
-                using (WebDownload client = new WebDownload())
+                using (WebClient client = new WebClient())
                 {
                     IWebProxy proxy = WebRequest.DefaultWebProxy;
                     if (proxy != null)

@@ -177,15 +177,15 @@ namespace IXVEVO.ManageabilityData.Factory
                     }
                     else
                     {
-                        dataSource = DataSource.HP;
+                        dataSource = DataSource.IXVEVO;
                     }
                 }
                 else
                 {
                     // Any value other than IXVEVO here, AWS included, builds the AWS service.
                     // Local is handled by the caller before it reaches this method.
-                    return dataSource == DataSource.HP
-                        ? new KnowledgeBaseHttpService(new DownloadHttpService(), DataSource.HP, useProductionData)
+                    return dataSource == DataSource.IXVEVO
+                        ? new KnowledgeBaseHttpService(new DownloadHttpService(), DataSource.IXVEVO, useProductionData)
                         : new KnowledgeBaseHttpService(new DownloadHttpService(), DataSource.AWS, useProductionData);
                 }
             }
@@ -247,13 +247,13 @@ namespace IXVEVO.ManageabilityData.Factory
                     }
                     else
                     {
-                        dataSource = DataSource.HP;
+                        dataSource = DataSource.IXVEVO;
                     }
                 }
                 else
                 {
-                    return dataSource == DataSource.HP
-                        ? new ReferenceFileHttpService(new DownloadHttpService(), DataSource.HP, useProductionData)
+                    return dataSource == DataSource.IXVEVO
+                        ? new ReferenceFileHttpService(new DownloadHttpService(), DataSource.IXVEVO, useProductionData)
                         : new ReferenceFileHttpService(new DownloadHttpService(), DataSource.AWS, useProductionData);
                 }
             }
@@ -330,6 +330,19 @@ namespace IXVEVO.ManageabilityData.KnowledgeBase
         }
 
         public IComponentDependency Dependency { get; }
+
+        /// <summary>
+        /// Met when the dependency's condition holds for the recommendations' target and every
+        /// dependency it lists under Dependencies is met.
+        /// </summary>
+        internal bool? Evaluate(IRecommendations recommendations)
+        {
+            IEnumerable<IComponentDependency> required = (Dependency.DependencyItems ?? new DependencyItems[0]).SelectMany(items =>
+                new IEnumerable<IComponentDependency>[] { items.Bios, items.QFEs, items.Softpaqs, items.Software }.Where(list => list != null).SelectMany(list => list));
+            Dependency.IsMet = ((ConditionItem)Dependency).IsTrue(recommendations.TargetInformation)
+                && required.All(dependency => dependency.Evaluate(recommendations) == true);
+            return Dependency.IsMet;
+        }
     }
 }
 
@@ -432,7 +445,7 @@ namespace IXVEVO.ManageabilityData.KnowledgeBase
 		    // Both the version and the family must satisfy this item's single Comparison operator.
 		    // The version is compared as a version, with missing parts significant, and the family
 		    // as a string.
-		    return IsTrueAsVersion(version, Version, false) && IsTrue(family, Family);
+		    return IsTrueAsVersion(version, Version, false) && base.IsTrue(family, Family);
 	    }
 
 	    public override bool IsTrue(ITargetInformation targetInfo)

@@ -23,7 +23,7 @@ namespace IXVEVO.ManageabilityData.Services
         protected override async Task<IContentInfo> GetAsync(string systemId, Platform.Architecture platformArchitecture, OsWindows os, Stream outStream, CancellationToken cancellationToken, DateTime ifModifiedAfter, IProgress<int> progressPercent = null, IProgress<bool> progressCompleted = null)
         {
             bool useArchive = false;
-            string filepath = System.IO.Path.Combine(Path, RelFolder, RelativePath(systemId, platformArchitecture, os));
+            string filepath = System.IO.Path.Combine(Path, RelFolder, RelativePath(systemId, platformArchitecture, os, '\0', false));
             ContentInfo contentInfo = new ContentInfo(filepath);
             // A non-zero HResult from the plain path means that file can't be used, so the archive
             // path is tried next; useArchive remembers which form was found.

@@ -50,4 +50,53 @@ namespace IXVEVO.Manageability.Compression.Interop.Structures
         public bool IsValid => SignatureStr == "PE\0\0" &&
                (OptionalHeader.Magic == MagicType.ImageNtOptionalHdr32Magic || OptionalHeader.Magic == MagicType.ImageNtOptionalHdr64Magic);
     }
+
+    // IMAGE_FILE_HEADER (winnt.h)
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct ImageFileHeader
+    {
+        public MachineType Machine;
+        public ushort NumberOfSections;
+        public uint TimeDateStamp;
+        public uint PointerToSymbolTable;
+        public uint NumberOfSymbols;
+        public ushort SizeOfOptionalHeader;
+        public ushort Characteristics;
+    }
+
+    // IMAGE_OPTIONAL_HEADER32 (winnt.h), up to its data directories, which the code does not read
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct ImageOptionalHeader32
+    {
+        public MagicType Magic;
+        public byte MajorLinkerVersion;
+        public byte MinorLinkerVersion;
+        public uint SizeOfCode;
+        public uint SizeOfInitializedData;
+        public uint SizeOfUninitializedData;
+        public uint AddressOfEntryPoint;
+        public uint BaseOfCode;
+        public uint BaseOfData;
+        public uint ImageBase;
+        public uint SectionAlignment;
+        public uint FileAlignment;
+        public ushort MajorOperatingSystemVersion;
+        public ushort MinorOperatingSystemVersion;
+        public ushort MajorImageVersion;
+        public ushort MinorImageVersion;
+        public ushort MajorSubsystemVersion;
+        public ushort MinorSubsystemVersion;
+        public uint Win32VersionValue;
+        public uint SizeOfImage;
+        public uint SizeOfHeaders;
+        public uint CheckSum;
+        public ushort Subsystem;
+        public DllCharacteristicsType DllCharacteristics;
+        public uint SizeOfStackReserve;
+        public uint SizeOfStackCommit;
+        public uint SizeOfHeapReserve;
+        public uint SizeOfHeapCommit;
+        public uint LoaderFlags;
+        public uint NumberOfRvaAndSizes;
+    }
 }
