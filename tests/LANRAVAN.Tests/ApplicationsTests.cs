@@ -13,14 +13,7 @@ namespace LANRAVAN.Tests
     /// <summary>Applications, packages and task sequences, made as ConsoleHost makes them, read back from the site stand-in.</summary>
     public class ApplicationsTests
     {
-        private static readonly LANRAVANCore Core = Connect();
-
-        private static LANRAVANCore Connect()
-        {
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect("localhost");
-            return LANRAVANCore.GetInstance(connection);
-        }
+        private static readonly LANRAVANCore Core = SiteConnection.Connect();
 
         private static string Run(string line)
         {

@@ -12,14 +12,7 @@ namespace LANRAVAN.Tests
     /// <summary>The Client Security wizard's credential and Sure Run manifest jobs, run as ConsoleHost runs them.</summary>
     public class ClientSecurityTests
     {
-        private static readonly LANRAVANCore Core = Connect();
-
-        internal static LANRAVANCore Connect()
-        {
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect("localhost");
-            return LANRAVANCore.GetInstance(connection);
-        }
+        private static readonly LANRAVANCore Core = SiteConnection.Connect();
 
         private static string Run(string line)
         {
@@ -108,7 +101,7 @@ namespace LANRAVAN.Tests
     [Collection("Secrets")]
     public class ClientSecurityIntelAuthenticateTests
     {
-        private static readonly LANRAVANCore Core = ClientSecurityTests.Connect();
+        private static readonly LANRAVANCore Core = SiteConnection.Connect();
 
         private static string Run(string line)
         {

@@ -25,14 +25,7 @@ namespace LANRAVAN.Tests
     public class RecipesTests
     {
         private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Recipes");
-        private static readonly LANRAVANCore Core = Connect();
-
-        private static LANRAVANCore Connect()
-        {
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect("localhost");
-            return LANRAVANCore.GetInstance(connection);
-        }
+        private static readonly LANRAVANCore Core = SiteConnection.Connect();
 
         private static string Run(string line)
         {

@@ -19,14 +19,7 @@ namespace LANRAVAN.Tests
     public class SecretsTests
     {
         private static readonly string Pfx = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerSdk.pfx");
-        private static readonly LANRAVANCore Core = Connect();
-
-        private static LANRAVANCore Connect()
-        {
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect("localhost");
-            return LANRAVANCore.GetInstance(connection);
-        }
+        private static readonly LANRAVANCore Core = SiteConnection.Connect();
 
         private static string Run(string line)
         {

@@ -17,14 +17,7 @@ namespace LANRAVAN.Tests
     /// </summary>
     public class WizardsTests
     {
-        private static readonly LANRAVANCore Core = Connect();
-
-        private static LANRAVANCore Connect()
-        {
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect("localhost");
-            return LANRAVANCore.GetInstance(connection);
-        }
+        private static readonly LANRAVANCore Core = SiteConnection.Connect();
 
         private static string Run(string line)
         {
