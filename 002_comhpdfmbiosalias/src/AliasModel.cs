@@ -80,8 +80,6 @@ namespace com.hp.dfm.biosalias
 
             public uint? Max { get; internal set; }
 
-            public List<string> Encodings { get; internal set; }
-
             public Tuple<string, string> Default { get; internal set; }
 
             public List<SettingValue> Values { get; internal set; }

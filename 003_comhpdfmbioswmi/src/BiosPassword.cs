@@ -1,4 +1,5 @@
 using System;
+using System.Management;
 
 namespace com.hp.dfm.bioswmi
 {

@@ -80,11 +80,10 @@ namespace com.hp.dfm.bioswmi.Models
 
         public string CurrentValueFormatted { get; set; }
 
-        /// <summary>The current value; setting it marks it in CurrentValueFormatted.</summary>
+        /// <summary>The current value: the one marked in CurrentValueFormatted.</summary>
         public string Value
         {
             get { return (CurrentValueFormatted ?? "").Split(',').Select(v => v.Trim()).Where(v => v.StartsWith("*")).Select(v => v.Substring(1)).FirstOrDefault(); }
-            set { CurrentValueFormatted = string.Join(",", PossibleValues.Select(v => v == value ? "*" + v : v)); }
         }
     }
 

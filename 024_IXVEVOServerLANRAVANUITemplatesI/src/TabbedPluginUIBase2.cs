@@ -25,11 +25,6 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
         protected IPluginInformationManager pluginInfoManager;
 
         /// <summary>
-        /// The dictionary containing the summary data
-        /// </summary>
-        protected Dictionary<string, string> summaryGroups = new Dictionary<string, string>();
-
-        /// <summary>
         /// The wizard's steps; each node's PageControl is one page.
         /// </summary>
         protected NavigationController2 navController = null;
@@ -96,11 +91,6 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
         public virtual List<PluginSummaryData> SummaryPageData
         {
             get { return null; }
-        }
-
-        public virtual Dictionary<string, string> SummaryGroups
-        {
-            get { return summaryGroups; }
         }
 
         public virtual PluginStartupPageInfo2 StartPageInfo

@@ -14,7 +14,6 @@ namespace MfaPolicyCompilerLib
         public byte[] CompileXmlPolicy(string policyXml)
         {
             XmlDocument document = new XmlDocument();
-            document.XmlResolver = null;
             document.LoadXml(policyXml);
             return Encoding.UTF8.GetBytes(document.OuterXml);
         }

@@ -1,6 +1,6 @@
 // Stand-in for the site server's application model and the console's application wrapper:
 // namespaces Microsoft.ConfigurationManagement.ApplicationManagement and
-// Microsoft.ConfigurationManagement.AdminConsole.AppManFoundation. The model objects keep what they are given;
+// Microsoft.ConfigurationManagement.AdminConsole.AppManFoundation. The model objects keep what the code reads back;
 // ApplicationFactory lists a saved application as an SMS_Application object of the in-memory site, and
 // AppManWrapper.WrapExisting gives the application back from that object.
 using System;
@@ -49,13 +49,9 @@ namespace Microsoft.ConfigurationManagement.ApplicationManagement
         public DeploymentType(MsiInstaller installer, string technology, string hostType)
         {
             Installer = installer;
-            Technology = technology;
-            HostType = hostType;
         }
 
         public MsiInstaller Installer { get; }
-        public string Technology { get; }
-        public string HostType { get; }
         public string Title { get; set; }
         public string Description { get; set; }
     }

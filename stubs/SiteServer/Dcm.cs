@@ -2,7 +2,7 @@
 // namespaces Microsoft.ConfigurationManagement.DesiredConfigurationManagement (and .ExpressionOperators),
 // Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions and .Rules, and
 // Microsoft.ConfigurationManagement.AdminConsole.DesiredConfigurationManagement. The items are plain objects
-// that keep what they are given; ConsoleDcmConnection keeps them in the in-memory site and lists them as
+// that keep what the code reads back; ConsoleDcmConnection keeps them in the in-memory site and lists them as
 // SMS_ConfigurationItem (and SMS_ConfigurationBaselineInfo) objects for the site's queries.
 using System;
 using System.Collections.Generic;
@@ -182,32 +182,21 @@ namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement
     {
         public RuleExpression(string ruleId)
         {
-            RuleId = ruleId;
         }
-
-        public string RuleId { get; }
     }
 
     public class OperatingSystemExpression
     {
         public OperatingSystemExpression(ExpressionOperator expressionOperator, CustomCollection<RuleExpression> operands)
         {
-            Operator = expressionOperator;
-            Operands = operands;
         }
-
-        public ExpressionOperator Operator { get; }
-        public CustomCollection<RuleExpression> Operands { get; }
     }
 
     public class PlatformApplicabilityConditionRule
     {
         public PlatformApplicabilityConditionRule(OperatingSystemExpression expression)
         {
-            Expression = expression;
         }
-
-        public OperatingSystemExpression Expression { get; }
     }
 }
 
@@ -250,7 +239,6 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expre
         public ConstantValue(string value, DataType dataType)
         {
             Value = value;
-            DataType = dataType;
         }
 
         public ConstantValue(DataType dataType) : this(null, dataType)
@@ -258,7 +246,6 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expre
         }
 
         public string Value { get; set; }
-        public DataType DataType { get; }
     }
 
     /// <summary>Names the setting (of an item) whose value a rule tests.</summary>
@@ -267,20 +254,8 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expre
         public SettingReference(string authoringScopeId, string logicalName, int version, string settingLogicalName, DataType dataType,
             ConfigurationItemSettingSourceType sourceType, bool isPerUser)
         {
-            AuthoringScopeId = authoringScopeId;
-            LogicalName = logicalName;
-            Version = version;
-            SettingLogicalName = settingLogicalName;
-            DataType = dataType;
-            SourceType = sourceType;
         }
 
-        public string AuthoringScopeId { get; }
-        public string LogicalName { get; }
-        public int Version { get; }
-        public string SettingLogicalName { get; }
-        public DataType DataType { get; }
-        public ConfigurationItemSettingSourceType SourceType { get; }
         public ConfigurationItemSettingMethodType MethodType { get; set; }
     }
 
@@ -288,11 +263,9 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expre
     {
         public Expression(ExpressionOperator expressionOperator, CustomCollection<ExpressionBase> operands)
         {
-            Operator = expressionOperator;
             Operands = operands;
         }
 
-        public ExpressionOperator Operator { get; }
         public CustomCollection<ExpressionBase> Operands { get; }
     }
 }
@@ -311,12 +284,7 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules
     {
         public Annotation(string displayName, string description)
         {
-            DisplayName = displayName;
-            Description = description;
         }
-
-        public string DisplayName { get; }
-        public string Description { get; }
     }
 
     public class Rule
@@ -324,14 +292,10 @@ namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules
         public Rule(string id, NoncomplianceSeverity severity, Annotation annotation, Expression expression)
         {
             Name = id;
-            Severity = severity;
-            Annotation = annotation;
             Expression = expression;
         }
 
         public string Name { get; set; }
-        public NoncomplianceSeverity Severity { get; }
-        public Annotation Annotation { get; }
         public Expression Expression { get; }
         public bool MarkRuleNonCompliantWhenSettingIsMissing { get; set; }
 

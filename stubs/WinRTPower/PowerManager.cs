@@ -9,7 +9,6 @@ namespace Windows.System.Power
     public enum PowerSupplyStatus
     {
         NotPresent = 0,
-        Inadequate = 1,
         Adequate = 2,
     }
 

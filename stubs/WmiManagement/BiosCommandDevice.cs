@@ -1,9 +1,9 @@
-// Stand-in for the BIOS behind the BIOS command interface (hpqBIntM in root\WMI, methods hpqBIOSInt0/4/128 by the
-// size of their answer): the in-data (hpqBDataIn: Sign "SECU", Command, CommandType, Size, hpqBData) names a
-// command, and the out-data (OutData: Sign, rwReturnCode, Data) carries its return code and answer. The device's
+// Stand-in for the BIOS behind the BIOS command interface (BiosCommandInterface in root\WMI, methods BiosCommand0/4/128 by the
+// size of their answer): the in-data (BiosCommandDataIn: Sign "BCMD", Command, CommandType, Size, Data) names a
+// command, and the out-data (OutData: Sign, ReturnCode, Data) carries its return code and answer. The device's
 // memory is the seeded BiosCommandData instances (Command, CommandType, Data, Writable: what a read of that type
 // answers) and BiosBattery instances (what the battery info read packs, by Index). A write is checked as the device
-// checks it and stored; writes to the charge control and the privacy panel raise the BIOS event (hpqBEvnt: eventId,
+// checks it and stored; writes to the charge control and the privacy panel raise the BIOS event (BiosEvent: eventId,
 // eventData) that the change makes: 24 with the written word, 20 with state | visibility << 8. Return codes: 0
 // success, 2 wrong signature, 3 unknown command, 4 unknown or read-only command type, 5 invalid parameters.
 using System.Linq;
@@ -26,10 +26,10 @@ namespace System.Management
         internal static uint Execute(WmiNamespace ns, ManagementBaseObject inParameters, ManagementBaseObject outParameters, int sizeOut)
         {
             ManagementBaseObject inData = (ManagementBaseObject)inParameters["InData"];
-            ManagementBaseObject outData = new ManagementBaseObject("hpqBDataOut" + sizeOut, null, outParameters.Computer, outParameters.Namespace);
+            ManagementBaseObject outData = new ManagementBaseObject("BiosCommandDataOut" + sizeOut, null, outParameters.Computer, outParameters.Namespace);
             byte[] answer = new byte[sizeOut];
-            outData["Sign"] = Encoding.ASCII.GetBytes("SECU");
-            outData["rwReturnCode"] = Run(ns, inData, answer, outParameters);
+            outData["Sign"] = Encoding.ASCII.GetBytes("BCMD");
+            outData["ReturnCode"] = Run(ns, inData, answer, outParameters);
             outData["Data"] = sizeOut > 0 ? answer : null;
             outParameters["OutData"] = outData;
             return 0;
@@ -39,8 +39,8 @@ namespace System.Management
         {
             uint command = Convert.ToUInt32(inData["Command"]);
             uint type = Convert.ToUInt32(inData["CommandType"]);
-            byte[] data = ((byte[])inData["hpqBData"] ?? new byte[0]).Take((int)Convert.ToUInt32(inData["Size"])).ToArray();
-            if (Encoding.ASCII.GetString((byte[])inData["Sign"] ?? new byte[0]) != "SECU")
+            byte[] data = ((byte[])inData["Data"] ?? new byte[0]).Take((int)Convert.ToUInt32(inData["Size"])).ToArray();
+            if (Encoding.ASCII.GetString((byte[])inData["Sign"] ?? new byte[0]) != "BCMD")
             {
                 return 2;
             }
@@ -122,7 +122,7 @@ namespace System.Management
 
         private static ManagementBaseObject Event(ManagementBaseObject where, uint eventId, uint eventData)
         {
-            ManagementBaseObject biosEvent = new ManagementBaseObject("hpqBEvnt", null, where.Computer, where.Namespace);
+            ManagementBaseObject biosEvent = new ManagementBaseObject("BiosEvent", null, where.Computer, where.Namespace);
             biosEvent["eventId"] = eventId;
             biosEvent["eventData"] = eventData;
             return biosEvent;

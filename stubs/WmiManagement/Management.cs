@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace System.Management
 {
@@ -16,11 +15,6 @@ namespace System.Management
         }
 
         public string Path { get; }
-
-        public override string ToString()
-        {
-            return Path;
-        }
     }
 
     public class ManagementScope
@@ -78,46 +72,32 @@ namespace System.Management
     public class PropertyData
     {
         private readonly ManagementBaseObject owner;
+        private readonly string name;
 
         internal PropertyData(ManagementBaseObject owner, string name)
         {
             this.owner = owner;
-            Name = name;
+            this.name = name;
         }
-
-        public string Name { get; }
 
         public object Value
         {
-            get { return owner[Name]; }
-            set { owner[Name] = value; }
+            get { return owner[name]; }
         }
     }
 
-    public class PropertyDataCollection : IEnumerable<PropertyData>
+    public class PropertyDataCollection
     {
         private readonly ManagementBaseObject owner;
-        private readonly IEnumerable<string> names;
 
-        internal PropertyDataCollection(ManagementBaseObject owner, IEnumerable<string> names)
+        internal PropertyDataCollection(ManagementBaseObject owner)
         {
             this.owner = owner;
-            this.names = names;
         }
 
         public PropertyData this[string propertyName]
         {
             get { return new PropertyData(owner, propertyName); }
-        }
-
-        public IEnumerator<PropertyData> GetEnumerator()
-        {
-            return names.Select(name => new PropertyData(owner, name)).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -148,12 +128,12 @@ namespace System.Management
 
         public PropertyDataCollection Properties
         {
-            get { return new PropertyDataCollection(this, properties.Keys.Where(k => !k.StartsWith("__")).ToList()); }
+            get { return new PropertyDataCollection(this); }
         }
 
         public PropertyDataCollection SystemProperties
         {
-            get { return new PropertyDataCollection(this, properties.Keys.Where(k => k.StartsWith("__")).ToList()); }
+            get { return new PropertyDataCollection(this); }
         }
 
         public void Dispose()

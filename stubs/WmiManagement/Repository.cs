@@ -50,9 +50,9 @@ namespace System.Management
             {
                 { "HP_BIOSSettingInterface.SetBIOSSetting", BiosDevice.SetBIOSSetting },
                 { "HP_BIOSSettingInterface.SetSystemDefaults", BiosDevice.SetSystemDefaults },
-                { "hpqBIntM.hpqBIOSInt0", (ns, inParameters, outParameters) => BiosCommandDevice.Execute(ns, inParameters, outParameters, 0) },
-                { "hpqBIntM.hpqBIOSInt4", (ns, inParameters, outParameters) => BiosCommandDevice.Execute(ns, inParameters, outParameters, 4) },
-                { "hpqBIntM.hpqBIOSInt128", (ns, inParameters, outParameters) => BiosCommandDevice.Execute(ns, inParameters, outParameters, 128) },
+                { "BiosCommandInterface.BiosCommand0", (ns, inParameters, outParameters) => BiosCommandDevice.Execute(ns, inParameters, outParameters, 0) },
+                { "BiosCommandInterface.BiosCommand4", (ns, inParameters, outParameters) => BiosCommandDevice.Execute(ns, inParameters, outParameters, 4) },
+                { "BiosCommandInterface.BiosCommand128", (ns, inParameters, outParameters) => BiosCommandDevice.Execute(ns, inParameters, outParameters, 128) },
             };
 
         private static readonly Dictionary<string, Dictionary<string, WmiNamespace>> machines =

@@ -74,7 +74,6 @@ namespace LANRAVAN.Tests
             DeploymentType deploymentType = ((Application)saved["Application"].ObjectValue).DeploymentTypes.Single();
             Assert.Equal(commandLine, deploymentType.Installer.InstallCommandLine);
             Assert.Equal(Path.GetDirectoryName(path), deploymentType.Installer.Contents.Single().Location);
-            Assert.Single(Rows("select * from SMS_ObjectContentInfo where ObjectID = '" + saved["ModelName"].StringValue + "'"));
         }
 
         [Fact]

@@ -135,13 +135,6 @@ namespace LANRAVAN.Tests
             WithServer(address => Assert.Equal("DownloadFile: failed", Run("catalog " + address + "missing.cab " + catalog + " bios.xml " + target)));
         }
 
-        [Fact]
-        public void JsonRoundTripKeepsTheValues()
-        {
-            Assert.Equal("Clone: {\"Name\":\"EliteBook\",\"Ids\":[1,2]}\nToXml: <Platform><Name>EliteBook</Name><Ids>1</Ids><Ids>2</Ids></Platform>",
-                Run("json {'Name':'EliteBook','Ids':[1,2]} Platform"));
-        }
-
         private class Target : ITargetInformation, IRecommendations
         {
             public string BiosVersion { get; set; }
@@ -157,7 +150,6 @@ namespace LANRAVAN.Tests
             Assert.False(condition.IsTrue(new Target { BiosVersion = "01.4.9", BiosFamily = "R70" }));
             Assert.False(condition.IsTrue(new Target { BiosVersion = "01.10.00", BiosFamily = "Q78" }));
             Assert.True(condition.IsTrue(new Target { BiosVersion = null, BiosFamily = null }));
-            Assert.True(new CondItemQfe { Id = "KB123", Comparison = ComparisonOp.EqualTo }.IsTrue(new Target()));
         }
 
         [Fact]

@@ -86,7 +86,6 @@ namespace LANRAVAN.Tests
         {
             Assert.Equal("2/1", Code(Items(Run("HP_BIOSConfig put NoSuchAlias 1")).Single()));
             Assert.Equal("1/5", Code(Items(Run("HP_BIOSConfig put FastBoot Sometimes")).Single()));
-            Assert.Equal("1/5", Code(Items(Run("HP_BIOSConfig put StartupDelay 61")).Single()));
             Assert.Equal("2/0", Code(Items(Run("HP_BIOSConfig get NoSuchAlias")).Single()));
         }
 

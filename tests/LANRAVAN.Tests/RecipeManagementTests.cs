@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LANRAVAN.Tests
 {
-    /// <summary>The recipe store's trusted-certificate folder (the LiteDB catalogue names WPF's MessageBox in every method, so it does not run under Mono).</summary>
+    /// <summary>The recipe store's trusted-certificate folder and its reading of recipe files (the LiteDB catalogue runs in RecipesTests).</summary>
     public class RecipeManagementTests
     {
         [Fact]

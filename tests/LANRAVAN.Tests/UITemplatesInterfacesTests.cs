@@ -1,18 +1,22 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Security;
 using IXVEVO.Server.LANRAVAN.SDK;
-using IXVEVO.Server.LANRAVAN.SDKCore;
 using IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces;
-using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Xunit;
 
 namespace LANRAVAN.Tests
 {
+    [Collection("Secrets")]
     public class UITemplatesInterfacesTests
     {
+        /// <summary>
+        /// Before Init (the Client Security wizard's constructor) the helper has no connection: the certificate is
+        /// not stored and the policy version is empty. The calls after Init run in ClientSecurityIntelAuthenticateTests.
+        /// </summary>
         [Fact]
-        public void IntelAuthenticateHelperFailsUntilInitThenStoresTheCertificateAndBumpsThePolicyVersion()
+        public void IntelAuthenticateHelperFailsUntilInit()
         {
             SecureString password = new SecureString();
             foreach (char c in "test")
@@ -21,23 +25,20 @@ namespace LANRAVAN.Tests
             }
             string pfx = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerSdk.pfx");
             string version;
-
-            Assert.Equal(LANRAVANResult.FAILED, IntelAuthenticateHelper.StoreIACertificate(pfx, password));
-            Assert.Equal(LANRAVANResult.FAILED, IntelAuthenticateHelper.RetrieveNextIAPolicyVersion(out version));
-            Assert.Equal("", version);
-
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect("localhost");
-            IntelAuthenticateHelper.Init(LANRAVANCore.GetInstance(connection));
-
-            Assert.Equal(LANRAVANResult.SUCCESS, IntelAuthenticateHelper.StoreIACertificate(pfx, password));
-            Assert.Equal(LANRAVANResult.SUCCESS, IntelAuthenticateHelper.RetrieveIACertificate());
-            Assert.Equal(LANRAVANResult.SUCCESS, IntelAuthenticateHelper.UpdateIAPolicyVersion());
-            Assert.Equal(LANRAVANResult.SUCCESS, IntelAuthenticateHelper.RetrieveNextIAPolicyVersion(out version));
-            int next = int.Parse(version);
-            Assert.Equal(LANRAVANResult.SUCCESS, IntelAuthenticateHelper.UpdateIAPolicyVersion());
-            Assert.Equal(LANRAVANResult.SUCCESS, IntelAuthenticateHelper.RetrieveNextIAPolicyVersion(out version));
-            Assert.Equal(next + 1, int.Parse(version));
+            // the helper holds its core for the process: the other tests may have made the wizard already
+            FieldInfo core = typeof(IntelAuthenticateHelper).GetField("_lanravanCore", BindingFlags.NonPublic | BindingFlags.Static);
+            object initialised = core.GetValue(null);
+            core.SetValue(null, null);
+            try
+            {
+                Assert.Equal(LANRAVANResult.FAILED, IntelAuthenticateHelper.StoreIACertificate(pfx, password));
+                Assert.Equal(LANRAVANResult.FAILED, IntelAuthenticateHelper.RetrieveNextIAPolicyVersion(out version));
+                Assert.Equal("", version);
+            }
+            finally
+            {
+                core.SetValue(null, initialised);
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Ixvevo.Bridge.Client.SDKs.WMISDK;
 using Newtonsoft.Json.Linq;
 
 namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper

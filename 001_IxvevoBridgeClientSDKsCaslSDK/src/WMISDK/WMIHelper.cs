@@ -1,5 +1,5 @@
-// The client SDKs' access to WMI: BIOS commands through the BIOS command interface (hpqBIntM in root\WMI, one
-// method a size of answer), property reads of any class, and BIOS event subscriptions (hpqBEvnt in root\WMI).
+// The client SDKs' access to WMI: BIOS commands through the BIOS command interface (BiosCommandInterface in root\WMI, one
+// method a size of answer), property reads of any class, and BIOS event subscriptions (BiosEvent in root\WMI).
 namespace Ixvevo.Bridge.Client.SDKs.WMISDK
 {
     using System;
@@ -34,14 +34,14 @@ namespace Ixvevo.Bridge.Client.SDKs.WMISDK
         {
             return Task.Run(() =>
             {
-                ManagementObject inData = new ManagementClass(szBiosNameSpace + ":hpqBDataIn").CreateInstance();
-                inData["Sign"] = Encoding.ASCII.GetBytes("SECU");
+                ManagementObject inData = new ManagementClass(szBiosNameSpace + ":BiosCommandDataIn").CreateInstance();
+                inData["Sign"] = Encoding.ASCII.GetBytes("BCMD");
                 inData["Command"] = (uint)command;
                 inData["CommandType"] = (uint)commandType;
                 inData["Size"] = (uint)sizeIn;
-                inData["hpqBData"] = dataIn;
+                inData["Data"] = dataIn;
 
-                string method = "hpqBIOSInt" + sizeOut;
+                string method = "BiosCommand" + sizeOut;
                 ManagementObject bios = BiosInterface();
                 ManagementBaseObject inParameters = bios.GetMethodParameters(method);
                 inParameters["InData"] = inData;
@@ -49,7 +49,7 @@ namespace Ixvevo.Bridge.Client.SDKs.WMISDK
 
                 return new JObject
                 {
-                    { "returnCode", Convert.ToInt32(outData["rwReturnCode"]) },
+                    { "returnCode", Convert.ToInt32(outData["ReturnCode"]) },
                     { "returnData", new JValue(outData["Data"]) },
                 };
             });
@@ -79,7 +79,7 @@ namespace Ixvevo.Bridge.Client.SDKs.WMISDK
             return Task.Run(() =>
             {
                 ManagementEventWatcher watcher = new ManagementEventWatcher(new ManagementScope(szBiosNameSpace),
-                    new EventQuery("select * from hpqBEvnt where eventId = " + eventId));
+                    new EventQuery("select * from BiosEvent where eventId = " + eventId));
                 watcher.EventArrived += (sender, e) => handler(new JObject
                 {
                     { "eventId", Convert.ToInt32(e.NewEvent["eventId"]) },
@@ -128,7 +128,7 @@ namespace Ixvevo.Bridge.Client.SDKs.WMISDK
             {
                 if (biosInterface == null)
                 {
-                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(szBiosNameSpace, "select * from hpqBIntM"))
+                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(szBiosNameSpace, "select * from BiosCommandInterface"))
                     {
                         biosInterface = searcher.Get().Cast<ManagementObject>().First();
                     }

@@ -8,10 +8,5 @@ namespace com.hp.siam.contracts
 
     public interface IzGenericInstanceServiceContract
     {
-        int get(string xmlDocument, out string xmlResponse);
-
-        int put(string xmlDocument, out string xmlResponse);
-
-        int exec(string xmlDocument, out string xmlResponse);
     }
 }
