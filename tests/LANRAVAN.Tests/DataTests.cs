@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using IXVEVO.ManageabilityData.Interfaces;
 using IXVEVO.ManageabilityData.KnowledgeBase;
 using Xunit;
@@ -28,42 +25,9 @@ namespace LANRAVAN.Tests
         /// <summary>Serves the files under DataFolder on 127.0.0.1 while the action runs; gives the action the server's address.</summary>
         private static void WithServer(Action<string> action)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            using (HttpListener listener = new HttpListener())
+            using (FolderServer server = new FolderServer(DataFolder))
             {
-                listener.Prefixes.Add(address);
-                listener.Start();
-                Task.Run(() =>
-                {
-                    while (listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try
-                        {
-                            context = listener.GetContext();
-                        }
-                        catch (HttpListenerException)
-                        {
-                            return;
-                        }
-                        string file = Path.Combine(DataFolder, context.Request.Url.AbsolutePath.TrimStart('/'));
-                        if (File.Exists(file))
-                        {
-                            byte[] bytes = File.ReadAllBytes(file);
-                            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        }
-                        else
-                        {
-                            context.Response.StatusCode = 404;
-                        }
-                        context.Response.Close();
-                    }
-                });
-                action(address);
-                listener.Stop();
+                action(server.Url);
             }
         }
 

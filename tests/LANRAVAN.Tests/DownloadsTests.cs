@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Xunit;
 
 namespace LANRAVAN.Tests
@@ -22,61 +19,11 @@ namespace LANRAVAN.Tests
             return Path.Combine(Path.GetTempPath(), "softpaqs-" + Guid.NewGuid().ToString("N"));
         }
 
-        /// <summary>Serves a folder's files over HTTP on 127.0.0.1 until disposed.</summary>
-        private sealed class CatalogServer : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-
-            public readonly string Url;
-
-            public CatalogServer(string folder)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-                probe.Stop();
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                new Thread(() =>
-                {
-                    while (true)
-                    {
-                        HttpListenerContext context;
-                        try
-                        {
-                            context = listener.GetContext();
-                        }
-                        catch (Exception)
-                        {
-                            return;
-                        }
-                        string path = Path.Combine(folder, context.Request.Url.AbsolutePath.TrimStart('/'));
-                        if (File.Exists(path))
-                        {
-                            byte[] content = File.ReadAllBytes(path);
-                            context.Response.ContentLength64 = content.Length;
-                            context.Response.OutputStream.Write(content, 0, content.Length);
-                        }
-                        else
-                        {
-                            context.Response.StatusCode = 404;
-                        }
-                        context.Response.Close();
-                    }
-                }) { IsBackground = true }.Start();
-            }
-
-            public void Dispose()
-            {
-                listener.Close();
-            }
-        }
-
         [Fact]
         public void CatalogIsFetchedCheckedAndUnzipped()
         {
             string folder = NewFolder();
-            using (var server = new CatalogServer(Data))
+            using (var server = new FolderServer(Data))
             {
                 Assert.Equal("ReadUpdateProductCatalog: 2026.12.1 12/01/2026", Run("catalogupdate " + server.Url + " \"" + folder + "\""));
             }
@@ -92,7 +39,7 @@ namespace LANRAVAN.Tests
             File.Copy(Path.Combine(Data, "ProductCatalog.zip"), Path.Combine(served, "ProductCatalog.zip"));
             File.AppendAllText(Path.Combine(served, "ProductCatalog.zip"), " ");
             string folder = NewFolder();
-            using (var server = new CatalogServer(served))
+            using (var server = new FolderServer(served))
             {
                 Assert.Equal("MD5 Check failed", Run("catalogupdate " + server.Url + " \"" + folder + "\""));
             }
@@ -107,8 +54,8 @@ namespace LANRAVAN.Tests
             File.WriteAllText(Path.Combine(served, "ProductCatalogUpdate.xml"),
                 File.ReadAllText(Path.Combine(Data, "ProductCatalogUpdate.xml")).Replace("2026.12.1", "2026.12.2"));
             string folder = NewFolder();
-            using (var server = new CatalogServer(Data))
-            using (var newer = new CatalogServer(served))
+            using (var server = new FolderServer(Data))
+            using (var newer = new FolderServer(served))
             {
                 Run("catalogupdate " + server.Url + " \"" + folder + "\"");
                 Assert.Equal("CheckForUpdates: False", Run("catalogcheck " + server.Url + " \"" + folder + "\""));
@@ -120,7 +67,7 @@ namespace LANRAVAN.Tests
         public void ThisMachinesPackagesArePicked()
         {
             string folder = NewFolder();
-            using (var server = new CatalogServer(Data))
+            using (var server = new FolderServer(Data))
             {
                 Run("catalogupdate " + server.Url + " \"" + folder + "\"");
             }

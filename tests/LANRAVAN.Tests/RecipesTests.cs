@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using IXVEVO.Server.LANRAVAN.Recipe.Management;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using LiteDB;
@@ -61,25 +58,12 @@ namespace LANRAVAN.Tests
             Directory.CreateDirectory(certs);
             File.Copy(Path.Combine(Data, "trusted.cer"), Path.Combine(certs, "trusted.cer"));
             ZipFile.CreateFromDirectory(certs, certs + ".zip");
-            Dictionary<string, byte[]> files = new Dictionary<string, byte[]> { { "/store/pilot.zip", File.ReadAllBytes(Package()) }, { "/store/certs.zip", File.ReadAllBytes(certs + ".zip") } };
-            List<string> served = new List<string>();
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            string store = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/store/";
-            free.Stop();
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add(store);
-            listener.Start();
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    served.Add(context.Request.Url.AbsolutePath);
-                    context.Response.OutputStream.Write(files[context.Request.Url.AbsolutePath], 0, files[context.Request.Url.AbsolutePath].Length);
-                    context.Response.Close();
-                }
-            });
+            string root = Path.Combine(Path.GetTempPath(), "recipe-store-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "store"));
+            File.Copy(Package(), Path.Combine(root, "store", "pilot.zip"));
+            File.Copy(certs + ".zip", Path.Combine(root, "store", "certs.zip"));
+            FolderServer server = new FolderServer(root);
+            string store = server.Url + "store/";
             Environment.SetEnvironmentVariable("RECIPE_ENV", store);
             string id = "pilot-" + Guid.NewGuid().ToString("N");
             try
@@ -88,10 +72,10 @@ namespace LANRAVAN.Tests
             }
             finally
             {
-                listener.Stop();
+                server.Dispose();
             }
 
-            Assert.Equal(new[] { "/store/certs.zip", "/store/pilot.zip" }, served);
+            Assert.Equal(new[] { "/store/certs.zip", "/store/pilot.zip" }, server.Served);
             Assert.False(Directory.Exists(RecipeFolder(id)));
             Assert.EndsWith("\nVerifyCert: False", Run("recipeverify \"" + Package() + "\""));
         }

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using IXVEVO.Server.LANRAVAN;
 using IXVEVO.Server.LANRAVAN.Report;
 using IXVEVO.Server.LANRAVAN.SDKCore;
@@ -165,35 +162,10 @@ namespace LANRAVAN.Tests
         /// The bulletin helper is made once a process and keeps the address it was first given, so one test runs all bulletin reports.</summary>
         private static void WithDataServer(Action action)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
             CultureInfo culture = CultureInfo.CurrentCulture, threadCulture = CultureInfo.DefaultThreadCurrentCulture;
-            using (HttpListener listener = new HttpListener())
+            using (FolderServer server = new FolderServer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Reports")))
             {
-                listener.Prefixes.Add(address);
-                listener.Start();
-                Task.Run(() =>
-                {
-                    while (listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try
-                        {
-                            context = listener.GetContext();
-                        }
-                        catch (HttpListenerException)
-                        {
-                            return;
-                        }
-                        string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Reports", context.Request.Url.AbsolutePath.TrimStart('/'));
-                        byte[] bytes = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
-                        context.Response.StatusCode = File.Exists(file) ? 200 : 404;
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                });
+                string address = server.Url;
                 try
                 {
                     CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
@@ -204,7 +176,6 @@ namespace LANRAVAN.Tests
                 {
                     CultureInfo.CurrentCulture = culture;
                     CultureInfo.DefaultThreadCurrentCulture = threadCulture;
-                    listener.Stop();
                 }
             }
         }
