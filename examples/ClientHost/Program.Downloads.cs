@@ -7,6 +7,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using Examples;
 using Ionic.Zip;
 using SoftwareManagement;
 using SoftwareManagement.Helpers;
@@ -36,7 +37,7 @@ namespace ClientHost
                 case "softpaqs":
                     return ListSoftpaqs(CacheFolder(words[1]), words.Count > 2 && words[2] == "latest");
                 case "downloadwindow":
-                    return OpenDownloadWindow(words.Skip(2).ToArray(), words[1] + Path.DirectorySeparatorChar);
+                    return Words.OnStaThread(() => "DownloadWindow: " + ShowDownloadWindow(words.Skip(2).ToArray(), words[1] + Path.DirectorySeparatorChar), "DownloadWindow: ");
                 default:
                     return null;
             }
@@ -160,27 +161,6 @@ namespace ClientHost
                 }
             }
             return null;
-        }
-
-        /// <summary>Opens DownloadWindow on a thread of its own; where WPF does not run, it says why.</summary>
-        private static string OpenDownloadWindow(string[] downloadUrls, string downloadDirectory)
-        {
-            string result = null;
-            var thread = new Thread(() =>
-            {
-                try
-                {
-                    result = "DownloadWindow: " + ShowDownloadWindow(downloadUrls, downloadDirectory);
-                }
-                catch (Exception ex)
-                {
-                    result = "DownloadWindow: " + ex.GetBaseException().GetType().Name + ": " + ex.GetBaseException().Message;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            return result;
         }
 
         /// <summary>new DownloadWindow(...).ShowDialog(), called by reflection: this host has no WPF references.</summary>

@@ -14,23 +14,7 @@ namespace ClientHost
         public static int Main(string[] args)
         {
             Console.WriteLine("Client host. Type help for the commands.");
-            string line;
-            while ((line = Console.ReadLine()) != null)
-            {
-                List<string> words = Words.Split(line);
-                if (words.Count == 0 || words[0].StartsWith("#"))
-                {
-                    continue;
-                }
-                try
-                {
-                    Console.WriteLine(Run(words));
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex.GetType().Name + ": " + ex.Message);
-                }
-            }
+            Words.ReadCommands(Run);
             return 0;
         }
 

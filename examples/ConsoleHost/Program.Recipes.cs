@@ -6,9 +6,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using Examples;
 using IXVEVO.Server.LANRAVAN;
 using IXVEVO.Server.LANRAVAN.Recipe.Management;
 using IXVEVO.Server.LANRAVAN.SDK;
@@ -41,22 +41,11 @@ namespace ConsoleHost
             switch (words[0].ToLowerInvariant())
             {
                 case "recipes":
-                    Thread thread = new Thread(() =>
+                    return Words.OnStaThread(() =>
                     {
-                        try
-                        {
-                            ShowRecipeStore();
-                            result.Append("RecipeManager: closed");
-                        }
-                        catch (Exception ex)
-                        {
-                            result.Append("RecipeManager: " + ex.GetType().Name + ": " + ex.Message);
-                        }
-                    });
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.Start();
-                    thread.Join();
-                    return result.ToString();
+                        ShowRecipeStore();
+                        return "RecipeManager: closed";
+                    }, "RecipeManager: ");
                 case "recipedownload":
                     Uri store = new Uri(Environment.GetEnvironmentVariable("RECIPE_ENV"));
                     string certURL = new Uri(store, words[3]).AbsoluteUri;

@@ -2,9 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using Examples;
 using IXVEVO.Server.LANRAVAN;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using IXVEVO.Server.LANRAVAN.UI;
@@ -28,22 +28,7 @@ namespace ConsoleHost
             switch (words[0].ToLowerInvariant())
             {
                 case "wizard":
-                    string result = null;
-                    Thread thread = new Thread(() =>
-                    {
-                        try
-                        {
-                            result = ShowWizard(core, Feature(words[1]), words.Count > 2 ? words[2] : null);
-                        }
-                        catch (Exception ex)
-                        {
-                            result = "CreatePluginUI2: " + ex.GetType().Name + ": " + ex.Message;
-                        }
-                    });
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.Start();
-                    thread.Join();
-                    return result;
+                    return Words.OnStaThread(() => ShowWizard(core, Feature(words[1]), words.Count > 2 ? words[2] : null), "CreatePluginUI2: ");
                 case "wizardpassword":
                     string message;
                     bool stored = BiosPasswordStore.Store(core, words[1], words[2], out message);

@@ -42,23 +42,7 @@ namespace ConsoleHost
                 return 1;
             }
             Console.WriteLine("Connected to site " + core.lanravanSCCM.GetSiteServerCode() + ". Type help for the commands.");
-            string line;
-            while ((line = Console.ReadLine()) != null)
-            {
-                List<string> words = Words.Split(line);
-                if (words.Count == 0 || words[0].StartsWith("#"))
-                {
-                    continue;
-                }
-                try
-                {
-                    Console.WriteLine(Run(core, words));
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex.GetType().Name + ": " + ex.Message);
-                }
-            }
+            Words.ReadCommands(words => Run(core, words));
             return 0;
         }
 
