@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -27,7 +28,8 @@ namespace ClientHost
             "  battery-test <index>                    the battery health test's verdicts (takes over 10 s)\n" +
             "  event-register <battery|privacy>        listen for the BIOS event; event-wait shows the next one (5 s)\n" +
             "  event-unregister <battery|privacy>      stop listening\n" +
-            "  casl <method> [args]                    call the COM server's ICaslSdkHandler method (ref arguments are shown after the result)\n";
+            "  casl <method> [args]                    call the COM server's ICaslSdkHandler method (ref arguments are shown after the result)\n" +
+            "  redirect <config> <assembly name>       the COM server's AssemblyBindingRedirector over the config, then load the assembly\n";
 
         private static readonly BatteryEvent batteryEvent = new BatteryEvent();
         private static readonly PrivacyPanelEvent privacyPanelEvent = new PrivacyPanelEvent();
@@ -44,6 +46,17 @@ namespace ClientHost
             bool overrides = words.Count > 2 && words[2].ToLower() == "override";
             switch (words[0].ToLower())
             {
+                case "redirect":
+                    new AssemblyBindingRedirector(words[1]);
+                    try
+                    {
+                        Assembly loaded = Assembly.Load(words[2]);
+                        return "Load: " + loaded.FullName + " from " + loaded.Location;
+                    }
+                    catch (FileNotFoundException ex)
+                    {
+                        return "Load: refused (" + ex.Message + ")";
+                    }
                 case "hotkey-get":
                     ok = new HotKeys().GetSingleScanCode(ref word);
                     return "GetSingleScanCode: " + ok + ", " + word;

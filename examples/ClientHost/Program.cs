@@ -15,6 +15,8 @@ namespace ClientHost
         {
             Console.WriteLine("Client host. Type help for the commands.");
             Words.ReadCommands(Run);
+            // The log's file sink writes asynchronously: what is still queued is written before the host exits.
+            Serilog.Log.CloseAndFlush();
             return 0;
         }
 

@@ -6,7 +6,6 @@ using System.Text;
 using IXVEVO.Server.LANRAVAN.SDK;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using Microsoft.ConfigurationManagement.ManagementProvider;
-using Microsoft.Win32;
 
 #pragma warning disable 618 // the console still calls the SDK's members that are marked obsolete
 
@@ -25,7 +24,7 @@ namespace ConsoleHost
             "  ts <name> <description> <step> ...            create a task sequence and its package (distributed to the site's points); steps:\n" +
             "     cmd <name> <command line> | var <name> <variable> <value> | restart <name> <message> | group <name> <count of next steps>\n" +
             "     | bios <name> <BIOS password> <count> <setting> <value> ... (a BIOS configuration step)\n" +
-            "     before a step: if <variable> <operator> <value> (its condition), in <folder> (a cmd step's package)\n" +
+            "     before a step: if <variable> <operator> <value> (its condition; more than one: all of them), in <folder> (a cmd step's package)\n" +
             "  tsadvertise <packageID> <collection> <name>   advertise the task sequence to the collection\n" +
             "  tsdistribute <packageID> [dp ...]             distribute the packages its steps use (to every distribution point when none is named)\n" +
             "  tasksequences                                 the task sequence packages and their steps\n";
@@ -40,7 +39,7 @@ namespace ConsoleHost
                 case "app":
                     string kind = words[1].ToLowerInvariant();
                     return "Create" + (kind == "msi" ? "MsiApplicationandDeploymentType: " + core.CreateMsiApplicationandDeploymentType(words[2], words[3], words[4])
-                                     : kind == "exe" ? "ExeAndDeploymentType: " + core.CreateExeAndDeploymentType(words[2], words[3], words[4], words[5])
+                                     : kind == "exe" ? "ExeAndDeploymentType: " + core.CreateExeAndDeploymentType(words[2], words[3], words[4], words.Count > 5 ? words[5] : null)
                                      : "ApplicationAndDeploymentType: " + core.CreateApplicationAndDeploymentType(words[2], words[3], words[4]));
                 case "appdistribute":
                     foreach (string point in Points(core, words, 2))
@@ -51,7 +50,6 @@ namespace ConsoleHost
                 case "appdeploy":
                     return "DeployApplication: " + core.DeployApplication(words[1], words[2]);
                 case "package":
-                    RememberSite(core);
                     LANRAVANAppManagement packages = new LANRAVANAppManagement(connection);
                     IResultObject package = packages.CreatePackage(words[1], words[2], words[3]);
                     if (package == null)
@@ -61,13 +59,11 @@ namespace ConsoleHost
                     IResultObject program = packages.CreateProgram(package["PackageID"].StringValue, words[4], words[2], words[5]);
                     return "CreatePackage: " + package["PackageID"].StringValue + "\nCreateProgram: " + (program == null ? "null" : program["ProgramName"].StringValue);
                 case "pkgdistribute":
-                    RememberSite(core);
                     return words.Count > 2 ? "DistributePackageToSelectedPoint: " + new LANRAVANAppManagement(connection).DistributePackageToSelectedPoint(words[2], words[1])
                                            : "DistributePackage: " + new LANRAVANAppManagement(connection).DistributePackage(core.lanravanSCCM.GetSiteServerCode(), words[1]);
                 case "pkgdeploy":
                     return "DeployPackage: " + new LANRAVANAppManagement(connection).DeployPackage(words[2], words[1], null);
                 case "packages":
-                    RememberSite(core);
                     result.Append("GetAllPackages:");
                     foreach (IResultObject item in new LANRAVANAppManagement(connection).GetAllPackages())
                     {
@@ -75,11 +71,15 @@ namespace ConsoleHost
                     }
                     return result.ToString();
                 case "ts":
-                    RememberSite(core);
                     LANRAVANTaskSequence taskSequence = new LANRAVANTaskSequence(connection);
                     IResultObject sequence = taskSequence.CreateTaskSequence();
                     int next = 3;
-                    sequence.SetArrayItems("Steps", Steps(connection, taskSequence, words, ref next, int.MaxValue));
+                    List<IResultObject> steps = Steps(connection, taskSequence, words, ref next, int.MaxValue);
+                    if (steps == null)
+                    {
+                        return "CreatePackage: null";
+                    }
+                    sequence.SetArrayItems("Steps", steps);
                     string packageID = taskSequence.CreateTaskSequencePackage(words[1], words[2], "TS", sequence);
                     return "CreateTaskSequencePackage: " + packageID + (packageID == null ? ""
                         : "\nDistributePackage: " + new LANRAVANAppManagement(connection).DistributePackage(core.lanravanSCCM.GetSiteServerCode(), packageID));
@@ -104,19 +104,6 @@ namespace ConsoleHost
             }
         }
 
-        /// <summary>
-        /// Records the connected site where the console keeps its last connection (HKCU ConfigMgr10 MRU): the SDK's
-        /// classes that are handed no connection (LANRAVANCore.GetInstance(null)) connect to the site named there.
-        /// </summary>
-        private static void RememberSite(LANRAVANCore core)
-        {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\ConfigMgr10\AdminUI\MRU\1"))
-            {
-                key.SetValue("ServerName", core.lanravanSCCM.GetSiteServerName());
-                key.SetValue("SiteCode", core.lanravanSCCM.GetSiteServerCode());
-            }
-        }
-
         /// <summary>The distribution points named from words[first] on, or else all the site's points, as the recipe page lists them.</summary>
         private static List<string> Points(LANRAVANCore core, List<string> words, int first)
         {
@@ -131,10 +118,14 @@ namespace ConsoleHost
             return points;
         }
 
-        /// <summary>The steps from words[next] on (count of them at most), each made as the recipe page makes it.</summary>
+        /// <summary>
+        /// The steps from words[next] on (count of them at most), each made as the recipe page makes it; null when a
+        /// cmd step's package can't be made (CreatePackage returns null).
+        /// </summary>
         private static List<IResultObject> Steps(ConnectionManagerBase connection, LANRAVANTaskSequence taskSequence, List<string> words, ref int next, int count)
         {
             List<IResultObject> steps = new List<IResultObject>();
+            TaskSequenceCondition conditions = null;
             IResultObject condition = null;
             string folder = null;
             while (next < words.Count && steps.Count < count)
@@ -143,7 +134,7 @@ namespace ConsoleHost
                 switch (words[next].ToLowerInvariant())
                 {
                     case "if":
-                        TaskSequenceCondition conditions = new TaskSequenceCondition(connection);
+                        conditions = conditions ?? new TaskSequenceCondition(connection);
                         conditions.AddExpression(taskSequence.CreateTaskSequenceVariableCondition(new TaskSequenceVariable(connection, name, words[next + 3], words[next + 2])));
                         conditions.GetConditions();
                         condition = conditions.SetConditions();
@@ -157,7 +148,12 @@ namespace ConsoleHost
                         RunCommandLineAction command = new RunCommandLineAction(connection, name, name, words[next + 2]) { Conditions = condition };
                         if (folder != null)
                         {
-                            command.PackageID = new LANRAVANAppManagement(connection).CreatePackage(name, name, folder)["PackageID"].StringValue;
+                            IResultObject package = new LANRAVANAppManagement(connection).CreatePackage(name, name, folder);
+                            if (package == null)
+                            {
+                                return null;
+                            }
+                            command.PackageID = package["PackageID"].StringValue;
                         }
                         steps.Add(taskSequence.CreateRunCommandLineStep(command));
                         next += 3;
@@ -181,13 +177,19 @@ namespace ConsoleHost
                         next += 4;
                         break;
                     case "group":
-                        int members = int.Parse(words[next + 2]);
+                        int size = int.Parse(words[next + 2]);
                         next += 3;
-                        steps.Add(new TaskSequenceGroup(connection, name, name, Steps(connection, taskSequence, words, ref next, members)) { Conditions = condition }.CreateGroupStep());
+                        List<IResultObject> members = Steps(connection, taskSequence, words, ref next, size);
+                        if (members == null)
+                        {
+                            return null;
+                        }
+                        steps.Add(new TaskSequenceGroup(connection, name, name, members) { Conditions = condition }.CreateGroupStep());
                         break;
                     default:
                         throw new System.ArgumentException("Unknown step " + words[next]);
                 }
+                conditions = null;
                 condition = null;
                 folder = null;
             }

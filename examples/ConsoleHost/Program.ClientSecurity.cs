@@ -6,6 +6,7 @@ using System.Security;
 using System.Text;
 using IXVEVO.Server.LANRAVAN;
 using IXVEVO.Server.LANRAVAN.SDKCore;
+using IXVEVO.Server.LANRAVAN.UI;
 using IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces;
 using IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
@@ -18,6 +19,7 @@ namespace ConsoleHost
             "  iapolicy [key=value ...]                      the Intel Authenticate policy the Client Security wizard builds from its dictionary\n" +
             "                                                (LogonPolicyAdmin, RuntimePolicyAdmin, VPNPolicyAdmin as e.g. 3,128; PinMinLength)\n" +
             "  clientsecurity <baseline> [key=value ...]     the wizard's finish with Intel Authenticate on: that policy under IA, then CreatePolicy\n" +
+            "                                                (ModifyPolicy when the baseline has the policy)\n" +
             "  credentials <list> [IA]                       a stored credential list (e.g. 3,128) as the pages show it, and stored again\n" +
             "  credadd <list> <primary> [secondary]          may the entry join the list (CredentialValidator.IsAddAllowed); the list with it\n" +
             "  iasave <pfx> <password>                       the Intel Authenticate page's Save Certificate, through IntelAuthenticateHelper\n" +
@@ -42,6 +44,10 @@ namespace ConsoleHost
                     Dictionary<string, object> dictionary = Settings(words.Skip(2));
                     dictionary["IA"] = IntelAuthenticate.GetIAPolicyString(dictionary);
                     BaselineConfigurationItem baseline = Baseline(core, words[1]);
+                    if (baseline != null && BaselineHelper.IsPolicyPresent(FeatureType.CLIENT_SECURITY_POLICY, baseline, core))
+                    {
+                        return "ModifyPolicy: " + core.ModifyPolicy(FeatureType.CLIENT_SECURITY_POLICY, baseline, dictionary);
+                    }
                     return "CreatePolicy: " + (baseline != null ? core.CreatePolicy(FeatureType.CLIENT_SECURITY_POLICY, baseline, dictionary)
                                                                 : core.CreatePolicy(FeatureType.CLIENT_SECURITY_POLICY, words[1], dictionary));
                 case "credentials":

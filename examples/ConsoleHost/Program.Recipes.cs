@@ -106,9 +106,8 @@ namespace ConsoleHost
         }
 
         /// <summary>
-        /// What SaveNewTaskSequence does for a recipe of type "task sequence" whose steps are "Run Command Line" and
-        /// "Restart Computer": a task sequence with the steps, its package, distributed to the site; then the
-        /// site's task-sequence packages as LANRAVANTs lists them.
+        /// What SaveNewTaskSequence does for a recipe of type "task sequence": a task sequence with the recipe's steps,
+        /// its package, distributed to the site; then the site's task-sequence packages as LANRAVANTs lists them.
         /// </summary>
         private static string SaveRecipeTaskSequence(LANRAVANCore core, ConnectionManagerBase connection, string id, string name)
         {
@@ -119,19 +118,64 @@ namespace ConsoleHost
             }
             LANRAVANTaskSequence lanravanTaskSequence = new LANRAVANTaskSequence(connection);
             IResultObject ts = lanravanTaskSequence.CreateTaskSequence();
-            foreach (JToken step in data["steps"])
+            List<string> words = new List<string>();
+            StepWords(data["steps"], Path.Combine(RecipePath(core), id), words);
+            int next = 0;
+            List<IResultObject> steps = Steps(connection, lanravanTaskSequence, words, ref next, int.MaxValue);
+            if (steps == null)
             {
-                string stepName = step["properties"]["name"].ToString();
-                string description = step["properties"]["description"].ToString();
-                List<IResultObject> steps = ts.GetArrayItems("Steps");
-                steps.Add(step["task"].ToString() == "Restart Computer"
-                    ? lanravanTaskSequence.CreateRestartComputerStep(new RestartComputerAction(connection, stepName, description, "Restarting system"))
-                    : lanravanTaskSequence.CreateRunCommandLineStep(new RunCommandLineAction(connection, stepName, description, step["properties"]["commandLine"].ToString())));
-                ts.SetArrayItems("Steps", steps);
+                return "CreatePackage: null";
             }
+            ts.SetArrayItems("Steps", steps);
             string pkgId = lanravanTaskSequence.CreateTaskSequencePackage(name ?? data["name"].ToString(), data["description"].ToString(), "TS", ts);
             new LANRAVANAppManagement(connection).DistributePackage(core.lanravanSCCM.GetSiteServerCode(), pkgId);
             return "CreateTaskSequencePackage: " + pkgId + "\nGetTSList: " + string.Join(" ", new LANRAVANTs().GetTSList());
+        }
+
+        /// <summary>
+        /// The recipe's steps as the ts command's words, kind for kind as RecipeManager.CreateStep/CreateStepAction make
+        /// them: Run Command Line (its package folder) cmd, Set Task Sequence Variable var, Restart Computer restart,
+        /// Run BCU bios (no BIOS password), a group group, and a Task Sequence Variable condition if.
+        /// </summary>
+        private static void StepWords(JToken steps, string recipeFolder, List<string> words)
+        {
+            foreach (JToken step in steps)
+            {
+                JToken properties = step["properties"];
+                string name = properties["name"].ToString();
+                foreach (JToken condition in step["option"]?["conditions"] ?? new JArray())
+                {
+                    words.AddRange(condition["type"].ToString() != "Task Sequence Variable" ? new[] { condition["type"].ToString() }
+                        : new[] { "if", condition["properties"]["variable"].ToString(), condition["properties"]["condition"].ToString(), condition["properties"]["value"].ToString() });
+                }
+                switch (step["type"].ToString() == "group" ? "group" : step["task"].ToString())
+                {
+                    case "group":
+                        words.AddRange(new[] { "group", name, step["steps"].Count().ToString() });
+                        StepWords(step["steps"], recipeFolder, words);
+                        break;
+                    case "Run Command Line":
+                        if (properties["package"] != null)
+                        {
+                            words.AddRange(new[] { "in", Path.Combine(recipeFolder, properties["package"].ToString()) });
+                        }
+                        words.AddRange(new[] { "cmd", name, properties["commandLine"].ToString() });
+                        break;
+                    case "Set Task Sequence Variable":
+                        words.AddRange(new[] { "var", name, properties["variable"]["name"].ToString(), properties["variable"]["value"].ToString() });
+                        break;
+                    case "Restart Computer":
+                        words.AddRange(new[] { "restart", name, "Restarting system" });
+                        break;
+                    case "Run BCU":
+                        words.AddRange(new[] { "bios", name, "", properties["variables"].Count().ToString() });
+                        words.AddRange(properties["variables"].SelectMany(variable => new[] { variable["name"].ToString(), variable["value"].ToString() }));
+                        break;
+                    default:
+                        words.Add(step["task"].ToString());
+                        break;
+                }
+            }
         }
 
         /// <summary>The store page's window: a WebBrowser whose script object is a new RecipeManager, at the address it gives.</summary>

@@ -3,8 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
+using System.Windows;
+using Examples;
 using IXVEVO.Server.LANRAVAN.Report;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 
@@ -101,7 +102,11 @@ namespace ConsoleHost
                 case "collection":
                     return "CreateCollection: " + ReportUtils.CreateCollection(words.Skip(2).ToList(), words[1]);
                 case "bulletinpage":
-                    return OpenBulletinReportPage();
+                    return Words.OnStaThread(() =>
+                    {
+                        ShowBulletinReportPage();
+                        return "BulletinReportPage: closed";
+                    }, "BulletinReportPage: ");
             }
             switch (words[1].ToLowerInvariant())
             {
@@ -158,11 +163,10 @@ namespace ConsoleHost
                 "\n  " + string.Join(" | ", b.Types, b.ProductCount, b.LastUpdateTime.ToString("yyyy-MM-dd"), b.Title, b.Softpaqs)));
         }
 
-        /// <summary>The bulletin report page; it names WPF types, so it opens only where WPF runs.</summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string OpenBulletinReportPage()
+        /// <summary>The bulletin report page in its window; it names WPF types, so it opens only where WPF runs.</summary>
+        private static void ShowBulletinReportPage()
         {
-            return "BulletinReportPage: " + new BulletinReportPage().Report.QueryString;
+            new Window { Title = "Bulletin report", Width = 1024, Height = 720, Content = new BulletinReportPage() }.ShowDialog();
         }
 
         private static ReportType Report(string name)

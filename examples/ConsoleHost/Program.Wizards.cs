@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using Examples;
@@ -19,7 +20,7 @@ namespace ConsoleHost
     {
         private const string WizardsUsage =
             "  wizard <feature> [baseline]                   open the feature's wizard (PluginUIFactory.CreatePluginUI2; shown where WPF runs);\n" +
-            "                                                on finish its dictionary goes to CreatePolicy, or ModifyPolicy when the baseline has the policy\n" +
+            "                                                on finish each of its features' dictionaries goes to CreatePolicy, or ModifyPolicy when the baseline has the policy\n" +
             "  wizardpassword <password> <confirmation>      what the BIOS-password wizard does on finish\n";
 
         /// <summary>The command's result, or null when the command is none of these.</summary>
@@ -28,7 +29,7 @@ namespace ConsoleHost
             switch (words[0].ToLowerInvariant())
             {
                 case "wizard":
-                    return Words.OnStaThread(() => ShowWizard(core, Feature(words[1]), words.Count > 2 ? words[2] : null), "CreatePluginUI2: ");
+                    return Words.OnStaThread(() => ShowWizard(core, Feature(words[1]), words.Count > 2 ? words[2] : null), "wizard: ");
                 case "wizardpassword":
                     string message;
                     bool stored = BiosPasswordStore.Store(core, words[1], words[2], out message);
@@ -39,9 +40,10 @@ namespace ConsoleHost
         }
 
         /// <summary>
-        /// Does the console's part: creates the wizard, loads the stored policy when editing, shows
+        /// Does the console's part: creates the wizard, loads the stored policies when editing, shows
         /// the wizard's pages with a Finish button, and on finish asks the wizard's checks and hands
-        /// its dictionary to the SDK.
+        /// the dictionary of each feature it supports to the SDK (none when it is empty, as the BIOS
+        /// password wizard's is: its finish stores the password).
         /// </summary>
         private static string ShowWizard(LANRAVANCore core, FeatureType feature, string baselineName)
         {
@@ -52,11 +54,12 @@ namespace ConsoleHost
             {
                 return "CreatePluginUI2: null";
             }
-            if (isEdit)
+            IPluginInformationManager manager = wizard.PluginDataManager;
+            foreach (FeatureType supported in manager.SupportedFeatureList.Where(f => baseline != null && BaselineHelper.IsPolicyPresent(f, baseline, core)))
             {
                 Dictionary<string, object> stored;
-                core.RetrievePluginProperties(feature, baseline, out stored);
-                wizard.PluginDataManager.SetDictionary(stored, feature);
+                core.RetrievePluginProperties(supported, baseline, out stored);
+                manager.SetDictionary(stored, supported);
             }
             ITabPageNavigationNotifier notifier = wizard as ITabPageNavigationNotifier;
             TabControl tabs = new TabControl();
@@ -80,13 +83,26 @@ namespace ConsoleHost
             {
                 return "Wizard cancelled";
             }
-            Dictionary<string, object> dictionary = wizard.PluginDataManager[feature];
-            if (baselineName == null)
+            manager = wizard.PluginDataManager;
+            StringBuilder result = new StringBuilder(baselineName == null ? "Wizard finished:" : "");
+            foreach (FeatureType supported in manager.SupportedFeatureList)
             {
-                return "Wizard finished:" + string.Concat(dictionary.Select(p => "\n  " + p.Key + "=" + p.Value));
+                Dictionary<string, object> dictionary = manager[supported];
+                if (baselineName == null)
+                {
+                    result.Append("\n " + supported + ":" + string.Concat(dictionary.Select(p => "\n  " + p.Key + "=" + p.Value)));
+                    continue;
+                }
+                if (dictionary.Count == 0)
+                {
+                    continue;
+                }
+                baseline = Baseline(core, baselineName);
+                result.Append(baseline != null && BaselineHelper.IsPolicyPresent(supported, baseline, core)
+                    ? supported + " ModifyPolicy: " + core.ModifyPolicy(supported, baseline, dictionary) + "\n"
+                    : supported + " CreatePolicy: " + (baseline != null ? core.CreatePolicy(supported, baseline, dictionary) : core.CreatePolicy(supported, baselineName, dictionary)) + "\n");
             }
-            return isEdit ? "ModifyPolicy: " + core.ModifyPolicy(feature, baseline, dictionary)
-                          : "CreatePolicy: " + (baseline != null ? core.CreatePolicy(feature, baseline, dictionary) : core.CreatePolicy(feature, baselineName, dictionary));
+            return result.Length == 0 ? "Wizard finished: nothing to save" : result.ToString().TrimEnd();
         }
 
         private static void AddPages(TabControl tabs, List<NavigationNode2> nodes)

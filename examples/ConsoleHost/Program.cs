@@ -12,6 +12,7 @@ using IXVEVO.Server.LANRAVAN.SDK;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
+using Microsoft.Win32;
 
 namespace ConsoleHost
 {
@@ -33,17 +34,39 @@ namespace ConsoleHost
 
         public static int Main(string[] args)
         {
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect(args.Length > 0 ? args[0] : "localhost");
-            LANRAVANCore core = LANRAVANCore.GetInstance(connection);
+            LANRAVANCore core = Connect(args.Length > 0 ? args[0] : "localhost");
             if (core == null)
             {
                 Console.WriteLine("Unable to connect to the site");
+                Serilog.Log.CloseAndFlush();
                 return 1;
             }
             Console.WriteLine("Connected to site " + core.lanravanSCCM.GetSiteServerCode() + ". Type help for the commands.");
             Words.ReadCommands(words => Run(core, words));
+            // The log's file sink writes asynchronously: what is still queued is written before the host exits.
+            Serilog.Log.CloseAndFlush();
             return 0;
+        }
+
+        /// <summary>
+        /// Connects as the console does: the site connection handed to LANRAVANCore.GetInstance, and the site recorded
+        /// where the console keeps its last connection (HKCU ConfigMgr10 MRU): the SDK's classes that are handed no
+        /// connection (LANRAVANCore.GetInstance()) connect to the site named there.
+        /// </summary>
+        public static LANRAVANCore Connect(string server)
+        {
+            WqlConnectionManager connection = new WqlConnectionManager();
+            connection.Connect(server);
+            LANRAVANCore core = LANRAVANCore.GetInstance(connection);
+            if (core != null)
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\ConfigMgr10\AdminUI\MRU\1"))
+                {
+                    key.SetValue("ServerName", core.lanravanSCCM.GetSiteServerName());
+                    key.SetValue("SiteCode", core.lanravanSCCM.GetSiteServerCode());
+                }
+            }
+            return core;
         }
 
         public static string Run(LANRAVANCore core, List<string> words)

@@ -1,6 +1,6 @@
 // Stand-in for the site server's query engine (namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine):
 // WQL only as far as the server parts' own queries need: SELECT * or a property list FROM one class, or
-// classes joined with JOIN ... ON a = b; WHERE with =, <>, !=, LIKE, NOT LIKE, AND, OR and parentheses.
+// classes joined with JOIN ... ON a = b; WHERE with =, <>, !=, <, >, <=, >=, LIKE, NOT LIKE, AND, OR and parentheses.
 // Names are case-insensitive; a class the site has no objects of returns no rows.
 using System;
 using System.Collections.Generic;
@@ -28,7 +28,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
 
     internal sealed class WqlQuery
     {
-        private static readonly Regex TokenPattern = new Regex(@"'(?:\\.|[^'\\])*'|""(?:\\.|[^""\\])*""|<>|!=|[=(),*]|[\w.$]+");
+        private static readonly Regex TokenPattern = new Regex(@"'(?:\\.|[^'\\])*'|""(?:\\.|[^""\\])*""|<>|!=|<=|>=|[=(),*<>]|[\w.$]+");
         private readonly List<string> tokens;
         private int position;
         private readonly List<string> selected = new List<string>();
@@ -200,6 +200,10 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                 case "=": return order == 0;
                 case "<>":
                 case "!=": return order != 0;
+                case "<": return order < 0;
+                case ">": return order > 0;
+                case "<=": return order <= 0;
+                case ">=": return order >= 0;
                 default: throw new SmsException("Unknown operator '" + op + "' in query");
             }
         }

@@ -117,6 +117,11 @@ namespace LANRAVAN.Tests
             string report = Run("hwreport \"SELECT * FROM SMS_G_System_PC_BIOS WHERE SMBIOSBIOSVersion LIKE 'T70%'\" \"All Systems\"");
             Assert.StartsWith("GenerateHardwareInventoryReport: 2 devices\n  16777220 | PC-0001", report);
             Assert.Contains("\n  16777221 | PC-0002", report);
+            // Comparisons select the members by their values
+            Assert.StartsWith("GenerateHardwareInventoryReport: 3 devices", Run("hwreport \"SELECT * FROM SMS_G_System_PHYSICAL_MEMORY WHERE Capacity >= 16384\" \"All Systems\""));
+            report = Run("hwreport \"SELECT * FROM SMS_G_System_PHYSICAL_MEMORY WHERE Capacity < 32768\" \"All Systems\"");
+            Assert.StartsWith("GenerateHardwareInventoryReport: 2 devices", report);
+            Assert.DoesNotContain("16777222", report);
         }
 
         [Fact]

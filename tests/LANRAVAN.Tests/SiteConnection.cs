@@ -1,5 +1,4 @@
 using IXVEVO.Server.LANRAVAN.SDKCore;
-using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 
 // The SDK fills its plug-in tables on first use, as one console thread does: the test classes run one after another.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -11,9 +10,7 @@ namespace LANRAVAN.Tests
     {
         internal static LANRAVANCore Connect()
         {
-            WqlConnectionManager connection = new WqlConnectionManager();
-            connection.Connect("localhost");
-            return LANRAVANCore.GetInstance(connection);
+            return ConsoleHost.Program.Connect("localhost");
         }
     }
 }

@@ -30,7 +30,7 @@ namespace LANRAVAN.Tests
             // Under Mono the command stops at the first WPF type; the error is printed, not thrown.
             string result = Run("wizard AUDIO_POLICY");
 
-            Assert.StartsWith("CreatePluginUI2: ", result);
+            Assert.StartsWith("wizard: ", result);
             Assert.Contains("Presentation", result);
         }
 
