@@ -6,10 +6,8 @@ using System.Security;
 using System.Text;
 using IXVEVO.Server.LANRAVAN;
 using IXVEVO.Server.LANRAVAN.SDKCore;
-using IXVEVO.Server.LANRAVAN.UI;
 using IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces;
 using IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity;
-using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 
 namespace ConsoleHost
 {
@@ -43,13 +41,7 @@ namespace ConsoleHost
                 case "clientsecurity":
                     Dictionary<string, object> dictionary = Settings(words.Skip(2));
                     dictionary["IA"] = IntelAuthenticate.GetIAPolicyString(dictionary);
-                    BaselineConfigurationItem baseline = Baseline(core, words[1]);
-                    if (baseline != null && BaselineHelper.IsPolicyPresent(FeatureType.CLIENT_SECURITY_POLICY, baseline, core))
-                    {
-                        return "ModifyPolicy: " + core.ModifyPolicy(FeatureType.CLIENT_SECURITY_POLICY, baseline, dictionary);
-                    }
-                    return "CreatePolicy: " + (baseline != null ? core.CreatePolicy(FeatureType.CLIENT_SECURITY_POLICY, baseline, dictionary)
-                                                                : core.CreatePolicy(FeatureType.CLIENT_SECURITY_POLICY, words[1], dictionary));
+                    return SavePolicy(core, FeatureType.CLIENT_SECURITY_POLICY, words[1], dictionary);
                 case "credentials":
                     List<CredentialTuple> credentials = CredentialConverter.ConvertStringToCredentialList(words[1], words.Count > 2 && words[2] == "IA");
                     return "ConvertStringToCredentialList: " + CredentialConverter.ConvertCredentialListToPropertyString(credentials)

@@ -97,12 +97,23 @@ namespace ConsoleHost
                 {
                     continue;
                 }
-                baseline = Baseline(core, baselineName);
-                result.Append(baseline != null && BaselineHelper.IsPolicyPresent(supported, baseline, core)
-                    ? supported + " ModifyPolicy: " + core.ModifyPolicy(supported, baseline, dictionary) + "\n"
-                    : supported + " CreatePolicy: " + (baseline != null ? core.CreatePolicy(supported, baseline, dictionary) : core.CreatePolicy(supported, baselineName, dictionary)) + "\n");
+                result.Append(supported + " " + SavePolicy(core, supported, baselineName, dictionary) + "\n");
             }
             return result.Length == 0 ? "Wizard finished: nothing to save" : result.ToString().TrimEnd();
+        }
+
+        /// <summary>
+        /// What the console does with a wizard's dictionary on finish: ModifyPolicy when the baseline holds the feature's
+        /// policy, else CreatePolicy (in a new baseline when none has the name).
+        /// </summary>
+        private static string SavePolicy(LANRAVANCore core, FeatureType feature, string baselineName, Dictionary<string, object> dictionary)
+        {
+            BaselineConfigurationItem baseline = Baseline(core, baselineName);
+            if (baseline != null && BaselineHelper.IsPolicyPresent(feature, baseline, core))
+            {
+                return "ModifyPolicy: " + core.ModifyPolicy(feature, baseline, dictionary);
+            }
+            return "CreatePolicy: " + (baseline != null ? core.CreatePolicy(feature, baseline, dictionary) : core.CreatePolicy(feature, baselineName, dictionary));
         }
 
         private static void AddPages(TabControl tabs, List<NavigationNode2> nodes)
