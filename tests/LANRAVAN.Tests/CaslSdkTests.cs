@@ -65,6 +65,16 @@ namespace LANRAVAN.Tests
             Assert.Equal(66, logic.HpBatteryChargeTestLogic(Pack(current: 0), true, 80, true, true, true, false, false, 1));
         }
 
+        [Theory]
+        [InlineData(15400, 10000)]
+        [InlineData(11550, 7600)]
+        [InlineData(7700, 5000)]
+        public void ChargeTestFlagsTrickleOverchargeAtTheExactDesignVoltages(int designVoltage, int voltage)
+        {
+            var pack = Pack((ushort)designVoltage, voltage: (ushort)voltage, current: 1000);
+            Assert.Equal(72, new BatteryFunctionalTest().HpBatteryChargeTestLogic(pack, true, 80, true, true, true, false, false, 1));
+        }
+
         [Fact]
         public void DecodeReadsTheManufacturerAndSerialNumber()
         {
@@ -105,6 +115,24 @@ namespace LANRAVAN.Tests
             var unknown = new BatteryData { Manufacturer = "ABCD", SerialNumber = "X 2017/01/01" };
             decode.BatteryCheckDeepDischargeAndLowVoltage(ref unknown, ref info);
             Assert.False(unknown.LowVoltageDisable || unknown.DeepDischarge);
+
+            // Sony packs, and Samsung packs made before 2018, are not checked
+            var sony = new BatteryData { Manufacturer = "312-9", SerialNumber = "X 2017/01/01" };
+            decode.BatteryCheckDeepDischargeAndLowVoltage(ref sony, ref info);
+            Assert.False(sony.LowVoltageDisable || sony.DeepDischarge);
+            var samsung = new BatteryData { Manufacturer = "312-5", SerialNumber = "X 2017/01/01" };
+            decode.BatteryCheckDeepDischargeAndLowVoltage(ref samsung, ref info);
+            Assert.False(samsung.LowVoltageDisable || samsung.DeepDischarge);
+        }
+
+        [Fact]
+        public void BatteryInfoKeepsACtLabelShorterThanFourteen()
+        {
+            var raw = new byte[128];
+            System.Text.Encoding.ASCII.GetBytes("6BZLU0").CopyTo(raw, 62);
+            string xml = null;
+            Assert.True(CaslSdkHelper.ConvertBatteryInfoArrayToXml(raw, ref xml));
+            Assert.Contains("<CTLabel>6BZLU0</CTLabel>", xml);
         }
     }
 }

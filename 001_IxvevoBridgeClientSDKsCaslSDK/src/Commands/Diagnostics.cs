@@ -1268,12 +1268,22 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Commands
                     BatteryTestWriteLog("Manufacturer: " + BatteryProperties.Manufacturer + "\n");
                     BatteryTestWriteLog("SerialNumber: " + BatteryProperties.SerialNumber + "\n");
                     BatteryTestWriteLog("CTLabel: " + BatteryProperties.CTLabel + "\n");
-                    // If FullChargeCapacity is 0 this division throws. The exception is caught by
-                    // the outer handler, and the whole test then returns false.
-                    BatteryTestWriteLog("Current Battery Charge Percentage: " + ((BatteryData.RemainingCapacity * 100) / BatteryInfo.FullChargeCapacity).ToString() + "%\n");
+                    // If FullChargeCapacity is 0 the percentage is logged as N/A instead of being
+                    // computed.
+                    BatteryTestWriteLog("Current Battery Charge Percentage: " + (BatteryInfo.FullChargeCapacity == 0 ? "N/A" : ((BatteryData.RemainingCapacity * 100) / BatteryInfo.FullChargeCapacity).ToString()) + "%\n");
 
                     if (BatteryData.Present)
                     {
+                        if (BatteryInfo.FullChargeCapacity == 0)
+                        {
+                            BatteryTestWriteLog("Battery at Index " + byteBatteryIndex.ToString() + " failed Bogus data check due to Full Charge Capacity equals 0.\n");
+                            BatteryData.TestResult = 144;
+                            BatteryResults.uiOverallTestResult = 144;
+                            BatteryResults.uiLogicTestResult = 144;
+                            BatteryResults.uiChargeTestResult = 0xFF;
+                            HPAPI_Success = true;
+                            return HPAPI_Success;
+                        }
                         BatteryData.WarrantyLength = BatteryTestDecode.GetBatteryWarrantyLength(BatteryData.Manufacturer);
                         BatteryData.CalibrationType = BatteryTestDecode.GetBatteryCalibrationType(BatteryData.Manufacturer);
                         BatteryData.DesignCycleCount = BatteryTestDecode.GetBatteryDesignCycleCount(BatteryData.Manufacturer);
