@@ -812,6 +812,11 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                     LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
                     bytemp = (UInt16)BatteryTestResults.BATT_TEST_TRICKLE_OVERCHARGE;
                 }
+                else if (BatteryData.DesignVoltage == 15400 && BatteryData.Voltage < 10200 && BatteryData.Current > 500)
+                {
+                    LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
+                    bytemp = (UInt16)BatteryTestResults.BATT_TEST_TRICKLE_OVERCHARGE;
+                }
                 else if (BatteryData.DesignVoltage == 15440 && BatteryData.Voltage < 10200 && BatteryData.Current > 500)
                 {
                     LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
@@ -828,6 +833,11 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                     LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
                     bytemp = (UInt16)BatteryTestResults.BATT_TEST_TRICKLE_OVERCHARGE;
                 }
+                else if (BatteryData.DesignVoltage == 11550 && BatteryData.Voltage < 7650 && BatteryData.Current > 500)
+                {
+                    LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
+                    bytemp = (UInt16)BatteryTestResults.BATT_TEST_TRICKLE_OVERCHARGE;
+                }
                 else if (BatteryData.DesignVoltage == 11580 && BatteryData.Voltage < 7650 && BatteryData.Current > 500)
                 {
                     LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
@@ -840,6 +850,11 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                     bytemp = (UInt16)BatteryTestResults.BATT_TEST_TRICKLE_OVERCHARGE;
                 }
                 else if (BatteryData.DesignVoltage == 7120 && BatteryData.Voltage < 4920 && BatteryData.Current > 500)
+                {
+                    LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
+                    bytemp = (UInt16)BatteryTestResults.BATT_TEST_TRICKLE_OVERCHARGE;
+                }
+                else if (BatteryData.DesignVoltage == 7700 && BatteryData.Voltage < 5100 && BatteryData.Current > 500)
                 {
                     LogStrings.BatteryTestWriteLog("Battery trickle charge current is over upper limit. (DesignVoltage" + BatteryData.DesignVoltage.ToString() + "mV, Voltage " + BatteryData.Voltage.ToString() + " mV, Current " + BatteryData.Current.ToString() + " mA.)\n");
                     bytemp = (UInt16)BatteryTestResults.BATT_TEST_TRICKLE_OVERCHARGE;
