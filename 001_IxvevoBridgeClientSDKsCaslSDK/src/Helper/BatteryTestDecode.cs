@@ -509,6 +509,7 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                     PackSupplier == PACK_SUPPLIER.PACK_SUPPLIER_CELXPERT)
             {
                 BatteryTestWriteLog("Do not check for Deep Discharge or Low Voltage. Battery Pack Supplier Index is " + PackSupplier.ToString() + "\n");
+                return;
             }
             else if (PackSupplier == PACK_SUPPLIER.PACK_SUPPLIER_SAMSUNG ||
                          PackSupplier == PACK_SUPPLIER.PACK_SUPPLIER_LGC)
@@ -520,6 +521,7 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                 else
                 {
                     BatteryTestWriteLog("Do not check for Deep Discharge or Low Voltage. Battery Pack Supplier is " + PackSupplier.ToString() + "Date : " + Manufactmonth.ToString() + "/" + Manufactday.ToString() + "/" + Manufactyear.ToString() + "\n");
+                    return;
                 }
             }
             else if (PackSupplier == PACK_SUPPLIER.PACK_SUPPLIER_DYNAPACK)
