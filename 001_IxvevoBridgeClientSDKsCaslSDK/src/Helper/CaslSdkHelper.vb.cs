@@ -34,9 +34,8 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
             }
             if (position <= temp.Length - 1)
             {
-                // The digit is a char, so Convert.ToInt32 yields its character code rather than 0
-                // or 1; any caller testing the result must compare against that code.
-                return Convert.ToInt32(temp[temp.Length - 1 - position]);
+                // The digit is a char, so subtracting '0' turns it into 0 or 1.
+                return temp[temp.Length - 1 - position] - '0';
             }
             return 0;
         }
@@ -98,7 +97,7 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
         /// Expects a document with Input/Command holding the SetMaxCapacity, SetMinCapacity and
         /// SetFastCharge flags and Input/Data holding the values. Nothing is written unless
         /// byteInputData is exactly 128 bytes. Only bytes 0 to 3 are written, and the return value
-        /// is always false even when they are.
+        /// is true once they are.
         /// </summary>
         public static bool ConvertChargingInfoXmlToDataArray(string xmlString, byte[] byteInputData)
         {
@@ -213,6 +212,7 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                 byteInputData[2] = (byte)(0xFF & nMinCapacity);
                 // Fast charge is not clamped; only its low 8 bits are kept, so 256 becomes 0.
                 byteInputData[3] = (byte)(0xFF & nFastCharge);
+                bResult = true;
             }
 
             return bResult;
@@ -610,11 +610,10 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                                             }
                                         }
 
-                                        success = UpdateByteInputData(stStart1, start1, stop1, byteInputData);
-                                        // This call overwrites the result of the first slot, so
-                                        // only a failure in the second slot of the last day that
-                                        // has data shows in the return value.
-                                        success = UpdateByteInputData(stStart2, start2, stop2, byteInputData);
+                                        success &= UpdateByteInputData(stStart1, start1, stop1, byteInputData);
+                                        // Both results are combined, so a failure in either slot
+                                        // of any day shows in the return value.
+                                        success &= UpdateByteInputData(stStart2, start2, stop2, byteInputData);
                                     }
                                 }
                                 // Only the first element matching the day name is read.
@@ -698,10 +697,10 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
                                             }
                                         }
 
-                                        success = UpdateByteInputData(stStart1, start1, stop1, byteInputData);
-                                        // As above, the second slot's result replaces the first's,
-                                        // so an earlier failure can be hidden.
-                                        success = UpdateByteInputData(stStart2, start2, stop2, byteInputData);
+                                        success &= UpdateByteInputData(stStart1, start1, stop1, byteInputData);
+                                        // As above, both results are combined, so an earlier
+                                        // failure is kept.
+                                        success &= UpdateByteInputData(stStart2, start2, stop2, byteInputData);
                                     }
                                 }
                                 break;
@@ -803,12 +802,17 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
             nDay = nDay * 10 + (arrayData[index++] - '0');
 
             // An all-zero date means no warranty date and returns false. An invalid month or day
-            // throws from the DateTime constructor, since there is no try here.
+            // makes the DateTime constructor throw, which also returns false.
             if (nYear != 0 && nMonth != 0 && nDay != 0)
             {
-                DateTime date = new DateTime(nYear, nMonth, nDay);
-                szWarranty = date.ToString("d");
-                bResult = true;
+                try
+                {
+                    DateTime date = new DateTime(nYear, nMonth, nDay);
+                    szWarranty = date.ToString("d");
+                    bResult = true;
+                }
+                catch
+                { }
             }
 
             return bResult;
@@ -1005,9 +1009,9 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Helper
 
                 szData = System.Text.Encoding.ASCII.GetString(arrayData, 62, 16);
                 xmlValueNode = xmlDoc.CreateElement("CTLabel");
-                // Keeps the first 14 characters; a label shorter than 14 after trimming throws,
-                // and the whole method returns false.
-                xmlValueNode.InnerText = szData.Trim(new char[] { '\0' }).Substring(0, 14);
+                // Keeps at most the first 14 characters; a shorter label is kept whole.
+                szData = szData.Trim(new char[] { '\0' });
+                xmlValueNode.InnerText = szData.Substring(0, Math.Min(14, szData.Length));
                 xmlDataNode.AppendChild(xmlValueNode);
 
                 szXmlData = xmlDoc.OuterXml;
