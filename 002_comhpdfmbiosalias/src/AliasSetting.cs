@@ -42,7 +42,7 @@ namespace com.hp.dfm.biosalias
                     builder.Append("  <settings>\r\n");
                     foreach (var setting in Settings)
                     {
-                        builder.Append(string.Format("     <setting name=\"{0}\" type=\"{1}\"  />\r\n", setting.Name, setting.Type));
+                        builder.Append(string.Format("     <setting name=\"{0}\" type=\"{1}\">\r\n", setting.Name, setting.Type));
                         if (setting.Values.Count > 0)
                         {
                             foreach (var value in setting.Values)

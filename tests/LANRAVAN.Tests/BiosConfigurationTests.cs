@@ -111,6 +111,8 @@ namespace LANRAVAN.Tests
             Assert.False(AliasUtils.IsSettingPresent("Wake on LAN Mode"));
             Assert.DoesNotContain(new Builder("").FromEmbeddedAliasFile(false), a => a.Name == "_ResetFactoryDefaults");
             Assert.Contains(new Builder("").FromEmbeddedAliasFile(true), a => a.Name == "_ResetFactoryDefaults");
+            AliasSetting fastBoot = new Builder("").FromEmbeddedAliasFile(false).Single(a => a.Name == "FastBoot");
+            Assert.Equal(new[] { "Disable", "Enable" }, System.Xml.Linq.XElement.Parse(fastBoot.ToString()).Descendants("value").Select(v => (string)v.Attribute("id")));
         }
 
         private static string Record(Func<string> run)
