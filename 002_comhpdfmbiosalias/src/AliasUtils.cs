@@ -56,6 +56,7 @@ namespace com.hp.dfm.biosalias
                 foreach (var val in aliasSetting.Settings)
                 {
                     BiosSetting bs = 
+                        m_systemSettings == null ? null :
                         m_systemSettings.Where(ss => String.Compare(ss.Name, val.Name, true) == 0).FirstOrDefault();
                     
                     if(bs != null)
@@ -254,7 +255,7 @@ namespace com.hp.dfm.biosalias
         {
             Global.Log.TraceIn("Setting name = '{0}'", sSettingName);
   
-            if (m_systemSettings.Where(ss => String.Compare(ss.Name, sSettingName, true) == 0).FirstOrDefault() != null)
+            if (m_systemSettings != null && m_systemSettings.Where(ss => String.Compare(ss.Name, sSettingName, true) == 0).FirstOrDefault() != null)
                 return true;
             else
                 return false;
