@@ -40,9 +40,11 @@ namespace com.hp.dfm.biosalias
                 return false;
             if (b1.Type != b2.Type)
                 return false;
-            if (b1.ListOfEncodings.Count != b2.ListOfEncodings.Count)
+            if (b1.ValueType != b2.ValueType)
                 return false;
-            if (b1.ListOfValues.Count != b2.ListOfValues.Count)
+            if (b1.ListOfEncodings?.Count != b2.ListOfEncodings?.Count)
+                return false;
+            if (b1.ListOfValues?.Count != b2.ListOfValues?.Count)
                 return false;
 
             //just for parent Check
@@ -59,21 +61,18 @@ namespace com.hp.dfm.biosalias
                     return false;
             }
 
-            //check sorted lists
+            //check sorted lists; an ordered list's order is its value
             if (b1.ListOfValues != null)
             {
-                b1.ListOfValues.Sort();
-                b2.ListOfValues.Sort();
-                
-                if(!b1.ListOfValues.SequenceEqual(b2.ListOfValues))
+                if (b1.Type == TypeEnumeration.GenericOrderedListType
+                    ? !b1.ListOfValues.SequenceEqual(b2.ListOfValues)
+                    : !b1.ListOfValues.OrderBy(v => v).SequenceEqual(b2.ListOfValues.OrderBy(v => v)))
                     return false;
             }
             //check sorted list
             if (b1.ListOfEncodings != null)
             {
-                b1.ListOfEncodings.Sort();
-                b2.ListOfEncodings.Sort();
-                if (!b1.ListOfEncodings.SequenceEqual(b2.ListOfEncodings))
+                if (!b1.ListOfEncodings.OrderBy(e => e).SequenceEqual(b2.ListOfEncodings.OrderBy(e => e)))
                     return false;
             }
 
