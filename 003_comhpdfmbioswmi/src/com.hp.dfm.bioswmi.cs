@@ -561,7 +561,7 @@ namespace com.hp.dfm.bioswmi
         /// <exception cref="BiosWmiAccessDeniedError"></exception>
         public BiosMethodReturnCodes SetSetupPassword(string newPassword, string password = "")
         {
-            return WriteSetting("Setup Password", BiosPassword.FormatUTF16(newPassword), BiosPassword.FormatUTF16(password));
+            return WriteSetting("Setup Password", BiosPassword.FormatUTF16(newPassword), password);
         }
 
         /// <summary>
@@ -577,7 +577,7 @@ namespace com.hp.dfm.bioswmi
         /// <exception cref="BiosWmiAccessDeniedError"></exception>
         public BiosMethodReturnCodes ClearSetupPassword(string password)
         {
-            return WriteSetting("Setup Password", BiosPassword.FormatUTF16(""), BiosPassword.FormatUTF16(password));
+            return WriteSetting("Setup Password", BiosPassword.FormatUTF16(""), password);
         }
 
         private bool? checkPassword()
