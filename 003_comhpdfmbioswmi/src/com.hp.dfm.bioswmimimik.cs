@@ -57,7 +57,7 @@ namespace com.hp.dfm.bioswmi
         {
             bool bSucceed = false;
             value = string.Empty;
-            using (BiosConfiguration _biosConfig = new BiosConfiguration())
+            BiosConfiguration _biosConfig = this;
             {
                 BiosSetting readback;
 
@@ -124,7 +124,7 @@ namespace com.hp.dfm.bioswmi
             bool bSucceed = false;
             asValue = null;
 
-            using (BiosConfiguration _biosConfig = new BiosConfiguration())
+            BiosConfiguration _biosConfig = this;
             {
                 BiosSetting readback;
 
@@ -150,6 +150,7 @@ namespace com.hp.dfm.bioswmi
                                 }
                                 iIndex = iIndex - 1;
                             }
+                            Array.Resize(ref asValue, iCount);
 
                             break;
 
@@ -172,7 +173,7 @@ namespace com.hp.dfm.bioswmi
         /// <returns>BiosMethodReturnCodes</returns>
         public BiosMethodReturnCodes SetBiosSettingValue(string name, string value, string existingPassword = null)
         {
-            using (BiosConfiguration _biosConfig = new BiosConfiguration())
+            BiosConfiguration _biosConfig = this;
             {
                 return _biosConfig.TryWriteSetting(name, value, existingPassword);
             }
