@@ -60,7 +60,7 @@ namespace com.hp.siam.biosconfig
                 CollectionOf<AliasSetting> aliasSettings = new Builder(string.Empty).FromEmbeddedAliasFile(false);
 				
 				biosconf.ReadSettings();
-				State.logger.verbose("Alias Name {0}", aliasSettings.ToString());
+				State.logger.verbose("Alias Name {0}", Convert.ToString(aliasSettings));
                 
                 if (aliasSettings != null)
                 {
@@ -141,15 +141,16 @@ namespace com.hp.siam.biosconfig
 
             set
             {
-                if (value.GetType().Equals(BiosSettingType.Integer))
+                BiosSetting current = biosconfSettings.ReadSetting(sLableName);
+                if (current.Type == BiosSettingType.Integer)
                 {
                     BiosNumericSetting setting = biosconfSettings.ReadSetting(sLableName) as BiosNumericSetting;
                     _value = setting.Value.ToString();
-                } else if (value.GetType().Equals(BiosSettingType.Enumeration))
+                } else if (current.Type == BiosSettingType.Enumeration)
                 {
                     BiosEnumerationSetting setting1 = biosconfSettings.ReadSetting(sLableName) as BiosEnumerationSetting;
                     _value = setting1.Value.ToString();
-                } else if (value.GetType().Equals(BiosSettingType.OrderedList))
+                } else if (current.Type == BiosSettingType.OrderedList)
                 {
                     BiosOrderedListSetting setting3 = biosconfSettings.ReadSetting(sLableName) as BiosOrderedListSetting;
                     _value = setting3.Value.ToString();
@@ -243,7 +244,7 @@ namespace com.hp.siam.biosconfig
                             {
                                 try
                                 {
-                                    if (biosconf.ReadSetting(sd.Name) != null)
+                                    if (string.Equals(sd.Name, settingsLable, StringComparison.OrdinalIgnoreCase) && biosconf.ReadSetting(sd.Name) != null)
                                     {
                                         return make_property(sd.Name, Convert.ToUInt32(sd.Min), Convert.ToUInt32(sd.Max));
                                     }
@@ -496,7 +497,7 @@ namespace com.hp.siam.biosconfig
         {
             CollectionOf<AliasSetting> aliasSettings = new Builder(string.Empty).FromEmbeddedAliasFile(false);
 			
-			State.logger.verbose("Alias Name {0}", aliasSettings.ToString());
+			State.logger.verbose("Alias Name {0}", Convert.ToString(aliasSettings));
             
 			if (aliasSettings != null)
 			{
@@ -559,13 +560,16 @@ namespace com.hp.siam.biosconfig
             try
             {
                 CollectionOf<AliasSetting> aliasSettings = new Builder(string.Empty).FromEmbeddedAliasFile(false);
-				State.logger.verbose("Alias Name {0}", aliasSettings.ToString());
+				State.logger.verbose("Alias Name {0}", Convert.ToString(aliasSettings));
 				
                 if (aliasSettings != null)
                 {
                     foreach (AliasSetting alias in aliasSettings)
                     {
-						return make_property(alias.Name);
+						if (string.Equals(alias.Name, prop, StringComparison.OrdinalIgnoreCase))
+						{
+							return make_property(alias.Name);
+						}
                     }
                 }
             }
