@@ -51,7 +51,7 @@ namespace com.hp.siam.biosconfig
                 {
                     CollectionOf<AliasSetting> aliasSettings = new Builder(string.Empty).FromEmbeddedAliasFile(false);
                     biosConfiguration.ReadSettings();
-                    State.logger.verbose("Alias Name {0}", aliasSettings.ToString());
+                    State.logger.verbose("Alias Name {0}", aliasSettings != null ? aliasSettings.ToString() : "null");
                     if (aliasSettings != null)
                     {
                         foreach (AliasSetting aliasSetting in aliasSettings)
@@ -61,7 +61,7 @@ namespace com.hp.siam.biosconfig
                             {
                                 try
                                 {
-                                    if (biosConfiguration.ReadSetting(settingDefinition.Name) != null)
+                                    if (string.Equals(settingDefinition.Name, name, StringComparison.OrdinalIgnoreCase) && biosConfiguration.ReadSetting(settingDefinition.Name) != null)
                                         return make_property(settingDefinition.Name, aliasSetting.Category, aliasSetting.PhysicalPresenceRequired);
                                 }
                                 catch (Exception e)
@@ -100,7 +100,7 @@ namespace com.hp.siam.biosconfig
                 // read alias file
                 var aliasSettings = new Builder(string.Empty).FromEmbeddedAliasFile(false);
                 biosConfiguration.ReadSettings();
-                State.logger.verbose("Alias Name {0}", aliasSettings.ToString());
+                State.logger.verbose("Alias Name {0}", aliasSettings != null ? aliasSettings.ToString() : "null");
                 if (aliasSettings != null)
                 {
                     foreach (AliasSetting aliasSetting in aliasSettings)
