@@ -41,14 +41,15 @@ namespace com.hp.siam.biosconfig
         public static int Write<T>(RegistryHive registryHive, string sSubKeyPath, string sKeyName, T sKeyValue)
         {
             RegistryKey rootRegKey = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
-            RegistryKey subKeyRegKey = rootRegKey.OpenSubKey(sSubKeyPath, true);
-            if (subKeyRegKey == null)
-            {
-                subKeyRegKey = rootRegKey.CreateSubKey(sSubKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
-            }
+            RegistryKey subKeyRegKey = null;
 
             try
             {
+                subKeyRegKey = rootRegKey.OpenSubKey(sSubKeyPath, true);
+                if (subKeyRegKey == null)
+                {
+                    subKeyRegKey = rootRegKey.CreateSubKey(sSubKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                }
                 subKeyRegKey.SetValue(sKeyName, sKeyValue);
                 subKeyRegKey.Close();
                 rootRegKey.Close();
@@ -56,7 +57,8 @@ namespace com.hp.siam.biosconfig
             }
             catch (Exception)
             {
-                subKeyRegKey.Close();
+                if (subKeyRegKey != null)
+                    subKeyRegKey.Close();
                 rootRegKey.Close();
                 return -1;
             }
@@ -67,14 +69,15 @@ namespace com.hp.siam.biosconfig
         public static int Delete(RegistryHive registryHive, string sSubKeyPath, string sKeyName)
         {
             RegistryKey rootRegKey = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
-            RegistryKey subKeyRegKey = rootRegKey.OpenSubKey(sSubKeyPath, true);
-            if (subKeyRegKey == null)
-            {
-                rootRegKey.Close();
-                return -1;
-            }
+            RegistryKey subKeyRegKey = null;
             try
             {
+                subKeyRegKey = rootRegKey.OpenSubKey(sSubKeyPath, true);
+                if (subKeyRegKey == null)
+                {
+                    rootRegKey.Close();
+                    return -1;
+                }
                 subKeyRegKey.DeleteValue(sKeyName);
                 subKeyRegKey.Close();
                 rootRegKey.Close();
@@ -82,7 +85,8 @@ namespace com.hp.siam.biosconfig
             }
             catch (Exception)
             {
-                subKeyRegKey.Close();
+                if (subKeyRegKey != null)
+                    subKeyRegKey.Close();
                 rootRegKey.Close();
                 return -1;
             }
