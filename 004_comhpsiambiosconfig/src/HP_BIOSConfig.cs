@@ -50,7 +50,7 @@ namespace com.hp.siam.biosconfig
             {
                 Assembly ai = Assembly.GetExecutingAssembly();
                 string v = ai.GetName().Version.ToString();
-                Guid g = ai.GetType().GUID;
+                Guid g = ai.ManifestModule.ModuleVersionId;
                 State.Register(identifier, name, v, publisher, correlationId, g);
             }
 

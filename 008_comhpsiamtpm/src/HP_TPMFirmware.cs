@@ -65,7 +65,7 @@ namespace com.hp.siam.tpm
             {
                 Assembly thisAssembly = Assembly.GetExecutingAssembly();
                 string myAssemblyVersion = thisAssembly.GetName().Version.ToString();
-                Guid myAssemblyGuid = thisAssembly.GetType().GUID;
+                Guid myAssemblyGuid = thisAssembly.ManifestModule.ModuleVersionId;
 
                 // Register with SIAM
                 State.Register(HP_TPMFirmware.identifier, HP_TPMFirmware.name, myAssemblyVersion, HP_TPMFirmware.publisher, HP_TPMFirmware.correlationId, myAssemblyGuid);
@@ -757,8 +757,9 @@ namespace com.hp.siam.tpm
             try
             {
                 string sQuery = "SELECT * FROM Win32_Tpm";
-                ManagementObjectSearcher mosNamespace = new ManagementObjectSearcher(@"root\CIMV2\Security\MicrosoftTpm", sQuery);
-                ManagementObjectCollection moc = mosNamespace.Get();
+                using (ManagementObjectSearcher mosNamespace = new ManagementObjectSearcher(@"root\CIMV2\Security\MicrosoftTpm", sQuery))
+                using (ManagementObjectCollection moc = mosNamespace.Get())
+                {
 
                 //throw exception if provider does not exists and return error code.
                 if (moc.Count == 0)
@@ -769,7 +770,7 @@ namespace com.hp.siam.tpm
                 else
                 {
                     string sCurrentFirmwareVersion;
-                    foreach (ManagementObject mo in mosNamespace.Get())
+                    foreach (ManagementObject mo in moc)
                     {
                         sCurrentFirmwareVersion = (string)mo["ManufacturerVersion"];
                         State.logger.verbose("Win32_Tpm.ManufacturerVersion = '{0}'", sCurrentFirmwareVersion);
@@ -809,6 +810,7 @@ namespace com.hp.siam.tpm
                         }
                     }
                     State.logger.information("GetCurrentFirmwareVersion(), eCurrentFirmwareVersion = {0}", eCurrentFirmwareVersion);
+                }
                 }
             }
             catch (ManagementException e)
@@ -973,7 +975,7 @@ namespace com.hp.siam.tpm
                 { 3010, enTPM_STATUS_CODE.TPM_STATUS_SUCCESS_REBOOT },
                 { 3011, enTPM_STATUS_CODE.TPM_STATUS_SUCCESS_ROLLBACK },
                 { 3012, enTPM_STATUS_CODE.TPM_STATUS_FAILED_ROLLBACK },
-                { 3760808089, enTPM_STATUS_CODE.TPM_STATUS_CANNOT_FIND_FIRMWARE_IMAGE },
+                { unchecked((int)3760808089), enTPM_STATUS_CODE.TPM_STATUS_CANNOT_FIND_FIRMWARE_IMAGE },
                 { -104, enTPM_STATUS_CODE.TPM_STATUS_MISSING_TPM_CONFIG },
                 { -105, enTPM_STATUS_CODE.TPM_STATUS_UNSIGNED_TPM_CONFIG },
                 { -106, enTPM_STATUS_CODE.TPM_STATUS_UNSIGNED_TPM_FIRMWARE },
