@@ -94,7 +94,16 @@ namespace IXVEVO.Manageability.Compression
                 return CompressionStreamWim.Unpack(archivePath);
             }
             var fs = new FileStream(archivePath, FileMode.Open, FileAccess.Read);
-            var compressionStream = unpackStreamDelegate(fs);
+            ICompressionUnpackStream compressionStream;
+            try
+            {
+                compressionStream = unpackStreamDelegate(fs);
+            }
+            catch
+            {
+                fs.Dispose();
+                throw;
+            }
             if (compressionStream != null)
             {
                 // if valid archive stream allow cleanup
@@ -115,7 +124,8 @@ namespace IXVEVO.Manageability.Compression
         {
             var di = new DirectoryInfo(srcDirectory);
             _packStreamContext = new PackStreamContext(ArchiveStream, di.FullName);
-            Engine.Pack(_packStreamContext, di.EnumerateFiles(pattern ?? "*", recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).ToList().ConvertAll(x => x.FullName.Substring(di.FullName.Length + 1)));
+            var baseLength = di.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1;
+            Engine.Pack(_packStreamContext, di.EnumerateFiles(pattern ?? "*", recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).ToList().ConvertAll(x => x.FullName.Substring(baseLength)));
         }
 
         public virtual void PackFiles(string srcDirectory, Predicate<string> filter)
@@ -128,7 +138,8 @@ namespace IXVEVO.Manageability.Compression
             {
                 var di = new DirectoryInfo(srcDirectory);
                 _packStreamContext = new PackStreamContext(ArchiveStream, di.FullName);
-                var files = di.EnumerateFiles("*", SearchOption.AllDirectories).Where(x => filter(x.FullName.Substring(di.FullName.Length + 1))).ToList().ConvertAll(x => x.FullName.Substring(di.FullName.Length + 1));
+                var baseLength = di.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1;
+                var files = di.EnumerateFiles("*", SearchOption.AllDirectories).Where(x => filter(x.FullName.Substring(baseLength))).ToList().ConvertAll(x => x.FullName.Substring(baseLength));
                 Engine.Pack(_packStreamContext, files);
             }
         }

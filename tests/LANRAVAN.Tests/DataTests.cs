@@ -87,6 +87,9 @@ namespace LANRAVAN.Tests
             Assert.StartsWith("PackFiles: ", Run("zip pack " + source + " " + zip));
             Assert.Equal("ExtractFiles:\n  a.txt 5\n  sub/b.txt 6", Run("zip unpack " + zip + " " + target).Replace('\\', '/'));
             Assert.Equal("bravo!", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+            string slashed = TempFolder(), slashedZip = Path.Combine(TempFolder(), "files.zip");
+            Assert.StartsWith("PackFiles: ", Run("zip pack " + source + Path.DirectorySeparatorChar + " " + slashedZip));
+            Assert.Equal("ExtractFiles:\n  a.txt 5\n  sub/b.txt 6", Run("zip unpack " + slashedZip + " " + slashed).Replace('\\', '/'));
             Assert.Equal("Unpack: not an archive", Run("zip unpack " + Path.Combine(source, "a.txt") + " " + target));
         }
 
