@@ -80,7 +80,7 @@ namespace IXVEVO.Manageability.Compression
             var iPos = ntHeader.OptionalHeader.SizeOfImage - (ntHeader.OptionalHeader.SectionAlignment * 2);
             var iMax = ntHeader.OptionalHeader.SizeOfImage + (ntHeader.OptionalHeader.SectionAlignment * 32);
             var signature = 0U;
-            for (; iPos < iMax; iPos++)
+            for (; iPos < iMax && iPos + 4L <= archiveStream.Length; iPos++)
             {
                 archiveStream.Seek(iPos, SeekOrigin.Begin);
                 signature = br.ReadUInt32();
