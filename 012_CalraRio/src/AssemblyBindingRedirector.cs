@@ -47,10 +47,15 @@ public class AssemblyBindingRedirector
 
             name.Version = new System.Version(newVersion);
 
-            return Assembly.LoadFrom(
+            string path =
                 Path.Combine(
                     Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
-                    name.Name + ".dll"));
+                    name.Name + ".dll");
+
+            if (AssemblyName.GetAssemblyName(path).Version != name.Version)
+                return null;
+
+            return Assembly.LoadFrom(path);
         }
 
         // Returning null hands the failure back to the runtime.
