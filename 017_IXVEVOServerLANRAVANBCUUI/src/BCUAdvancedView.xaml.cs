@@ -610,6 +610,7 @@ namespace IXVEVO.Server.LANRAVAN.BCU.UI
 
             // Save State
             ScrollViewer scrollViewer = FindScrollViewer(lvSettings);
+            double verticalOffset = scrollViewer?.VerticalOffset ?? 0;
     
             // Full UI Refresh.
             lvSettings.DataContext = _aliasSettings;
@@ -621,13 +622,13 @@ namespace IXVEVO.Server.LANRAVAN.BCU.UI
                 CreateGroup();
 
             // Restore State
-            scrollViewer?.ScrollToVerticalOffset(scrollViewer.VerticalOffset);
+            scrollViewer?.ScrollToVerticalOffset(verticalOffset);
             
             if (chkShowSelectedSettingsOnly.IsChecked == true)
             {
                 AssignFilterForShowOnlySelectedSettings();
-                UpdateCountOfSelectedSettings();
             }
+            UpdateCountOfSelectedSettings();
         }
 
         /// <summary>
