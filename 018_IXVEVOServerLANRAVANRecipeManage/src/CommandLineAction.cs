@@ -60,7 +60,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             }
             catch (Exception)
             {
-
+                throw;
             }
 
             return objEmbeddedAction;
