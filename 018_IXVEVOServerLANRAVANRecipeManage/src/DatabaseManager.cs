@@ -46,7 +46,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (Exception e)
             {
                 log.Error("Local DB:" + e.ToString());
-
+                if (database == null)
+                {
+                    throw;
+                }
             }
 
 
@@ -83,7 +86,8 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
 
         ~DatabaseManager()
         {
-            database.Dispose();
+            if (database != null)
+                database.Dispose();
         }
 
         public void SetSMSDir(String path)
