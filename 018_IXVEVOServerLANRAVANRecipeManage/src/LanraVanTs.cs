@@ -63,7 +63,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             }
             catch(Exception e)
             {
-
+                return false;
             }
             return true;
 
@@ -82,7 +82,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             }
             catch(Exception)
             {
-
+                throw;
             }
 
             return pidList;
