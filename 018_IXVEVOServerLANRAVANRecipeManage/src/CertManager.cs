@@ -79,6 +79,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
 
                     ZipFile.ExtractToDirectory(zipFile, certPath);
                 }
+                Directory.Delete(tempDir, true);
             }
             catch (Exception ex)
             {

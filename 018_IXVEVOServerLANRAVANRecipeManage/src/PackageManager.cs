@@ -32,6 +32,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
 
 
         private static IDictionary<string, WebClient> obj = new Dictionary<string, WebClient>();
+        private static readonly object objLock = new object();
 
         //new delegate defined for progress callback
         public delegate void ProgressChange(string ID, string progress);
@@ -45,8 +46,8 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             try
             {
                 this.path = path;
-                System.IO.Directory.CreateDirectory(this.path);
                 log = LogService.GetInstance();
+                System.IO.Directory.CreateDirectory(this.path);
             }
             catch (UnauthorizedAccessException ex)
             {
@@ -69,7 +70,11 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             int ret = 0;
             try
             {
-                WebClient client = obj[id];
+                WebClient client;
+                lock (objLock)
+                {
+                    client = obj[id];
+                }
                 client.CancelAsync();
                 client.Dispose();
                 Delete(id);
@@ -90,12 +95,15 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         {
             try
             {
+                lock (objLock)
+                {
                 foreach (KeyValuePair<string, WebClient> pair in obj.ToList())
                 {
                     WebClient client = obj[pair.Key];
                     client.CancelAsync();
                     client.Dispose();
                     obj.Remove(pair.Key);
+                }
                 }
             }
             catch (Exception ex)
@@ -145,8 +153,9 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 }
                 string tempFile = Path.Combine(tempPath, id);
                 string filepath = Path.Combine(path, id);
+                bool downloaded = false;
 
-                using (client = new WebClient())
+                using (WebClient client = PackageManager.client = new WebClient())
                 {
                     IWebProxy defaultWebProxy = WebRequest.DefaultWebProxy;
                     client.UseDefaultCredentials = true;
@@ -158,18 +167,19 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         WebProxy proxyEnv = new WebProxy(http_proxy);
                         client.Proxy = proxyEnv;
                     }
-                    if (!FileDownloadAsync(id, new Uri(uri), tempFile, callback).Result)
+                    downloaded = FileDownloadAsync(id, new Uri(uri), tempFile, callback).Result;
+                    lock (objLock)
                     {
                         obj.Remove(id);
                     }
                 }
                 //2. check Cert and extract to package path
                 CertManager certmanager = new CertManager();
-                if (certmanager.VerifyCert(tempFile) && ExtractFile(tempFile,filepath))
+                if (downloaded && certmanager.VerifyCert(tempFile) && ExtractFile(tempFile,filepath))
                 {
                     ret = true;
-                    Directory.Delete(tempPath, true);
                 }
+                Directory.Delete(tempPath, true);
             }
             catch (UnauthorizedAccessException ex)
             {
@@ -193,9 +203,12 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         /// <returns>true if successful else false</returns>
         private async Task<bool> FileDownloadAsync(string id, Uri URI, string path, ProgressChange callback)
         {
-            using (client = new WebClient())
+            using (WebClient client = PackageManager.client = new WebClient())
             {
-                obj[id] = client;
+                lock (objLock)
+                {
+                    obj[id] = client;
+                }
                 IWebProxy defaultWebProxy = WebRequest.DefaultWebProxy;
                 log.Info("default proxy:" + defaultWebProxy);
                 if (defaultWebProxy != null)
@@ -214,9 +227,9 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                     callback(id, e.ProgressPercentage.ToString());
                 };
 
-                client.DownloadDataCompleted += async (s, e) =>
+                client.DownloadFileCompleted += async (s, e) =>
                 {
-                    if (e.Cancelled)
+                    if (e.Cancelled || e.Error != null)
                     {
                         callback(id, "0");
                     }
@@ -234,6 +247,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 catch (Exception ex)
                 {
                     log.Error(ex.ToString());
+                    return false;
                 }
             }
             return true;
@@ -380,7 +394,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         {
             bool ret = false;
             string filePath = Path.Combine(this.path, id);
-            obj.Remove(id);
+            lock (objLock)
+            {
+                obj.Remove(id);
+            }
             try
             {
                 if (Directory.Exists(filePath))

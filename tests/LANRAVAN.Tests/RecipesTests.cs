@@ -77,6 +77,8 @@ namespace LANRAVAN.Tests
 
             Assert.Equal(new[] { "/store/certs.zip", "/store/pilot.zip" }, server.Served);
             Assert.False(Directory.Exists(RecipeFolder(id)));
+            // The refused download leaves no temporary copy behind
+            Assert.DoesNotContain(Directory.GetDirectories(Path.Combine(Path.GetTempPath(), "IXVEVO")), folder => File.Exists(Path.Combine(folder, id)));
             Assert.EndsWith("\nVerifyCert: False", Run("recipeverify \"" + Package() + "\""));
         }
 
