@@ -68,6 +68,8 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
 
         private string password = "";
 
+        private readonly ThreadLocal<string> stepPassword = new ThreadLocal<string>(() => "");
+
         public RecipeManager(WebBrowser webBrowser)
         {
             try
@@ -125,6 +127,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (Exception e2)
             {
                 log.Error(e2.ToString());
+                throw;
             }
             return str;
         }
@@ -619,6 +622,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                     {
                         this.password = password;
                     }
+                    stepPassword.Value = password ?? this.password;
 
                     var pkgId = (string)null;
                     var data = (JToken)null;
@@ -834,6 +838,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         else
                         {
                             var tmp = CreateStepAction(id, item);
+                            if (tmp == null)
+                            {
+                                throw new InvalidOperationException("Step could not be created: " + item["task"]);
+                            }
                             var list = group.GetArrayItems("Steps");
                             list.Add(tmp);
                             group.SetArrayItems("Steps", list);
@@ -846,6 +854,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 else
                 {
                     var tmp = CreateStepAction(id, step);
+                    if (tmp == null)
+                    {
+                        throw new InvalidOperationException("Step could not be created: " + step["task"]);
+                    }
 
                     var list0 = parent.GetArrayItems("Steps");
                     list0.Add(tmp);
@@ -862,6 +874,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             {
                 log.Error("Error Creating Steps: " + ex.ToString(), "CreateStep", @"C:\PROG\Recipe\IXVEVO.Server.LANRAVAN.Recipe.Management\RecipeManager.cs",
                     787);
+                throw;
             }
         }
 
@@ -1049,7 +1062,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             dict[obj["name"].ToString()] = obj["value"].ToString();
                         }
                         resultObject = new BIOSConfigUtilityAction((name.Length > 99) ? name.Substring(0, 99) : name,
-                            (description.Length > 250) ? description.Substring(0, 250) : description, password, dict,
+                            (description.Length > 250) ? description.Substring(0, 250) : description, stepPassword.Value, dict,
                             resultObject2, true).CreateBIOSConfigUtilityStep();
                     }
                     catch (UnauthorizedAccessException ex)
@@ -1116,7 +1129,8 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 case "Set Dynamic Variable":
                     try
                     {
-                        if (step["option"] != null && step["option"]["condition"] != null)
+                        IResultObject resultObject2 = null;
+                        if (step["option"] != null && step["option"]["conditions"] != null)
                         {
                             var tmp2 = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
@@ -1125,7 +1139,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                                 tmp2.AddExpression(ctmp);
                             }
                             tmp2.GetConditions();
-                            tmp2.SetConditions();
+                            resultObject2 = tmp2.SetConditions();
                         }
                         var runCommandLineAction =
                         connection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetDynamicVariablesAction");
@@ -1134,6 +1148,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         var description = step["properties"]["description"].ToString();
                         runCommandLineAction["Name"].StringValue = (name.Length > 99) ? name.Substring(0, 99) : name;
                         runCommandLineAction["Description"].StringValue = (description.Length > 250) ? description.Substring(0, 250) : description;
+                        if (resultObject2 != null)
+                        {
+                            runCommandLineAction.SetSingleItem("Condition", resultObject2);
+                        }
                         try
                         {
                             runCommandLineAction["Enabled"].BooleanValue = Convert.ToBoolean(step["enabled"].ToString());
@@ -1204,7 +1222,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         var step1 =
                         connection.CreateEmbeddedObjectInstance(
                             "SMS_TaskSequence_RunPowerShellScriptAction");
-                        step1["Name"].StringValue = step["properties"]["name"].ToString();
+                        step1["Name"].StringValue = (name.Length > 99) ? name.Substring(0, 99) : name;
                         step1["PackageID"].StringValue = PackageId;
                         step1["ExecutionPolicy"].StringValue = "Bypass";
                         step1["ScriptName"].StringValue = step["properties"]["scriptName"].ToString();
