@@ -45,7 +45,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             {
                 MessageBox.Show("You do not have permission. Contact your network administrator.");
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Failed to create package: " + ex.Message);
+            }
             return null;
         }
 
@@ -71,7 +74,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             {
                 MessageBox.Show("You do not have permission. Contact your network administrator.");
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Failed to create program for package " + PkgID + ": " + ex.Message);
+            }
             return null;
         }
 
@@ -100,7 +106,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             {
                 MessageBox.Show("You do not have permission. Contact your network administrator.");
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Failed to create install software action: " + ex.Message);
+            }
             return null;
         }
     }
