@@ -45,6 +45,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
             else
             {
                 LogService.GetInstance().Info("ISupportedPlatformListService not created");
+                return;
             }
             allSupportedPlatforms = Task.Run<IPlatform[]>(async () =>
             {
@@ -83,6 +84,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
             else
             {
                 LogService.GetInstance().Info("AdvisoryServiceFactory not created");
+                return;
             }
             advisoryService.RequestParam.Workflow = 1;
             advisoryService.RequestParam.Operation = 3;
@@ -105,6 +107,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
                     else
                     {
                         LogService.GetInstance().Info("productNameInfo not found");
+                        return bulletins;
                     }
                     var productNames = new[] { productNameInfo.Name };
                     // Get Bulletin info for the platform
