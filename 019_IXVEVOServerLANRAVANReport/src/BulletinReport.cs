@@ -92,11 +92,14 @@ namespace IXVEVO.Server.LANRAVAN.Report
 
             try
             {
-                Stream reader = new FileStream(reportPath, FileMode.Open, FileAccess.ReadWrite);
-                BinaryFormatter formatter = new BinaryFormatter();
+                BulletinReport loadedReport;
+                using (Stream reader = new FileStream(reportPath, FileMode.Open, FileAccess.ReadWrite))
+                {
+                    BinaryFormatter formatter = new BinaryFormatter();
 
-                BulletinReport loadedReport = (BulletinReport)formatter.Deserialize(reader);
-                reader.Dispose();
+                    loadedReport = (BulletinReport)formatter.Deserialize(reader);
+                    reader.Dispose();
+                }
 
                 name = loadedReport.name;
                 // Only the name of the collection is serialized. Reset this.
@@ -150,6 +153,13 @@ namespace IXVEVO.Server.LANRAVAN.Report
             {
                 LogService.GetInstance().Error(e, "Export");
                 return false;
+            }
+            finally
+            {
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
             }
         }
 
