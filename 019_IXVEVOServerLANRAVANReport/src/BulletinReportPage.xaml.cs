@@ -100,6 +100,10 @@ namespace IXVEVO.Server.LANRAVAN.Report
             catch (Exception e)
             {
                 LogService.GetInstance().Error(e, "GenerateReport");
+                StatusMessageHelper.WriteMessage("");
+                btnBuildNewReport.IsEnabled = true;
+                MessageBox.Show(e.Message, Properties.Resources.ErrorMessageTitle);
+                return;
             }
             StatusMessageHelper.WriteMessage("");
             tbcReportTab.SelectedIndex = 1;
