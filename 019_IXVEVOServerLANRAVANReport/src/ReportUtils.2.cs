@@ -224,7 +224,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
 
         public static bool IsCollectionPresent(string collectionName)
         {
-            var collections = ReportUtils.GetAllCollectionNames();
+            var collections = GetAllCollections().Cast<IResultObject>().Select(c => (string)c.PropertyList["Name"]);
             foreach (string c in collections)
             {
                 if (c == collectionName)
@@ -363,6 +363,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
                 try
                 {
                     IResultObject resultObject = connectionManager.QueryProcessor.ExecuteQuery(query);
+                    hardwareInventoryProperty.Value = "";
                     foreach (IResultObject ro in resultObject)
                     {
                         string value = "";

@@ -109,6 +109,8 @@ namespace LANRAVAN.Tests
             Assert.Equal("GetHardwareInventoryProperties: SerialNumber (String), SMBIOSBIOSVersion (String)", Run("hwclasses \"PC BIOS\""));
             Assert.Equal("GetSingleHardwareInventoryPropertyValuesForClass: PC BIOS.SerialNumber=SN0002, PC BIOS.SMBIOSBIOSVersion=T70 Ver. 01.09.02"
                 + "\nGetAllHardwareInventoryPropertyValuesForClass:\n  PC BIOS.SerialNumber=SN0002, PC BIOS.SMBIOSBIOSVersion=T70 Ver. 01.09.02", Run("hwvalues \"PC BIOS\" 16777221"));
+            // A device without inventory rows shows no values, not the previous device's
+            Assert.Equal("GetSingleHardwareInventoryPropertyValuesForClass: PC BIOS.SerialNumber=, PC BIOS.SMBIOSBIOSVersion=\nGetAllHardwareInventoryPropertyValuesForClass:", Run("hwvalues \"PC BIOS\" 16777299"));
             Assert.EndsWith("Physical Memory.Capacity=32768", Run("hwvalues \"Physical Memory\" 16777222"));
             Assert.Equal("GetHardwareInventoryPropertyValue: S22 Ver. 02.03.00", Run("hwvalue SMS_G_System_PC_BIOS SMBIOSBIOSVersion 16777222"));
             // The sanitization class comes from the embedded MOF that Initialise imports
