@@ -35,8 +35,8 @@ namespace IXVEVO.Server.LANRAVAN.SDK
         public BIOSConfigUtilityAction(string stepName, string stepDescription, string biosPassword, Dictionary<string, string> biosSettings, IResultObject conditions, bool stepEnabled = true) : base(stepName, stepDescription)
         {
             lanravanCore = LANRAVANCore.GetInstance(null);
-            packageManagement = new LANRAVANAppManagement(connection);
             connection = lanravanCore.lanravanSCCM.GetConnectionObject();
+            packageManagement = new LANRAVANAppManagement(connection);
 
             Name = stepName;
             BIOSPassword = biosPassword;
@@ -174,7 +174,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                             commandSw.Write(sStepScript);
                         }
                     }
-                    fs.Close();
+                    if (fs != null)
+                    {
+                        fs.Close();
+                    }
                 }
             }
 
@@ -237,6 +240,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                     IResultObject cmdLineActionObject = cmdLineAction.SetCommandLineStep();
                     if (cmdLineActionObject == null)
                     {
+                        matchingBCUPackage.Dispose();
                         return null;
                     }
                     BiosConfigUtilitySteps.Add(cmdLineActionObject);
@@ -249,6 +253,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                matchingBCUPackage.Dispose();
                 return null;
             }
         }

@@ -127,7 +127,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                             commandSw.Write(sStepScript);
                         }
                     }
-                    fs.Close();
+                    if (fs != null)
+                    {
+                        fs.Close();
+                    }
                 }
 
                 string hashValue = IXVEVO.Server.LANRAVAN.Common.Utils.GetMD5Hash(tempFilepath);
