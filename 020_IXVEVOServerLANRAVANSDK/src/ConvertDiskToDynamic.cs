@@ -6,7 +6,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class ConvertDiskToDynamic : TaskSequenceAction
     {
         public IResultObject obj;
-        static ConnectionManagerBase connection;
+        ConnectionManagerBase connection;
 
         public ConvertDiskToDynamic(ConnectionManagerBase con, string name, string description, int diskIndex)
             :base(name,description)

@@ -6,7 +6,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class DisableBitlocker : TaskSequenceAction
     {
         IResultObject obj;
-        static ConnectionManagerBase connection;
+        ConnectionManagerBase connection;
 
         public DisableBitlocker(ConnectionManagerBase con, string name, string description)
             :base(name,description)

@@ -7,7 +7,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class EnableBitlocker : TaskSequenceAction
     {
         IResultObject ebObject;
-        static ConnectionManagerBase connection;
+        ConnectionManagerBase connection;
 
         public EnableBitlocker(ConnectionManagerBase con, string name, string description)
             :base(name,description)

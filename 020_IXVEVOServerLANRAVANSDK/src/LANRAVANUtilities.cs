@@ -324,7 +324,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class TaskSequenceCondition
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		public List<IResultObject> Expressions;
 
@@ -385,7 +385,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class IfConditionExpression
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		private IResultObject conditionExpression;
 
@@ -438,7 +438,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class TaskSequenceVariable
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		private IResultObject tsVariable;
 
@@ -472,7 +472,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class TaskSequenceWMIQueryExpression
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		private IResultObject queryObject;
 
@@ -502,7 +502,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class TaskSequenceRegistryExpression
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		private IResultObject registryObject;
 
@@ -549,7 +549,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class TaskSequenceFileProperties
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		private IResultObject fileObject;
 
@@ -591,7 +591,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class TaskSequenceFolderConditionExpression
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		private IResultObject folderObject;
 
@@ -626,7 +626,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
 	public class TaskSequenceSoftwareConditionExpression
 	{
-		private static ConnectionManagerBase connection;
+		private ConnectionManagerBase connection;
 
 		private IResultObject softwareObject;
 

@@ -8,7 +8,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class PartitionDiskAction : TaskSequenceAction
     {
         public IResultObject pObj;
-        static ConnectionManagerBase connection = null;
+        ConnectionManagerBase connection = null;
 
         public static string GPT = "GPT";
 

@@ -6,7 +6,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 {
     public class PartitionSettings
     {
-        static ConnectionManagerBase connection = null;
+        ConnectionManagerBase connection = null;
         IResultObject partitionObject;
 
         public PartitionSettings(ConnectionManagerBase con)

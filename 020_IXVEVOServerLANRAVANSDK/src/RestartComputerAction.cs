@@ -6,7 +6,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class RestartComputerAction : TaskSequenceAction
     {
        IResultObject ro;
-       static ConnectionManagerBase connection;
+       ConnectionManagerBase connection;
         public RestartComputerAction(ConnectionManagerBase con, string name, string description, string message)
             :base(name,description)
         {

@@ -7,12 +7,12 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class TaskSequenceGroup : TaskSequenceAction
     {
         public IResultObject groupObject;
-        private static ConnectionManagerBase connection;
+        private ConnectionManagerBase connection;
         
         public TaskSequenceGroup(ConnectionManagerBase con, string name, string description, List<IResultObject> steps)
             :base(name,description)
         {
-            TaskSequenceGroup.connection = con;
+            this.connection = con;
             base.Name = name;
             base.Description = description;
             if (steps == null)
