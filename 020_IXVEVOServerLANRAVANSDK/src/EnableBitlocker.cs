@@ -75,6 +75,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 {
                     StartupKeyDrive = null;
                 }
+
+                if (Mode.Equals(RecoveryPasswordMode.TPMAndPIN))
+                {
+                    ebObject["PIN"].StringValue = PIN;
+                }
             }
 
             ebObject["Timeout"].IntegerValue = Timeout;

@@ -174,6 +174,15 @@ namespace LANRAVAN.Tests
         }
 
         [Fact]
+        public void AnEnableBitLockerStepForTpmAndPinCarriesThePin()
+        {
+            ConnectionManagerBase connection = Core.lanravanSCCM.GetConnectionObject();
+            IXVEVO.Server.LANRAVAN.SDK.EnableBitlocker step = new IXVEVO.Server.LANRAVAN.SDK.EnableBitlocker(connection, "BitLocker", "Enable BitLocker")
+                { Mode = IXVEVO.Server.LANRAVAN.SDK.RecoveryPasswordMode.TPMAndPIN, PIN = "135790" };
+            Assert.Equal("135790", new IXVEVO.Server.LANRAVAN.SDK.LANRAVANTaskSequence(connection).CreateEnableBitlockerStep(step)["PIN"].StringValue);
+        }
+
+        [Fact]
         public void AdvertiseTaskSequenceOffersItToTheCollection()
         {
             string name = NewName();
