@@ -103,6 +103,15 @@ namespace LANRAVAN.Tests
         }
 
         [Fact]
+        public void ARecoveryImageKeyThatHoldsNoRsaModulusFailsThePolicy()
+        {
+            string key = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pem");
+            File.WriteAllText(key, "-----BEGIN RSA PUBLIC KEY-----\nAAAA\n-----END RSA PUBLIC KEY-----\n");
+            Assert.Equal("CreatePolicy: FAILED_TO_CREATE_POLICY", Run("create PLATFORM_RECOVERY_POLICY \"" + NewName() + "\" PlatformRecovery=Enable withPasswordPlainText=pw "
+                + "RecoveryImageLocation=PRRecoveryImageLocation.CUSTOM CustomKeyForRecoveryPath=" + key + " CustomRecoveryLocation=http://re.lab.example/image"));
+        }
+
+        [Fact]
         public void ModifyPolicyReplacesTheSettingsOfTheSameItem()
         {
             string baseline = NewName();

@@ -35,10 +35,15 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
 
                     Buffer.BlockCopy(keyBuffer, 9, data, 0, data.Length);
                 }
+                else
+                {
+                    throw new FormatException("RSA public key header or footer not found.");
+                }
             }
             catch (Exception)
             {
-                // do nothing
+                // pass the error on to the caller
+                throw;
             }
 
             return data;
