@@ -65,6 +65,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             {
                 modelName = queryResult["ModelName"].StringValue;
             }
+            if (modelName == null)
+            {
+                return;
+            }
             lanravanCore.DeployApplication(modelName, "All Systems");
             ro = connection.CreateEmbeddedObjectInstance("SMS_TaskSequence_InstallApplicationAction");
             ro["ApplicationName"].StringValue = modelName;
