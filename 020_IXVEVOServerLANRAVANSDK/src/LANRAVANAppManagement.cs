@@ -167,14 +167,17 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 
                     foreach (IResultObject res in resources)
                     {
-                        packageAssign["ServerNALPath"].StringValue = res["NALPath"].StringValue;
-                        packageAssign["SiteCode"].StringValue = res["SiteCode"].StringValue;
+                        IResultObject pointAssign = connection.CreateInstance("SMS_DistributionPoint");
+                        pointAssign["PackageID"].StringValue = existingPackageID;
+                        pointAssign["ServerNALPath"].StringValue = res["NALPath"].StringValue;
+                        pointAssign["SiteCode"].StringValue = res["SiteCode"].StringValue;
+                        pointAssign.Put();
                         
 
 
                     }
 
-                    packageAssign.Put();
+                    // each resource row of this point is saved in the loop above
 
                 }
 
