@@ -445,7 +445,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             try
             {
                 P21Utils p21Utils = new P21Utils(lanravanSCCM);
-                LANRAVANResult lanravanResult = p21Utils.StoreP21Certificate(p21CertKey, filePath, new SecureString());
+                LANRAVANResult lanravanResult = p21Utils.StoreP21Certificate(p21CertKey, filePath, password);
                 if (lanravanResult != LANRAVANResult.SUCCESS)
                 {
                     return lanravanResult;
