@@ -111,8 +111,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 taskSequence = connection.CreateInstance("SMS_TaskSequence");
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                log.Error("Could not create task sequence: " + e.Message);
+                taskSequence = null;
             }
             return taskSequence;
 
@@ -203,6 +205,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             string query = String.Format(@"SELECT * FROM SMS_TaskSequencePackageReference WHERE PackageID='{0}'", EscapeWqlValue(taskSequencepackageID));
             IResultObject dpobjects = lanravanCore.lanravanSCCM.RunQuery(query);
             Int32 count = 0;
+            bool allDistributed = true;
             foreach (IResultObject dpobject in dpobjects)
             {
                 string rPackageID = dpobject["RefPackageID"].StringValue;
@@ -233,9 +236,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 {
                     log.Error("Failed to create package. Error: " + e.Message);
                     count = 0;
+                    allDistributed = false;
                 }
             }
-            if(count > 0)
+            if(count > 0 && allDistributed)
             {
                 return true;
             } else {
