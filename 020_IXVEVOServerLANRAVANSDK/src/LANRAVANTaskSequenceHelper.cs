@@ -9,7 +9,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     [Obsolete("This class is now Depricated.")]
     public class LANRAVANTaskSequenceHelper
     {
-        static ILogger log;
+        static ILogger log = LogService.GetInstance();
         LANRAVANCore lanravanCore;
         ConnectionManagerBase connection;
 
@@ -71,8 +71,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 string query = "select * from SMS_TaskSequencePackage";
                 ro = lanravanCore.lanravanSCCM.RunQuery(query);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                log.Error(e.Message);
                 return null;
             }
             return ro;
