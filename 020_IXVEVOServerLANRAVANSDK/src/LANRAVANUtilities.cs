@@ -202,8 +202,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 					packageObj.Dispose();
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				log.Error(ex.Message, "SetPackageIDForStep");
+				throw;
 			}
 		}
 
