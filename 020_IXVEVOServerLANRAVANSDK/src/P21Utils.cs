@@ -93,6 +93,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 return LANRAVANResult.FAILED;
             }
 
+            if (modulus == null)
+            {
+                return LANRAVANResult.FAILED;
+            }
+
             ReverseByteArray(ref modulus);
             return LANRAVANResult.SUCCESS;
         }
@@ -118,7 +123,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             try
             {
                 /* From the stored certificate, construct the certificate object for Signing purpose */
-                var base64Cert = new X509Certificate2(storedCertificateBytes);
+                var base64Cert = new X509Certificate2(storedCertificateBytes, (string)null, X509KeyStorageFlags.Exportable);
 
                 /* Construct the RSCCryptoServiceProvider and import the private key from the .pfx file */
                 var privateKey = new RSACryptoServiceProvider();
