@@ -110,11 +110,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             // built and the counter is not advanced.
             bool bIsUnmanagedCall = IsPluginUnmanaged(pluginPropertiesDictionary);
 
-            // An empty GUID gets a fresh one, while a GUID already stored in the dictionary is
-            // kept as it is.
+            // An empty GUID takes the one already stored in the dictionary, or else a fresh one.
             if (policyGUID == "")
             {
-                policyGUID = Guid.NewGuid().ToString();
+                policyGUID = pluginPropertiesDictionary.ContainsKey("PolicyGUID") ? Convert.ToString(pluginPropertiesDictionary["PolicyGUID"]) : Guid.NewGuid().ToString();
             }
 
             // The version passed in is the previous one: "" becomes "1" and "3" becomes "4".
@@ -346,9 +345,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             string data = Convert.ToBase64String(dataBlob);
             byte[] signedData;
             P21Utils p21Utils = new P21Utils(m_MIKSCCM);
-            // The result of the signing call is not checked; signedData comes from the out
-            // parameter.
-            p21Utils.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+            rc = p21Utils.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+            if (rc != LANRAVANResult.SUCCESS)
+            {
+                return rc;
+            }
             string sign = Convert.ToBase64String(signedData);
 
             // The name and parameter order written here form the exec XML that the remediation
@@ -384,7 +385,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             P21Utils p21Utils = new P21Utils(m_MIKSCCM);
             // Only infoBlob is signed, and it contains the SHA-256 digest of the compressed
             // manifest, so the manifest is covered through that digest.
-            p21Utils.SignP21Data(P21Data.sP21CertificateSKKey, infoBlob, out signedData);
+            rc = p21Utils.SignP21Data(P21Data.sP21CertificateSKKey, infoBlob, out signedData);
+            if (rc != LANRAVANResult.SUCCESS)
+            {
+                return rc;
+            }
             string sign = Convert.ToBase64String(signedData);
 
             string execMethod = "set-hep-configure";

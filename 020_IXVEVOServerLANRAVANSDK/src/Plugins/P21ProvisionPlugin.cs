@@ -97,7 +97,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             // one passed in, e.g. "3" becomes "4"; a non-numeric version makes int.Parse throw.
             if (policyGUID == "")
             {
-                policyGUID = Guid.NewGuid().ToString();
+                policyGUID = pluginPropertiesDictionary.ContainsKey("PolicyGUID") ? Convert.ToString(pluginPropertiesDictionary["PolicyGUID"]) : Guid.NewGuid().ToString();
             }
             if (policyVersion == "")
             {
@@ -310,7 +310,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             byte[] signature;
             // The signature covers exactly the same bytes as the "data" parameter, so the blob
             // must not be changed after this call.
-            p21UtilsObj.SignP21Data(P21Data.sP21CertificateKEKey, dataBlob, out signature);
+            lanravanResult = p21UtilsObj.SignP21Data(P21Data.sP21CertificateKEKey, dataBlob, out signature);
+            if (lanravanResult != LANRAVANResult.SUCCESS)
+            {
+                return lanravanResult;
+            }
 
             string signValue = Convert.ToBase64String(signature);
 
@@ -352,7 +356,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             string dataValue = Convert.ToBase64String(dataBlob);
 
             byte[] signature;
-            p21UtilsObj.SignP21Data(P21Data.sP21CertificateKEKey, dataBlob, out signature);
+            lanravanResult = p21UtilsObj.SignP21Data(P21Data.sP21CertificateKEKey, dataBlob, out signature);
+            if (lanravanResult != LANRAVANResult.SUCCESS)
+            {
+                return lanravanResult;
+            }
 
             string signValue = Convert.ToBase64String(signature);
 

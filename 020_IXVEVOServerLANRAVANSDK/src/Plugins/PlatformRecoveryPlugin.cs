@@ -119,9 +119,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
             // if no policyGUID supplied, create a new one, else increment version
             if (policyGUID == "")
             {
-                // A new GUID is created only when none is passed in; passing the stored GUID keeps
-                // the policy identity across rebuilds.
-                policyGUID = Guid.NewGuid().ToString();
+                // A new GUID is created only when none is passed in or stored in the dictionary;
+                // passing the stored GUID keeps the policy identity across rebuilds.
+                policyGUID = pluginPropertiesDictionary.ContainsKey("PolicyGUID") ? Convert.ToString(pluginPropertiesDictionary["PolicyGUID"]) : Guid.NewGuid().ToString();
             }
             // Empty means a first build and becomes "1"; otherwise the stored version is parsed
             // and incremented, for example "3" becomes "4". A non-numeric string makes int.Parse
@@ -391,7 +391,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			string packet = Convert.ToBase64String(dataBlob);
 			P21Utils tempP21Utilities = new P21Utils(m_MIKSCCM);
 			Byte[] signedData;
-			tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			result = tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			if (result != LANRAVANResult.SUCCESS)
+			{
+				return result;
+			}
 			string signature = Convert.ToBase64String(signedData);
 
 			string instance = "set-cpr-re-data";
@@ -440,7 +444,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			string packet = Convert.ToBase64String(dataBlob);
 			P21Utils tempP21Utilities = new P21Utils(m_MIKSCCM);
 			Byte[] signedData;
-			tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			result = tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			if (result != LANRAVANResult.SUCCESS)
+			{
+				return result;
+			}
 			string signature = Convert.ToBase64String(signedData);
 
 			string instance = "set-cpr-os-data";
@@ -483,7 +491,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			string packet = Convert.ToBase64String(dataBlob);
 			P21Utils tempP21Utilities = new P21Utils(m_MIKSCCM);
 			Byte[] signedData;
-			tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			result = tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			if (result != LANRAVANResult.SUCCESS)
+			{
+				return result;
+			}
 			string signature = Convert.ToBase64String(signedData);
 
 			// Appends set-cpr-configuration with the signed 24h packet.
@@ -540,7 +552,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			string packet = Convert.ToBase64String(dataBlob);
 			P21Utils tempP21Utilities = new P21Utils(m_MIKSCCM);
 			Byte[] signedData;
-			tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			LANRAVANResult signResult = tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			if (signResult != LANRAVANResult.SUCCESS)
+			{
+				return signResult;
+			}
 			string signature = Convert.ToBase64String(signedData);
 
 			lanravanSiamXmlExec.CreateSiamExecXml(instance);
@@ -579,7 +595,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			string packet = Convert.ToBase64String(dataBlob);
 			P21Utils tempP21Utilities = new P21Utils(m_MIKSCCM);
 			Byte[] signedData;
-			tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			result = tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			if (result != LANRAVANResult.SUCCESS)
+			{
+				return result;
+			}
 			string signature = Convert.ToBase64String(signedData);
 
 			lanravanSiamXmlExec.CreateSiamExecXml(instance);
@@ -617,7 +637,11 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			string packet = Convert.ToBase64String(dataBlob);
 			P21Utils tempP21Utilities = new P21Utils(m_MIKSCCM);
 			Byte[] signedData;
-			tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			result = tempP21Utilities.SignP21Data(P21Data.sP21CertificateSKKey, dataBlob, out signedData);
+			if (result != LANRAVANResult.SUCCESS)
+			{
+				return result;
+			}
 			string signature = Convert.ToBase64String(signedData);
 
 			lanravanSiamXmlExec.CreateSiamExecXml(instance);
