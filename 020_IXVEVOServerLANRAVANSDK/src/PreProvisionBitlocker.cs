@@ -6,7 +6,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class PreProvisionBitlocker : TaskSequenceAction
     {
         public IResultObject bitObject;
-        static ConnectionManagerBase connection;
+        ConnectionManagerBase connection;
         public PreProvisionBitlocker(ConnectionManagerBase con, string name, string description)
             :base(name,description)
         {
@@ -54,7 +54,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             bitObject["DestinationLogicalDrive"].StringValue = DestinationLogicalDrive;
             bitObject["DestinationVariable"].StringValue = DestinationVariable;
 
-            if (DestinationDisk > 0 && DestinationPartition > 0)
+            if (DestinationDisk >= 0 && DestinationPartition > 0)
             {
                 bitObject["DestinationDisk"].IntegerValue = DestinationDisk;
                 bitObject["DestinationPartition"].IntegerValue = DestinationPartition;
