@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Diagnostics;
 
 namespace IXVEVO.Server.LANRAVAN.SDK
 {
@@ -30,6 +31,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             }
             catch (Exception e)
             {
+                Trace.TraceError("Failed to read modulus from certificate: " + e);
             }
             return result;
         }
