@@ -40,6 +40,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 }
                 catch (Exception e)
                 {
+                    throw new CryptographicException("Failed to parse PEM certificate.", e);
                 }
             }
             return result;
