@@ -27,9 +27,14 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                     String modulusStr = content.Substring(keyHeaderIndex + keyHeader.Length, keyFooterIndex - keyHeaderIndex - keyHeader.Length).Trim();
                     Buffer.BlockCopy(Convert.FromBase64String(modulusStr), 9, result, 0, result.Length);
                 }
+                else
+                {
+                    throw new FormatException("RSA public key header or footer not found.");
+                }
             }
             catch (Exception e)
             {
+                throw;
             }
             return result;
         }
