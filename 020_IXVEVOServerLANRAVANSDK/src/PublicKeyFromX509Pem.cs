@@ -44,6 +44,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 }
                 catch (Exception e)
                 {
+                    System.Diagnostics.Trace.TraceError("Failed to parse public key: " + e.Message);
                 }
             }
 
