@@ -22,6 +22,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             }
             catch (Exception e)
             {
+                throw;
             }
 
             switch (extension)

@@ -26,9 +26,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
                     return rsaCsp.ExportParameters(false).Modulus;
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
-                // do nothing
+                System.Diagnostics.Trace.TraceError("Failed to read modulus from certificate: " + e);
             }
             
             return szModulus;

@@ -40,9 +40,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
                         return rsaCsp.ExportParameters(false).Modulus;
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception e)
                 {
-                    // do nothing
+                    throw new System.Security.Cryptography.CryptographicException("Failed to parse PEM certificate.", e);
                 }
             }
 

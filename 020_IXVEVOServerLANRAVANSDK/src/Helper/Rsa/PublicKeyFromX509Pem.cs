@@ -35,8 +35,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
                         modulus = key.ExportParameters(false).Modulus;
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    System.Diagnostics.Trace.TraceError("Failed to parse public key: " + e.Message);
                 }
             }
             return modulus;

@@ -15,7 +15,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
                 ext = Path.GetExtension(filePath).ToLower();
             }
             catch (System.Exception)
-            {}
+            {
+                throw;
+            }
             switch (ext)
             {
                 case ".pem":
