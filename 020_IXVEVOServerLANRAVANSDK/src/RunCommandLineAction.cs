@@ -7,13 +7,13 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class RunCommandLineAction : TaskSequenceAction
     {
         public IResultObject cmdObject;
-        private static ConnectionManagerBase connection;
+        private ConnectionManagerBase connection;
 
         public RunCommandLineAction(ConnectionManagerBase con, string name, string description, string commandLine)
             :base(name,description)
         {
             this.CommandLine = commandLine;
-            RunCommandLineAction.connection = con;
+            this.connection = con;
             base.Name = name;
             base.Description = description;
             WorkingDirectory = "";
@@ -51,7 +51,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             cmdObject["Description"].StringValue = Description;
             cmdObject["CommandLine"].StringValue = CommandLine;
             cmdObject["ContinueOnError"].BooleanValue = ContinueOnError;
-            cmdObject["SuccessCodes"].StringValue = "0 3010";
+            cmdObject["SuccessCodes"].StringValue = SuccessCodes;
             //General
             cmdObject["Enabled"].BooleanValue = Enabled;
             if (Conditions != null)

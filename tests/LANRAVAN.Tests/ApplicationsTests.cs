@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using IXVEVO.Server.LANRAVAN.SDK;
 using IXVEVO.Server.LANRAVAN.SDKCore;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
@@ -154,6 +155,22 @@ namespace LANRAVAN.Tests
             Assert.Contains("\n  " + packageID + " " + name + "\n    Run tool: cmd.exe /c tool.cmd (package " + toolPackage + ")\n    Set stage: Stage=Pilot"
                 + "\n    Restart: Restarting now if Stage equals Pilot\n    Finish: \n      Bye: cmd.exe /c echo bye\n      Done: Done=1", Run("tasksequences"));
             Assert.Equal(AllPoints, DistributedTo(packageID));
+        }
+
+        [Fact]
+        public void AStepKeepsItsOwnConnectionSuccessCodesAndDisk()
+        {
+            WqlConnectionManager other = new WqlConnectionManager();
+            other.Connect("localhost");
+            RunCommandLineAction command = new RunCommandLineAction(Core.lanravanSCCM.GetConnectionObject(), "Run tool", "Run tool", "cmd.exe /c tool.cmd") { SuccessCodes = "0 1641 3010" };
+            new RunCommandLineAction(other, "Other", "Other", "cmd.exe /c other.cmd");
+            command.GetCommandLineStep();
+            Assert.Same(Core.lanravanSCCM.GetConnectionObject(), command.cmdObject.ConnectionManager);
+            Assert.Equal("0 1641 3010", command.cmdObject["SuccessCodes"].StringValue);
+
+            PreProvisionBitlocker bitlocker = new PreProvisionBitlocker(Core.lanravanSCCM.GetConnectionObject(), "Pre-provision", "Pre-provision", 0, "", 1, "", false);
+            bitlocker.GetPreProvisionBitlocker();
+            Assert.Equal(1, bitlocker.bitObject["DestinationPartition"].IntegerValue);
         }
 
         [Fact]
