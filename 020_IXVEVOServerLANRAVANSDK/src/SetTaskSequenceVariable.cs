@@ -7,7 +7,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
     public class SetTaskSequenceVariable : TaskSequenceAction
     {
         IResultObject setTSV;
-        static ConnectionManagerBase connection;
+        ConnectionManagerBase connection;
 
         public SetTaskSequenceVariable(ConnectionManagerBase con, string name, string description, string variableName, string variableValue)
             : base(name, description)
@@ -44,6 +44,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             catch (Exception)
             {
                 setTSV = null;
+                throw;
             }
         }
 
