@@ -188,6 +188,11 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
 				ComplianceSettingStatus status = ComplianceSettingStatus.ENABLE;
 				// Enables the compliance client agent for the site code that lanravanSCCM reports.
 				ReturnType returnType = myCI.EnableDisableDCMClientAgent(lanravanSCCM.GetSiteServerCode(), status);
+				if (returnType == ReturnType.ERROR)
+				{
+					log.Error("Unable to enable the compliance client agent");
+					return LANRAVANResult.FAILED_TO_ENABLE_COMPLIANCE_CLIENT_SETTINGS;
+				}
 				// The existence check, the creation and the deployment of the client settings all
 				// use this one name, so they stay tied to the same settings object.
 				string name = "LANRAVAN CI Deployment";
