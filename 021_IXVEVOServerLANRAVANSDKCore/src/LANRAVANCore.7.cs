@@ -66,13 +66,18 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                         else
                         {
                             //If audit log property exists
+                            LANRAVANResult auditLogResult;
                             if (objAuditLog.Equals("Enable"))
                             {
-                                return DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, true);
+                                auditLogResult = DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, true);
                             }
                             else
                             {
-                                return DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, false);
+                                auditLogResult = DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, false);
+                            }
+                            if (auditLogResult != LANRAVANResult.SUCCESS)
+                            {
+                                return auditLogResult;
                             }
                         }
                         break;
