@@ -120,7 +120,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             if (app == null)
                 return null;
 
-            MsiInstaller installer = new MsiInstaller();
+            ScriptInstaller installer = new ScriptInstaller();
             installer.RequiresElevatedRights = true;
             installer.InstallCommandLine = sInstallCommandLine;
             installer.DetectionMethod = DetectionMethod.Enhanced;
@@ -191,7 +191,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             }
 
             DeploymentType deploymentType = new DeploymentType(installer,
-                                                               "MSI",
+                                                               "Script",
                                                                "Native");
 
             deploymentType.Title = sAppTitle;
@@ -441,6 +441,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             }
             catch (Exception e)
             {
+                log.Error("Exception occurred", e);
                 return null;
             }
             return ret;
@@ -457,6 +458,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             }
             catch (Exception e)
             {
+                log.Error("Exception occurred", e);
                 return null;
             }
             return ret;
@@ -473,9 +475,9 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                     sCollectionNames.Add(col.PropertyList["Name"]);
                 }
             }
-            catch
+            catch (Exception e)
             {
-
+                log.Error("Exception occurred while retrieving collection names", e);
             }
             return sCollectionNames;
         }

@@ -46,12 +46,12 @@ namespace Microsoft.ConfigurationManagement.ApplicationManagement
 
     public class DeploymentType
     {
-        public DeploymentType(MsiInstaller installer, string technology, string hostType)
+        public DeploymentType(ScriptInstaller installer, string technology, string hostType)
         {
             Installer = installer;
         }
 
-        public MsiInstaller Installer { get; }
+        public ScriptInstaller Installer { get; }
         public string Title { get; set; }
         public string Description { get; set; }
     }
@@ -77,7 +77,7 @@ namespace Microsoft.ConfigurationManagement.ApplicationManagement
         DoNothing
     }
 
-    public class MsiInstaller
+    public class ScriptInstaller
     {
         public bool RequiresElevatedRights { get; set; }
         public string InstallCommandLine { get; set; }
