@@ -30,6 +30,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
         {
             log = LogService.GetInstance();
             this.lanravanSCCM = lanravanSCCM;
+            this.sConfigurationFilePath = Path.Combine(this.GetHardwareInventoryInboxPath(), sConfigurationFile);
         }
 
         public static LANRAVANHardwareInventory CreateInventory(HardwareInventoryFeatureType hardwareInventoryFeatureType, MIKSCCM lanravanSCCM)
@@ -135,14 +136,14 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                         sFileDataBck = sFileData.Remove(iStart, iEnd - iStart + this.sExtensionEndTag.Length);
                         sFileDataBck = sFileDataBck.Insert(iStart, sBeginStr);
                         sFileDataBck = sFileDataBck.Insert(iStart + sBeginStr.Length, sInsertStr);
-                        sFileDataBck = sFileDataBck.Insert(sFileDataBck.Length, sEndStr);
+                        sFileDataBck = sFileDataBck.Insert(iStart + sBeginStr.Length + sInsertStr.Length, sEndStr);
                         StreamWriter stmWrite = new StreamWriter(this.sConfigurationFilePath);
                         stmWrite.Write(sFileDataBck);
                         stmWrite.Close();
                         return true;
                     }
 
-                    i = iEnd;
+                    i = iEnd + this.sExtensionEndTag.Length;
                 }
                 else
                 {
