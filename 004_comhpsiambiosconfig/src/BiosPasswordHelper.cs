@@ -49,7 +49,7 @@ namespace com.hp.siam.biosconfig
             ManagementObjectSearcher Searcher = new ManagementObjectSearcher(Scope, Query);
             foreach (ManagementObject mo in Searcher.Get())
             {
-                m_BCUInstallLocation = mo["InstallLocation"].ToString();
+                m_BCUInstallLocation = System.Convert.ToString(mo["InstallLocation"]);
                return;
             }
         }
@@ -65,16 +65,23 @@ namespace com.hp.siam.biosconfig
                 bool ret = InvokeHPPasswordUtility(password, passwordBinFile);
                 if (!ret)
                 {
+                    File.Delete(passwordBinFile);
                     return ret;
                 }
                 Byte[] bytes;
                 bytes = ReadPasswordBinFile(passwordBinFile);
+                if (bytes.Length == 0)
+                {
+                    File.Delete(passwordBinFile);
+                    return false;
+                }
                 base64Password = System.Convert.ToBase64String(bytes);
                 if (File.Exists(passwordBinFile))
                 {
                     File.Delete(passwordBinFile);
                 }
             }
+            File.Delete(passwordBinFile);
             return true;
         }
 
@@ -94,10 +101,11 @@ namespace com.hp.siam.biosconfig
             string processArguments = string.Format("/s /p\"{0}\" /f\"{1}\"", EscapeQuotedArgument(password), EscapeQuotedArgument(passwordBinFile));
 
             int exitcounter = 0;
+            Process passwordUtilityProcess = null;
             try
             {
                 m_PasswordUtilityExited = false;
-                var passwordUtilityProcess = new Process
+                passwordUtilityProcess = new Process
                      {
                          StartInfo = { CreateNoWindow = true, FileName = binaryLocation, Arguments = processArguments },
                          EnableRaisingEvents = true
@@ -107,6 +115,7 @@ namespace com.hp.siam.biosconfig
             }
             catch (Exception e)
             {
+                passwordUtilityProcess?.Dispose();
                 State.logger.verbose(String.Format("Unable to invoke the application \"{0}\"", binaryLocation), new object[] { e });
                 return false;
             }
@@ -122,9 +131,20 @@ namespace com.hp.siam.biosconfig
             }
             if (exitcounter > 5000)
             {
+                try
+                {
+                    passwordUtilityProcess.Kill();
+                    passwordUtilityProcess.WaitForExit();
+                }
+                catch (Exception)
+                {
+                    // the process may have exited already
+                }
+                passwordUtilityProcess.Dispose();
                 return false;
             }
 
+            passwordUtilityProcess.Dispose();
             return true;
         }
 

@@ -75,7 +75,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             ManagementObjectSearcher ms = new ManagementObjectSearcher(managementScope, objectQuery);
             foreach (ManagementObject mo in ms.Get())
             {
-                m_BCUInstallLocation = mo["InstallLocation"].ToString();
+                m_BCUInstallLocation = Convert.ToString(mo["InstallLocation"]);
                 break;
             }
         }
@@ -93,12 +93,22 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 LANRAVANResult result = InvokeHPPasswordUtility(password, passwordBinFile);
                 if (result != LANRAVANResult.SUCCESS) // Failed to invoke the Utility
                 {
+                    if (File.Exists(passwordBinFile))
+                    {
+                        File.Delete(passwordBinFile);
+                    }
                     return result;
                 }
                 else
                 {
                     // read Password.bin file
                     byte[] passwordBytes = ReadPasswordBinFile(passwordBinFile);
+                    if (passwordBytes.Length == 0)
+                    {
+                        File.Delete(passwordBinFile);
+                        log.Error("Password utility did not produce a password file");
+                        return LANRAVANResult.FAILED;
+                    }
                     // encode password to base64 encoding
                     base64Password = Convert.ToBase64String(passwordBytes);
 
@@ -107,6 +117,10 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                         File.Delete(passwordBinFile); // delete the password.bin file
                     }
                 }
+            }
+            if (File.Exists(passwordBinFile))
+            {
+                File.Delete(passwordBinFile);
             }
             return LANRAVANResult.SUCCESS;
         }
@@ -215,11 +229,12 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
 
             // construct parameters for HPQPswd.exe
             string utilityParameter = String.Format("/s /p\"{0}\" /f\"{1}\"", escapedPassword, passwordBinFile);
+            Process myProcess = null;
             try
             {
                 // invoke HPQPswd application with parameters
                 m_PasswordUtilityExited = false;
-                Process myProcess = new Process();
+                myProcess = new Process();
                 myProcess.StartInfo.CreateNoWindow = true;
                 myProcess.StartInfo.FileName = passwordUtility;
                 myProcess.StartInfo.Arguments = utilityParameter;
@@ -229,6 +244,10 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             }
             catch (Exception e)
             {
+                if (myProcess != null)
+                {
+                    myProcess.Dispose();
+                }
                 log.Error(String.Format("Unable to invoke the application \"{0}\"", passwordUtility), e);
                 return LANRAVANResult.UNABLE_TO_INVOKE_PASSWORD_UTILITY;
             }
@@ -248,9 +267,20 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             if (count > 5000)
             {
                 log.Error("Timeout occurred while creating password");
+                try
+                {
+                    myProcess.Kill();
+                    myProcess.WaitForExit();
+                }
+                catch (Exception)
+                {
+                    // process may have exited already
+                }
+                myProcess.Dispose();
                 return LANRAVANResult.TIMEOUT_OCCURRED_WHILE_CREATING_PASSWORD;
             }
 
+            myProcess.Dispose();
             return LANRAVANResult.SUCCESS;
 
         }
