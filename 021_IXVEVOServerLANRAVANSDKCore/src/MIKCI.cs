@@ -153,6 +153,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             catch (Exception ex)
             {
                 log.Error("Exception occurred", ex, "CreateSettingAndComplianceRule");
+                throw;
             }
         }
 
@@ -170,7 +171,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 ciComplianceRule = ciWQLProperty.ciComplianceRule;
                 settingReference = new SettingReference(configurationItem.AuthoringScopeId, configurationItem.LogicalName,
                 configurationItem.Version, setting.LogicalName, Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.DataType.String,
-                ConfigurationItemSettingSourceType.RegistryQueryScriptSetting, true);
+                ConfigurationItemSettingSourceType.WqlQuery, true);
             }
             else if (ciPropertyType.Name.Equals("ScriptCISetting"))
             {
@@ -457,11 +458,19 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             CustomCollection<Rule> rules = configurationItem.Rules;
             rules.Clear();
             simpleSettings.Clear();
-            foreach (KeyValuePair<string, object> settingPair in lanravanPlugin.ciPropertiesDictionary)
+            try
             {
-                CreateSettingAndComplianceRule(ref configurationItem, settingPair);
+                foreach (KeyValuePair<string, object> settingPair in lanravanPlugin.ciPropertiesDictionary)
+                {
+                    CreateSettingAndComplianceRule(ref configurationItem, settingPair);
+                }
+                connection.StoreNewItem(configurationItem);
             }
-            connection.StoreNewItem(configurationItem);
+            catch (Exception ex)
+            {
+                log.Error("Exception occurred", ex, "ModifyPolicy");
+                ret = IXVEVO.Server.LANRAVAN.Common.ReturnType.UNEXPECTED_ERROR;
+            }
 
             if (ret == IXVEVO.Server.LANRAVAN.Common.ReturnType.UNEXPECTED_ERROR)
             {

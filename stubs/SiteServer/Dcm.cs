@@ -119,7 +119,8 @@ namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement
     {
         Registry,
         RegistryQueryScriptSetting,
-        CustomScript
+        CustomScript,
+        WqlQuery
     }
 
     public enum ConfigurationItemSettingMethodType
