@@ -89,7 +89,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    configurationItemName,
+                    configurationItemName.Replace("'", "''"),
                     isManaged ? EscapeQuotes(payload) : "",
                     isManaged ? "1" : "0"
                 };
@@ -133,7 +133,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    configurationItemName,
+                    configurationItemName.Replace("'", "''"),
                     isManaged ? EscapeQuotes(payload) : "",
                     isManaged ? "1" : "0"
                 };
@@ -294,7 +294,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     sPropertyName,
@@ -317,8 +317,9 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 psGenerateDiscoveryContent = string.Format(scriptContent, lanravanDiscoveryContextData);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log.Error(ex.Message);
                 return null;
             }
             return psGenerateDiscoveryContent;
@@ -359,7 +360,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     sPropertyName,
@@ -380,8 +381,9 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 // Create the complete Powershell DiscoveryScript with filling details.
                 psGenerateDiscoveryContent = string.Format(scriptContent, lanravanDiscoveryContextData);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log.Error(ex.Message);
                 return null;
             }
 
@@ -426,7 +428,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     providerInfo.sProviderMethodName,
@@ -500,7 +502,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     providerInfo.sProviderMethodName,
@@ -566,7 +568,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     providerInfo.sProviderMethodName,
@@ -631,7 +633,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     providerInfo.sProviderMethodName,
@@ -693,10 +695,10 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 sConfigurationItemName = ConfirmToFolderNameConventions(sConfigurationItemName);
                 var logFolder = GetClientLogFolder(sConfigurationItemName);
                 List<string> filesInputList = (List<string>)sPropertyValue;
-                if (filesInputList == null) return "Write - Output \"0\"\r\n[System.Environment]::Exit(0)";
+                if (filesInputList == null) return "Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
                 if (filesInputList.Count == 0)
                 {
-                    return "Write - Output \"0\"\r\n[System.Environment]::Exit(0)";
+                    return "Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
                 }
                 StringBuilder strBuilder = new StringBuilder();
                 StringBuilder strBuilderencoded = new StringBuilder();
@@ -710,7 +712,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 foreach (string filePathstr in filesInputList)
                 {
                     string filePath = filePathstr;
-                    if (filePath.Last() == '\\')
+                    if (filePath.EndsWith("\\", StringComparison.Ordinal))
                     {
                         filePath = filePath.Remove(filePath.Length - 1);
                     }
@@ -729,7 +731,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     providerInfo.sProviderMethodName,
@@ -799,7 +801,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
                 var lanravanDiscoveryContextData = new object[]
                 {
                     logFolder,
-                    sConfigurationItemName,
+                    sConfigurationItemName.Replace("'", "''"),
                     providerInfo.sProviderNamespace,
                     providerInfo.sProviderClassName,
                     sPropertyValue,
@@ -840,11 +842,11 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
 
             if (m_sPluginLogFolder.Contains("$Env:"))
             {
-                location = m_sPluginLogFolder + " + '\\" + sConfigurationItemName + "'";
+                location = m_sPluginLogFolder + " + '\\" + sConfigurationItemName.Replace("'", "''") + "'";
             }
             else
             {
-                location = m_sPluginLogFolder + "'\\" + sConfigurationItemName + "'";
+                location = "'" + m_sPluginLogFolder + "\\" + sConfigurationItemName.Replace("'", "''") + "'";
             }
 
             return location;

@@ -86,6 +86,17 @@ namespace LANRAVAN.Tests
         }
 
         [Fact]
+        public void AnApostropheInTheBaselineNameIsQuotedInThePoliciesScripts()
+        {
+            string baseline = "Bob's " + NewName();
+            Assert.Equal("CreatePolicy: SUCCESS", Run("create AUDIO_POLICY \"" + baseline + "\" MicMute=Enable"));
+
+            ScriptSetting setting = Item("AUDIO_POLICY", baseline).Settings.ChildSimpleSettings.OfType<ScriptSetting>().Single(s => s.Name == "MicMute");
+            Assert.Contains("'\\Bob''s ", setting.DiscoveryScript.Script);
+            Assert.DoesNotContain("Bob's", setting.DiscoveryScript.Script + setting.RemediationScript.Script);
+        }
+
+        [Fact]
         public void ProvisionPacketIsTheCounterAndModulusSignedWithTheStoredKey()
         {
             string baseline = NewName();
