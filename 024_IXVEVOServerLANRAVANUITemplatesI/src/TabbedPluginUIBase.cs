@@ -172,7 +172,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
         protected virtual void PopulatePluginDictionaryFromUI()
         {
             // The first page that throws stops the loop. Pages after it are not copied, and the
-            // failure is only logged, so callers still receive the partly updated manager.
+            // failure is logged and rethrown, so callers never receive a partly updated manager.
             try
             {
                 //for each of the page, get the ITabbedPluginPage
@@ -203,6 +203,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
                 LogService.GetInstance().Error(
                     String.Format("Failed to load {0} policy data from UI.", this.PluginTitle),
                     ex);
+                throw;
             }
         }
 

@@ -155,6 +155,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
             {
                 LogService.GetInstance().Error(
                     String.Format("Failed to load {0} policy data from UI.", this.PluginTitle), ex);
+                throw;
             }
         }
 
