@@ -304,7 +304,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
 				element["watchStatus"] = watchStatus.ToString();
 				element["description"] = description;
 				element.ManifestXml.Descendants("path").FirstOrDefault().Value = path;
-				element.ManifestXml.Descendants("path").Attributes().FirstOrDefault(a => a.Name.ToString() == "publisher").Value = publisher;
+				element.ManifestXml.Descendants("path").FirstOrDefault().SetAttributeValue("publisher", publisher);
 				element.ManifestXml.Descendants("exe").Attributes().FirstOrDefault(a => a.Name.ToString() == "name").Value = path.Substring(path.LastIndexOf("\\") + 1);
 			}
 			else
@@ -395,7 +395,7 @@ namespace IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces
 					new XAttribute("description", description),
 					new XElement("exe",
 						new XAttribute("name", path.Substring(path.LastIndexOf("\\", StringComparison.Ordinal) + 1)),
-						new XElement("path", new XAttribute("publisher", publisher)) { Value = path }
+						new XElement("path", publisher != null ? new XAttribute("publisher", publisher) : null) { Value = path }
 					)
 				)
 			);

@@ -86,6 +86,12 @@ namespace LANRAVAN.Tests
                 Assert.Contains("group Custom (9999)\n    11111111-2222-3333-4444-555555555555 Tool 2 watchStatus=0 path=C:\\Tools\\tool2.exe publisher=Other", updated);
                 Assert.Single(updated.Split('\n').Where(line => line.Contains("11111111-2222-3333-4444-555555555555")));
                 Assert.Contains("name=\"tool2.exe\"", File.ReadAllText(file));
+
+                var manifest = IXVEVO.Server.LANRAVAN.UI.Templates.Interfaces.XMLHelper.LoadObjectFromFile(file);
+                manifest.UpdateAddCustomWatchItem(Guid.Parse("11111111-2222-3333-4444-555555555555"), "Tool 3", null, "C:\\Tools\\tool3.exe", 1);
+                manifest.UpdateAddCustomWatchItem(Guid.Parse("22222222-2222-3333-4444-555555555555"), "Tool 4", null, "C:\\Tools\\tool4.exe", 1);
+                Assert.DoesNotContain("publisher=\"Other\"", manifest.ToString());
+                Assert.Contains("22222222-2222-3333-4444-555555555555", manifest.ToString());
             }
             finally
             {
