@@ -393,7 +393,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
                         isTertiarySelected = true;
                     }
 
-                    if (isPrimarySelected && isSecondarySelected)
+                    if (isPrimarySelected && (isSecondarySelected || isTertiarySelected))
                     {
                         string primaryOrFingerPrint;
                         string secondaryOrFingerPrint;
@@ -403,10 +403,10 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
                         string tempFactorDeclarationName;
                         if (factorDefinitionAndDeclarationMapping.TryGetValue(primaryOrFingerPrint, out tempFactorDeclarationName)) { primaryOrFingerPrint = tempFactorDeclarationName; }
 
-                        if (!uiFactorMapping.TryGetValue(credentialTuple.Secondary, out secondaryOrFingerPrint)) { continue; }
+                        if (!uiFactorMapping.TryGetValue(isSecondarySelected ? credentialTuple.Secondary : credentialTuple.Tertiary, out secondaryOrFingerPrint)) { continue; }
                         if (factorDefinitionAndDeclarationMapping.TryGetValue(secondaryOrFingerPrint, out tempFactorDeclarationName)) { secondaryOrFingerPrint = tempFactorDeclarationName; }
 
-                        if (isTertiarySelected)
+                        if (isTertiarySelected && isSecondarySelected)
                         {
                             if (!uiFactorMapping.TryGetValue(credentialTuple.Tertiary, out tertiaryOrFingerPrint)) { continue; }
                             if (factorDefinitionAndDeclarationMapping.TryGetValue(tertiaryOrFingerPrint, out tempFactorDeclarationName)) { tertiaryOrFingerPrint = tempFactorDeclarationName; }
