@@ -31,7 +31,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
 
         public bool DAMCheckboxVisible
         {
-            set { enableDAMCB.Visibility = Visibility.Visible; }
+            set { enableDAMCB.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
         }
         #endregion
         #endregion
