@@ -133,7 +133,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
         {
             textBox.Visibility = Visibility.Hidden;
             passwordBox.Visibility = Visibility.Visible;
-            textBox.Focus();
+            passwordBox.Focus();
         }
         #endregion
 
