@@ -122,7 +122,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
         }
         /// <summary>
         /// Rebuilds both lists for the current Intel Authenticate setting, then returns the
-        /// auxiliary entries that do not appear in the primary list.
+        /// primary entries that do not appear in the auxiliary list.
         /// </summary>
         public override void GetRemovedCredentials(string selectedCredntial, out List<string> newlyAddedCreds)
         {
@@ -132,9 +132,9 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
             List<string> availableListClone = new List<string>();
 
 
-            foreach (string listEntity in winLoginPolicyAuxiliaryCredentialsList)
+            foreach (string listEntity in winLoginPolicyPrimaryCredentialsList)
             {
-                if (!winLoginPolicyPrimaryCredentialsList.Contains(listEntity))
+                if (!winLoginPolicyAuxiliaryCredentialsList.Contains(listEntity))
                 {
                     newlyAddedCreds.Add(listEntity);
                 }
