@@ -39,7 +39,7 @@ namespace IXVEVO.ManageabilityData
             new ReleaseInfo { Id = ReleaseId.RS4, Version = "1803",  VersionDisplay = "1803",    Build = "17134" },
             new ReleaseInfo { Id = ReleaseId.RS5, Version = "1809",  VersionDisplay = "1809",    Build = "17763" },
             new ReleaseInfo { Id = ReleaseId.RS6, Version = "1903",  VersionDisplay = "1903",    Build = "18362" },
-            new ReleaseInfo { Id = ReleaseId.RS7, Version = "1909",  VersionDisplay = "1909",    Build = "18362" },
+            new ReleaseInfo { Id = ReleaseId.RS7, Version = "1909",  VersionDisplay = "1909",    Build = "18363" },
             new ReleaseInfo { Id = ReleaseId.R20H1, Version = "2004",  VersionDisplay = "2004",    Build = "19041" },
             new ReleaseInfo { Id = ReleaseId.R20H2, Version = "2009",  VersionDisplay = "2009",    Build = "19042" },
             new ReleaseInfo { Id = ReleaseId.R21H1, Version = "21H1",  VersionDisplay = "21H1",    Build = "19043" },
@@ -115,7 +115,7 @@ namespace IXVEVO.ManageabilityData
                 string verBuild = null;
 
                 // Releases are searched in table order and the first version found near "Windows"
-                // wins, e.g. "1909" gives build 18362.
+                // wins, e.g. "1909" gives build 18363.
                 foreach (var relInfo in Releases)
                 {
                     int i = Array.FindIndex(descWords, s => string.CompareOrdinal(s, relInfo.Version) == 0);

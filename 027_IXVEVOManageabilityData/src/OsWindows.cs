@@ -224,7 +224,7 @@ namespace IXVEVO.ManageabilityData
         public static OsWindows Win10Rs5 { get; } = new OsWin10(17763, 1809, false);
         public static OsWindows Win10Rs5IoT { get; } = new OsWin10(17763, 1809, true);
         public static OsWindows Win10Rs6 { get; } = new OsWin10(18362, 1903, false);
-        public static OsWindows Win10Rs7 { get; } = new OsWin10(18362, 1909, false);
+        public static OsWindows Win10Rs7 { get; } = new OsWin10(18363, 1909, false);
         public static OsWindows Win10R20h1 { get; } = new OsWin10(19041, 2004, false);
         public static OsWindows Win10R20h2 { get; } = new OsWin10(19042, 2009, false);
         public static OsWindows Win10R21h1 { get; } = new OsWin10(19042, 2103, false);
