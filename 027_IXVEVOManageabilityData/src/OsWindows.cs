@@ -101,7 +101,7 @@ namespace IXVEVO.ManageabilityData
                         }
                     }
 
-                    if (bitnessIdx > 0)
+                    if (bitnessIdx >= 0)
                         bitnessValue = words[bitnessIdx].Contains(Architecture32) ? " (32-bit)" : " (64-bit)";
 
                     var res10 = OsWin10.ParseDescriptions(words, startIdx, bitnessIdx);
