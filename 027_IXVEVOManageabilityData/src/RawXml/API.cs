@@ -775,22 +775,41 @@ namespace IXVEVO.ManageabilityData.KnowledgeBase
         {
             get
             {
-                return SubTypeAsEnum.ToString();
+                return SubTypeName(SubTypeAsEnum);
             }
             set
             {
-                // Enum.Parse matches member names, not the XmlEnum names, so a spaced value such
-                // as "IXVEVO Thunderbolt 3 Dock" becomes Unknown. The getter writes the member
-                // name (HPThunderbolt3Dock) rather than the spaced form.
+                // The XmlEnum names are matched first, then member names, so a spaced value such
+                // as "IXVEVO Thunderbolt 3 Dock" keeps its member. The getter writes the XmlEnum
+                // name back.
                 try
                 {
-                    SubTypeAsEnum = (FirmwareSubType)Enum.Parse(typeof(FirmwareSubType), value);
+                    SubTypeAsEnum = ParseSubType(value);
                 }
                 catch
                 {
                     SubTypeAsEnum = FirmwareSubType.Unknown;
                 }
             }
+        }
+
+        private static FirmwareSubType ParseSubType(string value)
+        {
+            foreach (FirmwareSubType subType in Enum.GetValues(typeof(FirmwareSubType)))
+            {
+                if (SubTypeName(subType) == value)
+                {
+                    return subType;
+                }
+            }
+            return (FirmwareSubType)Enum.Parse(typeof(FirmwareSubType), value);
+        }
+
+        private static string SubTypeName(FirmwareSubType subType)
+        {
+            var field = typeof(FirmwareSubType).GetField(subType.ToString());
+            var attr = field == null ? null : (XmlEnumAttribute)Attribute.GetCustomAttribute(field, typeof(XmlEnumAttribute));
+            return attr != null ? attr.Name : subType.ToString();
         }
 
         public string ModelId;
