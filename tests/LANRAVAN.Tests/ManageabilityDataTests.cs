@@ -44,6 +44,7 @@ namespace LANRAVAN.Tests
             Assert.Equal(1234UL, bios.Size);
             Assert.Equal(2021, bios.DateReleased.Year);
             Assert.Equal(UpdateInfo.ContentType.Uwp, bios.ContentTypes);
+            Assert.Equal(System.DateTime.MinValue, Update("sp99005", "IXVEVO System BIOS Update", "BIOS", "<DateReleased>2021-13-04</DateReleased>").DateReleased);
 
             var firmware = Update("sp99002", "Network Firmware", "Firmware - Network");
             var pack = Update("sp99003", "Windows 10 Driver Pack", "Manageability - Driver Pack");
@@ -52,6 +53,12 @@ namespace LANRAVAN.Tests
             Assert.True(pack.IsDriverPack());
             Assert.False(Update("sp99004", "WinPE 10 Driver Pack", "Manageability - Driver Pack").IsDriverPack());
             Assert.Same(firmware, new IUpdateInfo[] { bios, firmware, pack }.Filter("SP99002"));
+        }
+
+        [Fact]
+        public void OsDescriptionGivesTheReleaseBuildAndBitness()
+        {
+            Assert.Equal(new[] { "10.0.18363 (64-bit)" }, OsWindows.ParseDescriptions(new[] { "(64-bit) Windows 10 1909" }));
         }
 
         [Fact]

@@ -83,7 +83,14 @@ namespace IXVEVO.ManageabilityData.RawXml
                 var dmy = _dateReleasedStr.Split('-');
                 if (dmy.Length == 3 && Int32.TryParse(dmy[0], out var y) && Int32.TryParse(dmy[1], out var m) && Int32.TryParse(dmy[2], out var d))
                 {
-                    DateReleased = new DateTime(y, m, d);
+                    try
+                    {
+                        DateReleased = new DateTime(y, m, d);
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        DateReleased = DateTime.MinValue;
+                    }
                 }
             }
         }
