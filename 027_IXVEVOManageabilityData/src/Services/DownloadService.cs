@@ -81,7 +81,8 @@ namespace IXVEVO.ManageabilityData.Services
                                         // 25, so bytes outStream held before the call count too.
                                         // Because of the ?. call, Length is read only when a
                                         // reporter was given.
-                                        progressPercent?.Report((int)(outStream.Length * 100 / response.ContentLength));
+                                        if (response.ContentLength > 0)
+                                            progressPercent?.Report((int)(outStream.Length * 100 / response.ContentLength));
                                     }
                                 } while (!cancellationToken.IsCancellationRequested && byteCount > 0);
                                 // Reached once the loop ends, by end of stream or by cancellation;
@@ -161,7 +162,14 @@ namespace IXVEVO.ManageabilityData.Services
                     int index = i;
                     tasks.Add(Task.Run(() =>
                     {
-                        sem.Wait(cancellationToken);
+                        try
+                        {
+                            sem.Wait(cancellationToken);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            return;
+                        }
                         try
                         {
                             // Per-item Progress wrappers tag each report with the item's index,
