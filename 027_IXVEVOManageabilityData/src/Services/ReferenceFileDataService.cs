@@ -107,7 +107,7 @@ namespace IXVEVO.ManageabilityData.Services
                 // several files can tell which one moved.
                 IReferenceFile refFile = await GetAsync(inKey, cancellationToken, ifModifiedAfter,
                     new Progress<int>(p => progressPercent?.Report(new Tuple<ReferenceFile.Key, int>(inKey, p))),
-                    new Progress<bool>(p => isCompleted = p));
+                    new InlineProgress<bool>(p => isCompleted = p));
 
                 // notify
                 progressCompleted?.Report(new Tuple<IReferenceFile, bool>(refFile, isCompleted));
@@ -162,6 +162,16 @@ namespace IXVEVO.ManageabilityData.Services
                     string.IsNullOrEmpty(os.Branch) ? string.Empty : "." + os.Branch.ToLower(),
                     isSigned ? FileExtSigned : FileExtUnsigned);
             }
+        }
+
+        /// <summary>Progress that runs its handler inline on the reporting thread</summary>
+        private sealed class InlineProgress<T> : IProgress<T>
+        {
+            private readonly Action<T> handler;
+
+            public InlineProgress(Action<T> handler) { this.handler = handler; }
+
+            public void Report(T value) { handler(value); }
         }
 
     }
