@@ -485,7 +485,9 @@ namespace IXVEVO.ManageabilityData.Utilities
             /// </summary>
             private int FnClose(IntPtr hf)
             {
-                ((GCHandle)hf).Free();
+                var gcHandle = (GCHandle)hf;
+                (gcHandle.Target as Entry)?.Dispose();
+                gcHandle.Free();
                 return 0; // OK!
             }
 
@@ -513,6 +515,11 @@ namespace IXVEVO.ManageabilityData.Utilities
                             // Rewinds the buffer so the delegate reads the file from its start.
                             entry.Data.Position = 0;
                             _ExtractedFileDelegate(entry);
+                        }
+                        else if (!string.IsNullOrEmpty(_DestFolder))
+                        {
+                            // Creates the file even when FDI sent no data for it.
+                            entry.Write(_DestFolder, new byte[0], 0);
                         }
                         // Disposal clears Data, so the delegate must finish with it before
                         // returning.
