@@ -36,12 +36,18 @@ namespace IXVEVO.ManageabilityData.Utilities
                 var isValid = false;
                 foreach (string org in HpOrgCompanyNames)
                 {
-                    // The ", " after the name keeps a longer company name that starts with the
-                    // same text from matching. An O= value at the end of the subject, with no
-                    // comma after it, does not match.
-                    if (pkcs7Cert.Subject.Contains("O="+org+","))
+                    // Each subject field is compared whole, so a longer company name or O= text
+                    // inside another field does not match.
+                    foreach (var rdn in cert.SubjectName.Decode(X500DistinguishedNameFlags.UseNewLines).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
                     {
-                        isValid = true;
+                        if (rdn.Trim() == "O=" + org)
+                        {
+                            isValid = true;
+                            break;
+                        }
+                    }
+                    if (isValid)
+                    {
                         break;
                     }
                 }
