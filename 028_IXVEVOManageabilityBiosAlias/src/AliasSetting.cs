@@ -33,7 +33,7 @@ namespace IXVEVO.Manageability.BiosAlias
 
                 foreach (SettingDefinition setting in this.Settings)
                 {
-                    sb.Append(string.Format("     <setting name=\"{0}\" type=\"{1}\"  />\r\n", setting.Name, setting.Type));
+                    sb.Append(string.Format("     <setting name=\"{0}\" type=\"{1}\">\r\n", setting.Name, setting.Type));
 
                     if (setting.Values.Count > 0)
                         foreach (SettingValue valueLink in setting.Values)
