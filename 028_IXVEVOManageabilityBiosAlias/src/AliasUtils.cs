@@ -33,7 +33,7 @@ namespace IXVEVO.Manageability.BiosAlias
             string returnValue = sAliasName;
 
             var item = (from p in m_aliasSettings where string.Compare(p.Name, sAliasName, true) == 0 select p).FirstOrDefault();
-            if (item != null)
+            if (item != null && m_systemSettings != null)
             {
                 foreach (SettingDefinition aliasSetting in item.Settings)
                 {
@@ -134,6 +134,8 @@ namespace IXVEVO.Manageability.BiosAlias
 
         public static bool IsSettingPresent(string sSettingName)
         {
+            if (m_systemSettings == null)
+                return false;
             var targetItem = (from ss in m_systemSettings where (string.Compare(ss.Name, sSettingName, ignoreCase: true) == 0) select ss).FirstOrDefault();
             if (targetItem != null)
                 return true;
