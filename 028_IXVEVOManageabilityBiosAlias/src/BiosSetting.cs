@@ -134,8 +134,9 @@ namespace IXVEVO.Manageability.BiosAlias
                 (b1.ExpectedNumberOfValues != b2.ExpectedNumberOfValues) || 
                 (b1.RequiresPhysicalPresence != b2.RequiresPhysicalPresence) || 
                 (b1.Type != b2.Type) || 
-                (b1.ListOfEncodings.Count != b2.ListOfEncodings.Count) || 
-                (b1.ListOfValues.Count != b2.ListOfValues.Count))
+                (b1.ValueType != b2.ValueType) || 
+                (b1.ListOfEncodings?.Count != b2.ListOfEncodings?.Count) || 
+                (b1.ListOfValues?.Count != b2.ListOfValues?.Count))
                 return false;
 
             // user specifically request parent tobe part of comparision
@@ -148,21 +149,17 @@ namespace IXVEVO.Manageability.BiosAlias
 
             if (b1.ListOfValues != null)
             {
-                // original from WMI not order by value's name
-                b1.ListOfValues.Sort();
-                b2.ListOfValues.Sort();
-
-                if (!b1.ListOfValues.SequenceEqual(b2.ListOfValues))
+                // original from WMI not order by value's name; an ordered list's order is its value
+                if (b1.Type == TypeEnumeration.GenericOrderedListType
+                    ? !b1.ListOfValues.SequenceEqual(b2.ListOfValues)
+                    : !b1.ListOfValues.OrderBy(v => v).SequenceEqual(b2.ListOfValues.OrderBy(v => v)))
                     return false;
             }
 
             if (b1.ListOfEncodings != null)
             {
                 // original from WMI not order by encoding's name
-                b1.ListOfEncodings.Sort();
-                b2.ListOfEncodings.Sort();
-
-                if (!b1.ListOfEncodings.SequenceEqual(b2.ListOfEncodings))
+                if (!b1.ListOfEncodings.OrderBy(e => e).SequenceEqual(b2.ListOfEncodings.OrderBy(e => e)))
                     return false;
             }
 
