@@ -85,7 +85,7 @@ namespace SoftwareManagement
                 var updateProductCatalog = SoftwareManagement.Softpaq.DownloadManager.ReadUpdateProductCatalog(ProductCatalogUpdateFilePath);
                 var md5CheckSum = ProcessHelper.CalculateMd5(@"C:\MySoftPaqs\Cache\ProductCatalog.zip");
                 var md5 = BitConverter.ToString(md5CheckSum).Replace("-", "");
-                if (string.Compare(md5, updateProductCatalog.CatalogMd5, true) == 0)
+                if (updateProductCatalog != null && string.Compare(md5, updateProductCatalog.CatalogMd5, true) == 0)
                 {
                     ExtractFromZip(@"C:\MySoftPaqs\Cache\ProductCatalog.zip", @"ProductCatalog/modelcatalog.xml", CacheDirectory);
                     ReadUpdateProductCatalog();

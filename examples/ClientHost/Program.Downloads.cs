@@ -60,7 +60,7 @@ namespace ClientHost
             }
             var updateProductCatalog = DownloadManager.ReadUpdateProductCatalog(cache + "ProductCatalogUpdate.xml");
             var md5 = BitConverter.ToString(ProcessHelper.CalculateMd5(cache + "ProductCatalog.zip")).Replace("-", "");
-            if (string.Compare(md5, updateProductCatalog.CatalogMd5, true) != 0)
+            if (updateProductCatalog == null || string.Compare(md5, updateProductCatalog.CatalogMd5, true) != 0)
             {
                 return "MD5 Check failed";
             }

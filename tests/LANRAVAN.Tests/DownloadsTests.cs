@@ -42,6 +42,8 @@ namespace LANRAVAN.Tests
             using (var server = new FolderServer(served))
             {
                 Assert.Equal("MD5 Check failed", Run("catalogupdate " + server.Url + " \"" + folder + "\""));
+                File.WriteAllText(Path.Combine(served, "ProductCatalogUpdate.xml"), "not a catalog");
+                Assert.Equal("MD5 Check failed", Run("catalogupdate " + server.Url + " \"" + NewFolder() + "\""));
             }
             Assert.False(File.Exists(Path.Combine(folder, "Cache", "ProductCatalog", "modelcatalog.xml")));
         }
