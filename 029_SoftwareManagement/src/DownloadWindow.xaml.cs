@@ -154,6 +154,10 @@ namespace SoftwareManagement
             {
                 DialogResult = _success;
             }
+            else if (_ftpDownloadHelper == null)
+            {
+                DialogResult = false;
+            }
             else
             {
                 CancelButton.Content = "Cancelling";
