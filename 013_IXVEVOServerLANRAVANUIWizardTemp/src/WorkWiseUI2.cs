@@ -255,22 +255,22 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
                                 // For example, "LockUnlock"="ENABLED" with "Security"="DISABLED"
                                 // gives an item that is switched on under a header that is
                                 // switched off.
-                                bool Lockhangin = (item.Value == "ENABLED");
-                                tempColl.Add(new PropertyItemsWorkWise("LockUnlock", UIWizardTemplate.WorkWise.Properties.Resources.LOCKUNLOCKPC, UIWizardTemplate.WorkWise.Properties.Resources.SECURITY, Lockhangin, SecFeature));
+                                bool enabled = (item.Value == "ENABLED");
+                                tempColl.Add(new PropertyItemsWorkWise("LockUnlock", UIWizardTemplate.WorkWise.Properties.Resources.LOCKUNLOCKPC, UIWizardTemplate.WorkWise.Properties.Resources.SECURITY, enabled, SecFeature));
                             }
                             break;
 
                         case "Tampering":
                             {
-                                bool Tamperhangin = (item.Value == "ENABLED");
-                                tempColl.Add(new PropertyItemsWorkWise("Tampering", UIWizardTemplate.WorkWise.Properties.Resources.TAMPERDETECTION, UIWizardTemplate.WorkWise.Properties.Resources.SECURITY, Tamperhangin, SecFeature));
+                                bool enabled = (item.Value == "ENABLED");
+                                tempColl.Add(new PropertyItemsWorkWise("Tampering", UIWizardTemplate.WorkWise.Properties.Resources.TAMPERDETECTION, UIWizardTemplate.WorkWise.Properties.Resources.SECURITY, enabled, SecFeature));
                             }
                             break;
 
                         case "DashboardDetails":
                             {
-                                bool Dashhangin = (item.Value == "ENABLED");
-                                tempColl.Add(new PropertyItemsWorkWise("DashboardDetails", UIWizardTemplate.WorkWise.Properties.Resources.DASHBOARDDETAILS, UIWizardTemplate.WorkWise.Properties.Resources.PERFORMANCE, Dashhangin, PerfFeature));
+                                bool enabled = (item.Value == "ENABLED");
+                                tempColl.Add(new PropertyItemsWorkWise("DashboardDetails", UIWizardTemplate.WorkWise.Properties.Resources.DASHBOARDDETAILS, UIWizardTemplate.WorkWise.Properties.Resources.PERFORMANCE, enabled, PerfFeature));
                             }
                            
                             break;
@@ -279,8 +279,8 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
 
                         case "TempPC":
                             {
-                                bool TempPChangin = (item.Value == "ENABLED");
-                                tempColl.Add(new PropertyItemsWorkWise("TempPC", UIWizardTemplate.WorkWise.Properties.Resources.HOTPC, UIWizardTemplate.WorkWise.Properties.Resources.PERFORMANCE, TempPChangin, PerfFeature));
+                                bool enabled = (item.Value == "ENABLED");
+                                tempColl.Add(new PropertyItemsWorkWise("TempPC", UIWizardTemplate.WorkWise.Properties.Resources.HOTPC, UIWizardTemplate.WorkWise.Properties.Resources.PERFORMANCE, enabled, PerfFeature));
                             }
                             break;
 
@@ -288,8 +288,8 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
 
                         case "AddPrinter":
                             {
-                                bool AddPrinterhangin = (item.Value == "ENABLED");
-                                tempColl.Add(new PropertyItemsWorkWise("AddPrinter", UIWizardTemplate.WorkWise.Properties.Resources.PRINTERDRIVER, UIWizardTemplate.WorkWise.Properties.Resources.PRINTER, AddPrinterhangin, PrintFeature));
+                                bool enabled = (item.Value == "ENABLED");
+                                tempColl.Add(new PropertyItemsWorkWise("AddPrinter", UIWizardTemplate.WorkWise.Properties.Resources.PRINTERDRIVER, UIWizardTemplate.WorkWise.Properties.Resources.PRINTER, enabled, PrintFeature));
                             }
                             break;
 
@@ -299,8 +299,8 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
 
                         case "FocusMode":
                             {
-                                bool WellFocushangin = (item.Value == "ENABLED");
-                                tempColl.Add(new PropertyItemsWorkWise("FocusMode", UIWizardTemplate.WorkWise.Properties.Resources.FOCUSMODE, UIWizardTemplate.WorkWise.Properties.Resources.WELLBEING, WellFocushangin, WellFeature));
+                                bool enabled = (item.Value == "ENABLED");
+                                tempColl.Add(new PropertyItemsWorkWise("FocusMode", UIWizardTemplate.WorkWise.Properties.Resources.FOCUSMODE, UIWizardTemplate.WorkWise.Properties.Resources.WELLBEING, enabled, WellFeature));
 
                             }
                             break;
