@@ -122,11 +122,11 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.Audio
             catch { }
         }
 
-        protected override void PopulateUIFromPluginDictionary(IPluginInformationManager plginInformationManager)
+        protected override void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
         {
             // Later writes by PopulatePluginDictionaryFromUI go to whatever dictionary object this
             // indexer returned.
-            pluginDictionary = plginInformationManager[FeatureType.AUDIO_POLICY];
+            pluginDictionary = pluginInformationManager[FeatureType.AUDIO_POLICY];
             AudioControlPage _audioCtrl = navController.PageControls[0] as AudioControlPage;
 
             // When the stored dictionary lacks a default key, the failure is logged and both

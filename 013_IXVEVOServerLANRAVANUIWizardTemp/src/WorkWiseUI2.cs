@@ -206,11 +206,11 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
 
 
         }
-        protected override void PopulateUIFromPluginDictionary(IPluginInformationManager plginInformationManager)
+        protected override void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
         {
             // Reads from the manager that is passed in, not from the field, and replaces the
             // working dictionary with that result.
-            pluginDictionary = plginInformationManager[FeatureType.WORK_WISE_POLICY];
+            pluginDictionary = pluginInformationManager[FeatureType.WORK_WISE_POLICY];
             WorkWiseUserControl2 wwUserControl = navController.PageControls[0] as WorkWiseUserControl2;
 
             var tempColl = new ObservableCollection<PropertyItemsWorkWise>();
