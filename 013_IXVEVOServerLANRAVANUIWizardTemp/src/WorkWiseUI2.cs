@@ -57,7 +57,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
             // start out matching.
             var allenabled = true;
             navController = new NavigationController2();
-            var SecItem = new NavigationNode2
+            var workWiseNode = new NavigationNode2
             {
                 Title = "IXVEVO WorkWise",
                 Icon = UIWizardTemplate.WorkWise.Properties.Resources.icon_300p,
@@ -72,7 +72,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
             };
             // This is the only node, so the page control is always at PageControls[0], which every
             // other member here relies on.
-            navController.Nodes.Add(SecItem);
+            navController.Nodes.Add(workWiseNode);
 
             InitializeDefaultDictionary();
 
