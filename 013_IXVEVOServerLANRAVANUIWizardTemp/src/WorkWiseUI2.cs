@@ -222,8 +222,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
 
             // The defaults are the reference: a key that appears there but is missing from the
             // loaded dictionary makes validation fail.
-            var isValidDictioinaryData = PluginHelper.ValidateDictionaryData(pluginDefaultDictionary, pluginDictionary);
-            if (!isValidDictioinaryData)
+            if (!PluginHelper.ValidateDictionaryData(pluginDefaultDictionary, pluginDictionary))
             {
                 LogService.GetInstance().Error($"LANRAVAN SDK Velocity plugin properties dictionary validation failed due to missing key-value pair.");
                 // Update the dictionary to add the missing sebtting with default value
@@ -451,8 +450,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.WorkWise
         /// </summary>
         public string GetTabPageTitleFromSettingID(string settingID)
         {
-            string title = "IXVEVO WorkWise";
-            return title;
+            return "IXVEVO WorkWise";
 
 
         }
