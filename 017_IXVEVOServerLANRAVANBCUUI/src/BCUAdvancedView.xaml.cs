@@ -1074,8 +1074,7 @@ namespace IXVEVO.Server.LANRAVAN.BCU.UI
                 {
                     if (bcuSetting.Name == settingName)
                     {
-                        string cascadeValue = CascadeHelper.GetValueLabelString(bcuSetting.Settings[0], valueName);
-                        bcuSetting.Settings[0].SelectedValue = cascadeValue;
+                        bcuSetting.Settings[0].SelectedValue = CascadeHelper.GetValueLabelString(bcuSetting.Settings[0], valueName);
 
                         break;
                     }
@@ -1100,8 +1099,7 @@ namespace IXVEVO.Server.LANRAVAN.BCU.UI
                 {
                     if (bcuSetting.Name == settingName)
                     {
-                        string cascadeValue = CascadeHelper.ComputeValueFromRegex(completeValue, regEx);
-                        bcuSetting.Settings[0].SelectedValue = cascadeValue;
+                        bcuSetting.Settings[0].SelectedValue = CascadeHelper.ComputeValueFromRegex(completeValue, regEx);
 
                         break;
                     }
