@@ -36,32 +36,25 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         public IResultObject CreateRunCommandLineAction()
         {
             IResultObject objEmbeddedAction = null;
-            try
-            {
-                IResultObject EMBEDDEDACTION_RunCommandLine = connection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RunCommandLineAction");
+            IResultObject EMBEDDEDACTION_RunCommandLine = connection.CreateEmbeddedObjectInstance("SMS_TaskSequence_RunCommandLineAction");
 
-                EMBEDDEDACTION_RunCommandLine["CommandLine"].StringValue = CommandLine;
-                EMBEDDEDACTION_RunCommandLine["Condition"].ObjectValue = Condition;
-                EMBEDDEDACTION_RunCommandLine["ContinueOnError"].BooleanValue = ContinueOnError;
-                EMBEDDEDACTION_RunCommandLine["Description"].StringValue = Description;
-                EMBEDDEDACTION_RunCommandLine["DisableWow64Redirection"].BooleanValue = DisableWow64Redirection;
-                EMBEDDEDACTION_RunCommandLine["Enabled"].BooleanValue = Enabled;
-                EMBEDDEDACTION_RunCommandLine["Name"].StringValue = Name;
-                EMBEDDEDACTION_RunCommandLine["PackageID"].StringValue = PackageID;
-                EMBEDDEDACTION_RunCommandLine["RunAsUser"].BooleanValue = RunAsUser;
-                EMBEDDEDACTION_RunCommandLine["SuccessCodes"].StringValue = SuccessCodes;
-                EMBEDDEDACTION_RunCommandLine["SupportedEnvironment"].StringValue = SupportedEnvironment;
-                EMBEDDEDACTION_RunCommandLine["Timeout"].IntegerValue = (int)Timeout;
-                EMBEDDEDACTION_RunCommandLine["UserName"].StringValue = UserName;
-                EMBEDDEDACTION_RunCommandLine["UserPassword"].StringValue = UserPassword;
-                EMBEDDEDACTION_RunCommandLine["WorkingDirectory"].StringValue = WorkingDirectory;
+            EMBEDDEDACTION_RunCommandLine["CommandLine"].StringValue = CommandLine;
+            EMBEDDEDACTION_RunCommandLine["Condition"].ObjectValue = Condition;
+            EMBEDDEDACTION_RunCommandLine["ContinueOnError"].BooleanValue = ContinueOnError;
+            EMBEDDEDACTION_RunCommandLine["Description"].StringValue = Description;
+            EMBEDDEDACTION_RunCommandLine["DisableWow64Redirection"].BooleanValue = DisableWow64Redirection;
+            EMBEDDEDACTION_RunCommandLine["Enabled"].BooleanValue = Enabled;
+            EMBEDDEDACTION_RunCommandLine["Name"].StringValue = Name;
+            EMBEDDEDACTION_RunCommandLine["PackageID"].StringValue = PackageID;
+            EMBEDDEDACTION_RunCommandLine["RunAsUser"].BooleanValue = RunAsUser;
+            EMBEDDEDACTION_RunCommandLine["SuccessCodes"].StringValue = SuccessCodes;
+            EMBEDDEDACTION_RunCommandLine["SupportedEnvironment"].StringValue = SupportedEnvironment;
+            EMBEDDEDACTION_RunCommandLine["Timeout"].IntegerValue = (int)Timeout;
+            EMBEDDEDACTION_RunCommandLine["UserName"].StringValue = UserName;
+            EMBEDDEDACTION_RunCommandLine["UserPassword"].StringValue = UserPassword;
+            EMBEDDEDACTION_RunCommandLine["WorkingDirectory"].StringValue = WorkingDirectory;
 
-                objEmbeddedAction = EMBEDDEDACTION_RunCommandLine;
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            objEmbeddedAction = EMBEDDEDACTION_RunCommandLine;
 
             return objEmbeddedAction;
         }

@@ -72,17 +72,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         public List<string> GetTSList()
         {
             List<string> pidList = new List<string>();
-            try
+            var tsPkgList = connection.QueryProcessor.ExecuteQuery(@"select SMS_TaskSequencePackage.PackageID from SMS_TaskSequencePackage");
+            foreach (IResultObject ts in tsPkgList)
             {
-                var tsPkgList = connection.QueryProcessor.ExecuteQuery(@"select SMS_TaskSequencePackage.PackageID from SMS_TaskSequencePackage");
-                foreach (IResultObject ts in tsPkgList)
-                {
-                    pidList.Add(ts["PackageID"].StringValue);
-                }
-            }
-            catch(Exception)
-            {
-                throw;
+                pidList.Add(ts["PackageID"].StringValue);
             }
 
             return pidList;
