@@ -31,7 +31,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         private static ILogger log = null;
 
 
-        private static IDictionary<string, WebClient> obj = new Dictionary<string, WebClient>();
+        private static IDictionary<string, WebClient> downloadClients = new Dictionary<string, WebClient>();
         private static readonly object objLock = new object();
 
         //new delegate defined for progress callback
@@ -73,7 +73,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 WebClient client;
                 lock (objLock)
                 {
-                    client = obj[id];
+                    client = downloadClients[id];
                 }
                 client.CancelAsync();
                 client.Dispose();
@@ -97,12 +97,12 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             {
                 lock (objLock)
                 {
-                foreach (KeyValuePair<string, WebClient> pair in obj.ToList())
+                foreach (KeyValuePair<string, WebClient> pair in downloadClients.ToList())
                 {
-                    WebClient client = obj[pair.Key];
+                    WebClient client = downloadClients[pair.Key];
                     client.CancelAsync();
                     client.Dispose();
-                    obj.Remove(pair.Key);
+                    downloadClients.Remove(pair.Key);
                 }
                 }
             }
@@ -170,7 +170,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                     downloaded = FileDownloadAsync(id, new Uri(uri), tempFile, callback).Result;
                     lock (objLock)
                     {
-                        obj.Remove(id);
+                        downloadClients.Remove(id);
                     }
                 }
                 //2. check Cert and extract to package path
@@ -207,7 +207,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             {
                 lock (objLock)
                 {
-                    obj[id] = client;
+                    downloadClients[id] = client;
                 }
                 IWebProxy defaultWebProxy = WebRequest.DefaultWebProxy;
                 log.Info("default proxy:" + defaultWebProxy);
@@ -396,7 +396,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             string filePath = Path.Combine(this.path, id);
             lock (objLock)
             {
-                obj.Remove(id);
+                downloadClients.Remove(id);
             }
             try
             {
