@@ -1530,12 +1530,12 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 var lanravanRes = false;
                 try
                 {
-                    var dynamic = JObject.Parse(
+                    var manifest = JObject.Parse(
                      packageManager.ReadFile(RecipeFolderPath(Path.Combine(RecipePath, id, "deployment", "deployment.manifest"))));
                     var jObject = JsonConvert.DeserializeObject<Dictionary<string, dynamic>>(properties);
-                    var discoveryPath = RecipeFolderPath(Path.Combine(RecipePath, id, dynamic["recipe"]["scripts"]["discovery"].ToString()));
-                    var remediationPath = RecipeFolderPath(Path.Combine(RecipePath, id, dynamic["recipe"]["scripts"]["remediation"].ToString()));
-                    var providerDetails = dynamic["recipe"]["scripts"]["providerDetails"].ToObject<Dictionary<string, string>>();
+                    var discoveryPath = RecipeFolderPath(Path.Combine(RecipePath, id, manifest["recipe"]["scripts"]["discovery"].ToString()));
+                    var remediationPath = RecipeFolderPath(Path.Combine(RecipePath, id, manifest["recipe"]["scripts"]["remediation"].ToString()));
+                    var providerDetails = manifest["recipe"]["scripts"]["providerDetails"].ToObject<Dictionary<string, string>>();
                     var configurationBaseline = lanravanCore.GetSpecificConfigurationBaseline(baselineName);
 
                     var res = lanravanCore.CreateRecipePolicy(configurationBaseline, recipeName, discoveryPath, remediationPath, providerDetails, jObject);
@@ -1581,12 +1581,12 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                 var lanravanRes = false;
                 try
                 {
-                    var jarr = JObject.Parse(
+                    var manifest = JObject.Parse(
             packageManager.ReadFile(RecipeFolderPath(Path.Combine(RecipePath, id, "deployment", "deployment.manifest"))));
                     var jObject = JsonConvert.DeserializeObject<Dictionary<string, dynamic>>(properties);
-                    var discoveryPath = RecipeFolderPath(Path.Combine(RecipePath, id, jarr["recipe"]["scripts"]["discovery"].ToString()));
-                    var remediationPath = RecipeFolderPath(Path.Combine(RecipePath, id, jarr["recipe"]["scripts"]["remediation"].ToString()));
-                    var providerDetails = jarr["recipe"]["scripts"]["providerDetails"].ToObject<Dictionary<string, string>>();
+                    var discoveryPath = RecipeFolderPath(Path.Combine(RecipePath, id, manifest["recipe"]["scripts"]["discovery"].ToString()));
+                    var remediationPath = RecipeFolderPath(Path.Combine(RecipePath, id, manifest["recipe"]["scripts"]["remediation"].ToString()));
+                    var providerDetails = manifest["recipe"]["scripts"]["providerDetails"].ToObject<Dictionary<string, string>>();
                     var cbp = default(ConfigurationBaselineProperties);
                     cbp.Name = baselineName;
                     cbp.UniqueID = baselineId;
