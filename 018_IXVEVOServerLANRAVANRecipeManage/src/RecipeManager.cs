@@ -1141,20 +1141,20 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             tmp2.GetConditions();
                             resultObject2 = tmp2.SetConditions();
                         }
-                        var runCommandLineAction =
+                        var setDynamicVariablesAction =
                         connection.CreateEmbeddedObjectInstance("SMS_TaskSequence_SetDynamicVariablesAction");
 
                         var name = step["properties"]["name"].ToString();
                         var description = step["properties"]["description"].ToString();
-                        runCommandLineAction["Name"].StringValue = (name.Length > 99) ? name.Substring(0, 99) : name;
-                        runCommandLineAction["Description"].StringValue = (description.Length > 250) ? description.Substring(0, 250) : description;
+                        setDynamicVariablesAction["Name"].StringValue = (name.Length > 99) ? name.Substring(0, 99) : name;
+                        setDynamicVariablesAction["Description"].StringValue = (description.Length > 250) ? description.Substring(0, 250) : description;
                         if (resultObject2 != null)
                         {
-                            runCommandLineAction.SetSingleItem("Condition", resultObject2);
+                            setDynamicVariablesAction.SetSingleItem("Condition", resultObject2);
                         }
                         try
                         {
-                            runCommandLineAction["Enabled"].BooleanValue = Convert.ToBoolean(step["enabled"].ToString());
+                            setDynamicVariablesAction["Enabled"].BooleanValue = Convert.ToBoolean(step["enabled"].ToString());
                         }
                         catch (Exception ex)
                         {
@@ -1162,7 +1162,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         }
 
 
-                        var list = runCommandLineAction.GetArrayItems("Rules");
+                        var list = setDynamicVariablesAction.GetArrayItems("Rules");
                         foreach (var item in step["properties"]["dynamicVariables"])
                         {
                             var tmp = connection.CreateEmbeddedObjectInstance(
@@ -1189,8 +1189,8 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             list.Add(tmp4);
                         }
 
-                        runCommandLineAction.SetArrayItems("Rules", list);
-                        resultObject = runCommandLineAction;
+                        setDynamicVariablesAction.SetArrayItems("Rules", list);
+                        resultObject = setDynamicVariablesAction;
                     }
                     catch (UnauthorizedAccessException ex)
                     {
