@@ -113,8 +113,8 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             {
                 var escapedSiteCode = (siteCode ?? "").Replace("\\", "\\\\").Replace("'", "\\'");
                 string query = "SELECT InstallDir from SMS_Site WHERE SiteCode='" + escapedSiteCode + "'";
-                IResultObject queryProcessor = connection.QueryProcessor.ExecuteQuery(query);
-                foreach (IResultObject item in queryProcessor)
+                IResultObject installDirResults = connection.QueryProcessor.ExecuteQuery(query);
+                foreach (IResultObject item in installDirResults)
                 {
                     str = item["InstallDir"].StringValue;
                 }
@@ -880,7 +880,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
 
         private IResultObject CreateStepAction(string id, JToken step)
         {
-            string portNumber = lanravanCore.lanravanSCCM.GetConnectionInfoFromConnectionObject("ServerName");
+            string serverName = lanravanCore.lanravanSCCM.GetConnectionInfoFromConnectionObject("ServerName");
             IResultObject resultObject = null;
             switch (step["task"].ToString())
             {
