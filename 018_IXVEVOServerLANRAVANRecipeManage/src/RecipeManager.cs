@@ -815,8 +815,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         var tmp = new TaskSequenceCondition(connection);
                         foreach (var condition in step["option"]["conditions"])
                         {
-                            var ctmp = CreateCondition(condition);
-                            tmp.AddExpression(ctmp);
+                            tmp.AddExpression(CreateCondition(condition));
                         }
                         tmp.GetConditions();
                         resultObject = tmp.SetConditions();
@@ -923,8 +922,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             var tmp = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
                             {
-                                var ctmp = CreateCondition(condition);
-                                tmp.AddExpression(ctmp);
+                                tmp.AddExpression(CreateCondition(condition));
                             }
                             tmp.GetConditions();
                             runCommandLineAction.Conditions = tmp.SetConditions();
@@ -967,8 +965,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             var tmp = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
                             {
-                                var ctmp = CreateCondition(condition);
-                                tmp.AddExpression(ctmp);
+                                tmp.AddExpression(CreateCondition(condition));
                             }
                             tmp.GetConditions();
                             restartComputerAction.Conditions = tmp.SetConditions();
@@ -999,8 +996,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             var tmp2 = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
                             {
-                                var ctmp = CreateCondition(condition);
-                                tmp2.AddExpression(ctmp);
+                                tmp2.AddExpression(CreateCondition(condition));
                             }
                             tmp2.GetConditions();
                             resultObject2 = tmp2.SetConditions();
@@ -1047,8 +1043,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             var tmp2 = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
                             {
-                                var ctmp = CreateCondition(condition);
-                                tmp2.AddExpression(ctmp);
+                                tmp2.AddExpression(CreateCondition(condition));
                             }
                             tmp2.GetConditions();
                             resultObject2 = tmp2.SetConditions();
@@ -1104,8 +1099,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             var tmp = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
                             {
-                                var ctmp = CreateCondition(condition);
-                                tmp.AddExpression(ctmp);
+                                tmp.AddExpression(CreateCondition(condition));
                             }
                             tmp.GetConditions();
                             setTaskSequenceVariable.Conditions = tmp.SetConditions();
@@ -1135,8 +1129,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             var tmp2 = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
                             {
-                                var ctmp = CreateCondition(condition);
-                                tmp2.AddExpression(ctmp);
+                                tmp2.AddExpression(CreateCondition(condition));
                             }
                             tmp2.GetConditions();
                             resultObject2 = tmp2.SetConditions();
@@ -1249,8 +1242,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                             var tmp = new TaskSequenceCondition(connection);
                             foreach (var condition in step["option"]["conditions"])
                             {
-                                var ctmp = CreateCondition(condition);
-                                tmp.AddExpression(ctmp);
+                                tmp.AddExpression(CreateCondition(condition));
                             }
                             tmp.GetConditions();
                             step1.SetSingleItem("Condition", tmp.SetConditions());
@@ -1287,8 +1279,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         var ifConditionExpression = new IfConditionExpression(connection, conditions["properties"]["type"].ToString());
                         foreach (var condition in conditions["properties"]["conditions"])
                         {
-                            var ctmp = CreateCondition(condition);
-                            ifConditionExpression.AddOperands(ctmp);
+                            ifConditionExpression.AddOperands(CreateCondition(condition));
                         }
 
                         ifConditionExpression.GetConditionExpression();
