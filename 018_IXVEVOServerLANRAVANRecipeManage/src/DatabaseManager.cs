@@ -112,10 +112,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             String directory = null;
             try
             {
-                var collection = database.GetCollection<SMSDIR>("SMSDIR").FindById("SMSDIR");
-                if (collection != null)
+                var smsDir = database.GetCollection<SMSDIR>("SMSDIR").FindById("SMSDIR");
+                if (smsDir != null)
                 {
-                    directory = collection.value;
+                    directory = smsDir.value;
                 }
             }
             catch (UnauthorizedAccessException e1)
@@ -184,10 +184,10 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         private string GetSha256FromString(String strData)
         {
             var message = Encoding.ASCII.GetBytes(strData);
-            var hashString = new SHA256Managed();
+            var sha256 = new SHA256Managed();
             string hex = "";
 
-            var hashValue = hashString.ComputeHash(message);
+            var hashValue = sha256.ComputeHash(message);
             foreach (byte x in hashValue)
             {
                 hex += String.Format("{0:x2}", x);
@@ -362,9 +362,9 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         {
             List<string> result = new List<string>();
             var col = database.GetCollection<Package>("TSPackage");
-            foreach (var id in col.FindAll())
+            foreach (var package in col.FindAll())
             {
-                result.Add(id.pkgId);
+                result.Add(package.pkgId);
             }
 
             return result;
