@@ -32,14 +32,14 @@ namespace IXVEVO.Server.LANRAVAN.Report
         {
             get
             {
-                return bulletinReport as IMIKReport;
+                return bulletinReport;
             }
             set
             {
                 if (value.GetType() == typeof(BulletinReport))
                 {
-                    bulletinReport = (value as BulletinReport) as BulletinReport;
-                    reportEditor.ConditionStatements = (bulletinReport as BulletinReport).CriteriaList;
+                    bulletinReport = value as BulletinReport;
+                    reportEditor.ConditionStatements = bulletinReport.CriteriaList;
                 }
             }
         }

@@ -88,7 +88,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
         private static ConfigurationItem GetBaseline (string baselineUniqueId)
         {
             string baselineQuery = String.Format("SELECT * FROM SMS_ConfigurationBaselineInfo WHERE CI_UniqueID = '{0}'", baselineUniqueId);
-            var dcmConnection = new ConsoleDcmConnection((ConnectionManagerBase)connectionManager, null);
+            var dcmConnection = new ConsoleDcmConnection(connectionManager, null);
             IResultObject baselines = connectionManager.QueryProcessor.ExecuteQuery(baselineQuery);
             ConfigurationItem ci = null;
             foreach (IResultObject baseline in baselines)
