@@ -164,10 +164,10 @@ namespace IXVEVO.Server.LANRAVAN.Report
                     return "";
                 }
 
-                foreach (IResultObject pcBioVersion in queryResult)
+                foreach (IResultObject pcBios in queryResult)
                 {
-                    string biosVersion = pcBioVersion.PropertyList["SMBIOSBIOSVersion"];
-                    LogService.GetInstance().Info(string.Format("DeviceID: {0} SMBIOSBIOSVersion: {1}", pcBioVersion.PropertyList["ResourceID"], pcBioVersion.PropertyList["SMBIOSBIOSVersion"]));
+                    string biosVersion = pcBios.PropertyList["SMBIOSBIOSVersion"];
+                    LogService.GetInstance().Info(string.Format("DeviceID: {0} SMBIOSBIOSVersion: {1}", pcBios.PropertyList["ResourceID"], pcBios.PropertyList["SMBIOSBIOSVersion"]));
                     return biosVersion;
                 }
             }
@@ -463,17 +463,17 @@ namespace IXVEVO.Server.LANRAVAN.Report
             string originalClassName = "";
             try
             {
-                string query3 = string.Format("SELECT * FROM SMS_InventoryClass where SMSGroupName  = '{0}'", EscapeWqlString(collectedObjectGroupName));
-                IResultObject queryResult3 = connectionManager.QueryProcessor.ExecuteQuery(query3);
-                LogService.GetInstance().Info(string.Format("Executed query {0}: ", query3));
+                string query = string.Format("SELECT * FROM SMS_InventoryClass where SMSGroupName  = '{0}'", EscapeWqlString(collectedObjectGroupName));
+                IResultObject queryResult = connectionManager.QueryProcessor.ExecuteQuery(query);
+                LogService.GetInstance().Info(string.Format("Executed query {0}: ", query));
 
-                if (queryResult3 == null)
+                if (queryResult == null)
                 {
                     LogService.GetInstance().Error(string.Format("Query did not return any object."));
                     return originalClassName;
                 }
 
-                foreach (IResultObject inventoryClass in queryResult3)
+                foreach (IResultObject inventoryClass in queryResult)
                 {
                     string [] splitArray = inventoryClass["SMSClassID"].StringValue.Split(new char[] {'|'});
                     originalClassName = string.Format("SMS_G_System_{0}", splitArray[1]);
@@ -547,7 +547,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
         {
             try
             {
-                var Result = (connectionManager as WqlConnectionManager).GetClassObject("SMS_InventoryReport");
+                var inventoryReportClass = (connectionManager as WqlConnectionManager).GetClassObject("SMS_InventoryReport");
 
                 Dictionary<string, object> Parameters = new Dictionary<string, object>();
 
@@ -566,8 +566,8 @@ namespace IXVEVO.Server.LANRAVAN.Report
                 Parameters.Add("MofBuffer", strHardwareInventoryItem);
 
 
-                IResultObject WqlManifest = Result.ExecuteMethod("ImportInventoryReport", Parameters);
-                if (WqlManifest["StatusCode"].IntegerValue == 0)
+                IResultObject importResult = inventoryReportClass.ExecuteMethod("ImportInventoryReport", Parameters);
+                if (importResult["StatusCode"].IntegerValue == 0)
                 {
                     LogService.GetInstance().Info(string.Format("Successfully imported hardware inventory class from {0}", sFilePath));
                     return true;
@@ -588,19 +588,19 @@ namespace IXVEVO.Server.LANRAVAN.Report
         {
             try
             {
-                string query3 = string.Format("SELECT * FROM SMS_ConfigurationItem WHERE ModelName='{0}'", EscapeWqlString(modelName));
-                IResultObject queryResult3 = connectionManager.QueryProcessor.ExecuteQuery(query3);
-                LogService.GetInstance().Info(string.Format("Executed query {0}: ", query3));
+                string query = string.Format("SELECT * FROM SMS_ConfigurationItem WHERE ModelName='{0}'", EscapeWqlString(modelName));
+                IResultObject queryResult = connectionManager.QueryProcessor.ExecuteQuery(query);
+                LogService.GetInstance().Info(string.Format("Executed query {0}: ", query));
 
-                if (queryResult3 == null)
+                if (queryResult == null)
                 {
                     LogService.GetInstance().Error(string.Format("Query did not return any object."));
                     return "";
                 }
 
-                foreach (IResultObject ConfigurationItem in queryResult3)
+                foreach (IResultObject configurationItem in queryResult)
                 {
-                    string localizedDisplayName = ConfigurationItem.PropertyList["LocalizedDisplayName"];
+                    string localizedDisplayName = configurationItem.PropertyList["LocalizedDisplayName"];
                     LogService.GetInstance().Info(string.Format("LocalizedDisplayName: {0}", localizedDisplayName));
                     return localizedDisplayName;
                 }
@@ -628,10 +628,10 @@ namespace IXVEVO.Server.LANRAVAN.Report
 
                     string product = "";
                     string sqlProductQuery = string.Format(@"SELECT Product FROM SMS_G_System_BASEBOARD WHERE  ResourceID='{0}'", deviceId);
-                    IResultObject serialResult = connectionManager.QueryProcessor.ExecuteQuery(sqlProductQuery);
+                    IResultObject productResult = connectionManager.QueryProcessor.ExecuteQuery(sqlProductQuery);
                     try
                     {
-                        foreach (IResultObject pmData in serialResult)
+                        foreach (IResultObject pmData in productResult)
                         {
                             product = pmData["Product"].StringValue;
                             break;
