@@ -76,8 +76,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
                 return await GetBulletinData(criteriaList[criteriaList.Count - 1]);
             });
             task.Wait();
-            List<BulletinInformation> lastCotiaList = task.Result.ToList();
-            overlapList.Add(lastCotiaList);
+            overlapList.Add(task.Result.ToList());
             rs = overlapList.Evaluate2();
 
             result.Data = rs.ToList();
@@ -184,8 +183,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
 
                 foreach (IReportConditionStatement category in value)
                 {
-                    BulletinConditionStatement tmp = category as BulletinConditionStatement;
-                    criteriaList.Add(tmp);
+                    criteriaList.Add(category as BulletinConditionStatement);
                 }
                 ClearResult();
             }
