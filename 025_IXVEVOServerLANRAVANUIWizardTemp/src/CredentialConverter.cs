@@ -171,7 +171,7 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
             }
 
             
-            uint tertiaryVal = 0;
+            uint secondaryVal = 0;
             string primString = "No credential at all";
             string secString = "No credential at all";
             string tertString = "No credential at all";
@@ -189,16 +189,16 @@ namespace IXVEVO.Server.LANRAVAN.UIWizardTemplate.ClientSecurity
                     if (policyNum > entry.Key)
                     {
                         primString = entry.Value;
-                        tertiaryVal = policyNum - entry.Key;
+                        secondaryVal = policyNum - entry.Key;
                         break;
                     }
                 }
 
                 // A remainder that is not a single key, as when three bits were set, leaves
                 // Secondary at "No credential at all".
-                if (factorPairList.ContainsKey(tertiaryVal))
+                if (factorPairList.ContainsKey(secondaryVal))
                 {
-                    secString = factorPairList[tertiaryVal];
+                    secString = factorPairList[secondaryVal];
                 }
             }
             catch
