@@ -29,7 +29,7 @@ namespace IXVEVO.ManageabilityData
 			// duplicates by reference.
 			if (productName == "IXVEVO EliteBook Folio 1040 G3")
 			{
-				// FB 48010 : IP 3902625, add 1040s after the update, since they are supporting the same SP.
+				// add 1040s after the update, since they are supporting the same SP.
 				var also1040s = FilterByProductNameAndFamily(advisories, "IXVEVO EliteBook 1040 G3", systemFamily);
 				found = found.Union(also1040s).ToArray();
 			}
