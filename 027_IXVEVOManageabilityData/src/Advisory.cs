@@ -86,8 +86,7 @@ namespace IXVEVO.ManageabilityData
 		/// </summary>
 		internal void SetMatchingProductNames(string[] productNamesToMatch, IPlatform platform)
 		{
-			var matchingProducts = Array.FindAll(productNamesToMatch, platform.Contains);
-			MatchingProducts = MatchingProducts.Union(matchingProducts).ToArray();
+			MatchingProducts = MatchingProducts.Union(Array.FindAll(productNamesToMatch, platform.Contains)).ToArray();
 		}
 
 		/// <summary>

@@ -546,9 +546,7 @@ namespace IXVEVO.ManageabilityData.KnowledgeBase
 		    {
 			    try
 			    {
-				    var liValue = Int32.Parse(lValue);
-				    var liRvalue = Int32.Parse(rValue);
-				    return IsTrue(comparison, liValue, liRvalue);
+				    return IsTrue(comparison, Int32.Parse(lValue), Int32.Parse(rValue));
 			    }
 			    catch
 			    {
