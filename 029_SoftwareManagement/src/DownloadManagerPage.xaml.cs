@@ -83,8 +83,7 @@ namespace SoftwareManagement
             if (ok == true)
             {
                 var updateProductCatalog = SoftwareManagement.Softpaq.DownloadManager.ReadUpdateProductCatalog(ProductCatalogUpdateFilePath);
-                var md5CheckSum = ProcessHelper.CalculateMd5(@"C:\MySoftPaqs\Cache\ProductCatalog.zip");
-                var md5 = BitConverter.ToString(md5CheckSum).Replace("-", "");
+                var md5 = BitConverter.ToString(ProcessHelper.CalculateMd5(@"C:\MySoftPaqs\Cache\ProductCatalog.zip")).Replace("-", "");
                 if (updateProductCatalog != null && string.Compare(md5, updateProductCatalog.CatalogMd5, true) == 0)
                 {
                     ExtractFromZip(@"C:\MySoftPaqs\Cache\ProductCatalog.zip", @"ProductCatalog/modelcatalog.xml", CacheDirectory);

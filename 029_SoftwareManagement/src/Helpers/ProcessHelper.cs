@@ -35,8 +35,7 @@ namespace SoftwareManagement.Helpers
             {
                 using (var fileStream = System.IO.File.OpenRead(filePath))
                 {
-                    byte[] hash = md5.ComputeHash(fileStream);
-                    return hash;
+                    return md5.ComputeHash(fileStream);
                 }
             }
         }
