@@ -245,28 +245,28 @@ namespace SoftwareManagement
             if ((ProductModelComboBox.SelectedItem != null) && (OsComboBox.SelectedItem != null) && (LangComboBox.SelectedItem != null))
             {
                 var currentLangId = SoftwareManagement.Softpaq.DownloadManager.GetCurrentLangId(ProductLineProductCatalog);
-                LanguageType langId = null;
+                LanguageType currentLang = null;
                 foreach (var lang in ProductLineProductCatalog.Language)
                 {
                     if (lang.Id == currentLangId)
                     {
-                        langId = lang;
+                        currentLang = lang;
                         break;
                     }
                 }
-                LangComboBox.SelectedItem = langId;
+                LangComboBox.SelectedItem = currentLang;
 
                 var currentOsId = SoftwareManagement.Softpaq.DownloadManager.GetCurrentOsId(ProductLineProductCatalog);
-                OperatingSystemType osId = null;
+                OperatingSystemType currentOs = null;
                 foreach (var os in ProductLineProductCatalog.OperatingSystem)
                 {
                     if (os.Id == currentOsId)
                     {
-                        osId = os;
+                        currentOs = os;
                         break;
                     }
                 }
-                OsComboBox.SelectedItem = osId;
+                OsComboBox.SelectedItem = currentOs;
 
                 var sysId = SoftwareManagement.Softpaq.DownloadManager.GetSysId();
                 ProductLineType productLine = null;
