@@ -38,10 +38,10 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             WqlResultObject returnedApp = GetApplicationWQLFromName(sApplicationName);
             if (returnedApp != null)
             {
-                ((WqlResultObjectBase)(object)returnedApp).Get();
+                returnedApp.Get();
                 ApplicationFactory factory = new ApplicationFactory();
-                AppManWrapper objectReturned = AppManWrapper.WrapExisting((IResultObject)(((object)returnedApp)), (IAppManFactory)(((object)factory))) as AppManWrapper;
-                return ((object)objectReturned.InnerAppManObject) as Application;
+                AppManWrapper objectReturned = AppManWrapper.WrapExisting(returnedApp, factory) as AppManWrapper;
+                return objectReturned.InnerAppManObject as Application;
             }
             return null;
         }
@@ -68,7 +68,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             try
             {
                 appFactory = new ApplicationFactory();
-                appWrapper = AppManWrapper.Create(lanravanSCCM.GetConnectionObject(), (IAppManFactory)(((object)appFactory))) as AppManWrapper;
+                appWrapper = AppManWrapper.Create(lanravanSCCM.GetConnectionObject(), appFactory) as AppManWrapper;
             }
             catch (Exception e)
             {
@@ -209,7 +209,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
 
             try
             {
-                ((AppManWrapper)appWrapper).InnerAppManObject = (NamedObject)(object)application;//software model 
+                appWrapper.InnerAppManObject = application;//software model 
                 appFactory.PrepareResultObject(appWrapper); //  to create an SDK result object and set Application Manager object to Result Object
                 appWrapper.InnerResultObject.Put();//Saving an application creates this
             }
