@@ -124,22 +124,15 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 		[Obsolete("This method is depricated.", true)]
 		public IResultObject CreateProgram()
 		{
-			try
-			{
-				IResultObject resultObject = connection.CreateInstance("SMS_Program");
-				resultObject["PackageID"].StringValue = PackageID;
-				resultObject["ProgramName"].StringValue = PackageName;
-				resultObject["Comment"].StringValue = PackageName + " Program Comment";
-				resultObject["CommandLine"].StringValue = InstallCommandLine;
-				resultObject["Duration"].IntegerValue = 120;
-				resultObject["ProgramFlags"].IntegerValue = 135307264;
-				resultObject.Put();
-				return resultObject;
-			}
-			catch (Exception)
-			{
-				throw;
-			}
+			IResultObject resultObject = connection.CreateInstance("SMS_Program");
+			resultObject["PackageID"].StringValue = PackageID;
+			resultObject["ProgramName"].StringValue = PackageName;
+			resultObject["Comment"].StringValue = PackageName + " Program Comment";
+			resultObject["CommandLine"].StringValue = InstallCommandLine;
+			resultObject["Duration"].IntegerValue = 120;
+			resultObject["ProgramFlags"].IntegerValue = 135307264;
+			resultObject.Put();
+			return resultObject;
 		}
 
 		[Obsolete("This method is depricated.", true)]

@@ -21,29 +21,21 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
             int keyStartIndex = content.IndexOf(keyHeader);
             int keyEndIndex = content.IndexOf(keyFooter);
 
-            try
+            if (keyStartIndex != -1 && keyEndIndex != -1 && keyStartIndex < keyEndIndex)
             {
-                if (keyStartIndex != -1 && keyEndIndex != -1 && keyStartIndex < keyEndIndex)
-                {
-                    //The sequence has exactly 2 members of TAG type:
-                    //the modulus and the public exponent. Set it to 0x30 0x81 0x89
-                    //then have modulus copied as value type and header bytes dont
-                    //care. Then need to skip the public exponent
+                //The sequence has exactly 2 members of TAG type:
+                //the modulus and the public exponent. Set it to 0x30 0x81 0x89
+                //then have modulus copied as value type and header bytes dont
+                //care. Then need to skip the public exponent
 
-                    byte[] keyBuffer = Convert.FromBase64String(content.Substring(keyStartIndex + keyHeader.Length,
-                        keyEndIndex - keyStartIndex - keyHeader.Length).Trim());
+                byte[] keyBuffer = Convert.FromBase64String(content.Substring(keyStartIndex + keyHeader.Length,
+                    keyEndIndex - keyStartIndex - keyHeader.Length).Trim());
 
-                    Buffer.BlockCopy(keyBuffer, 9, data, 0, data.Length);
-                }
-                else
-                {
-                    throw new FormatException("RSA public key header or footer not found.");
-                }
+                Buffer.BlockCopy(keyBuffer, 9, data, 0, data.Length);
             }
-            catch (Exception)
+            else
             {
-                // pass the error on to the caller
-                throw;
+                throw new FormatException("RSA public key header or footer not found.");
             }
 
             return data;

@@ -9,15 +9,8 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Helper.Rsa
             IRsaKey key = null;
             byte[] bytes = null;
             string ext = null;
-            try
-            {
-                bytes = File.ReadAllBytes(filePath);
-                ext = Path.GetExtension(filePath).ToLower();
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
+            bytes = File.ReadAllBytes(filePath);
+            ext = Path.GetExtension(filePath).ToLower();
             switch (ext)
             {
                 case ".pem":
