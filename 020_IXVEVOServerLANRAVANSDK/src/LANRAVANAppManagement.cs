@@ -157,8 +157,8 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 // get the list of all distribution points and iterate through it to 
                 // get the Server Name, NAL Path and Sitecode and then distribute the package to DP
 
-                var allThePointsInTheWholeDamnWorld = LANRAVANCore.GetInstance().GetAllDistributionPoints();
-                foreach (IResultObject resObj in allThePointsInTheWholeDamnWorld)
+                var allDistributionPoints = LANRAVANCore.GetInstance().GetAllDistributionPoints();
+                foreach (IResultObject resObj in allDistributionPoints)
                 {
                     string connName = resObj["Name"].StringValue;
 

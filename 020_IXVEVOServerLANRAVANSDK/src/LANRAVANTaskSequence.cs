@@ -222,10 +222,10 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                     string selectServer = "SELECT * FROM SMS_SystemResourceList WHERE RoleName='SMS Distribution Point' AND ServerName='" + EscapeWqlValue(dpName) + "'";
 
                     // Query the SCCM database to retrieve the NALPath and site code of the distribution point
-                    foreach (IResultObject porg in connection.QueryProcessor.ExecuteQuery(selectServer))
+                    foreach (IResultObject distributionPoint in connection.QueryProcessor.ExecuteQuery(selectServer))
                     {
-                        dpResultObject["ServerNALPath"].StringValue = porg["NALPath"].StringValue;
-                        dpResultObject["SiteCode"].StringValue = porg["SiteCode"].StringValue;
+                        dpResultObject["ServerNALPath"].StringValue = distributionPoint["NALPath"].StringValue;
+                        dpResultObject["SiteCode"].StringValue = distributionPoint["SiteCode"].StringValue;
                     }
                     // Saves the distribution point entries within the SCCM database.
                     dpResultObject.Put();

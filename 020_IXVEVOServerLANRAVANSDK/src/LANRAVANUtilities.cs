@@ -150,9 +150,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK
 				packageObj["ProgramName"].StringValue = PackageName;
 				IResultObject resultObject = connection.CreateInstance("SMS_DistributionPoint");
 				resultObject["PackageID"].StringValue = PackageID;
-				foreach (IResultObject allDistributionPoint in LANRAVANCore.GetInstance(null).GetAllDistributionPoints())
+				foreach (IResultObject distributionPoint in LANRAVANCore.GetInstance(null).GetAllDistributionPoints())
 				{
-					string stringValue = allDistributionPoint["Name"].StringValue;
+					string stringValue = distributionPoint["Name"].StringValue;
 					string safeServerName = (stringValue ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
 					string queryString = "SELECT * FROM SMS_SystemResourceList WHERE RoleName='SMS Distribution Point' AND ServerName='" + safeServerName + "'";
 					foreach (IResultObject item in connection.QueryProcessor.ExecuteQuery(queryString))

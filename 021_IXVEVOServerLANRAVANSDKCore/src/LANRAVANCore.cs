@@ -271,10 +271,10 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
 
             IResultObject distributionPoints = cmBase.QueryProcessor.ExecuteQuery(distributionPointQuery);
 
-            foreach (IResultObject rrr in distributionPoints)
+            foreach (IResultObject distributionPoint in distributionPoints)
             {
-                ro["ServerNALPath"].StringValue = rrr["NALPath"].StringValue;
-                ro["SiteCode"].StringValue = rrr["SiteCode"].StringValue;
+                ro["ServerNALPath"].StringValue = distributionPoint["NALPath"].StringValue;
+                ro["SiteCode"].StringValue = distributionPoint["SiteCode"].StringValue;
             }
 
             ro.Put();
