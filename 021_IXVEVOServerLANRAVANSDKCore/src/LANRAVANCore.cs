@@ -393,11 +393,11 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             try
             {
                 var currentScriptExecutionTimeout = GetScriptExecutionTimeout(configurationManager, instance.lanravanSCCM);
-                if (currentScriptExecutionTimeout >= 600)
+                if (currentScriptExecutionTimeout >= MIKSDKGlobals.MinimumScriptExecutionTimeout)
                 {
                     return;
                 }
-                AdjustScriptExecutionTimeout(configurationManager, instance.lanravanSCCM, 600);
+                AdjustScriptExecutionTimeout(configurationManager, instance.lanravanSCCM, MIKSDKGlobals.MinimumScriptExecutionTimeout);
             }
             catch (LANRAVANInSufficientPrivilegesException)
             {
@@ -417,7 +417,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
         {
             var message = "The current activity requires setting the ScriptExecutionTimeout site configuration " +
                           "to a minimum of " + String.Format("{0} seconds. Your account does not have sufficient privileges ",
-                                                             600) +
+                                                             MIKSDKGlobals.MinimumScriptExecutionTimeout) +
                           "to change this value. It is highly recommended that you contact your administrator and ensure that " +
                           "the setting is of the required value or greater.";
             MessageBoxResult result = MessageBox.Show(message, "IXVEVO Manageability Integration Kit (IXVEVO LANRAVAN)",
