@@ -67,7 +67,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 
                 bool uninstall = IsPluginUnmanaged(pluginPropertiesDictionary);
 
-                Dictionary<string, LANRAVANSiamXml> miks = new Dictionary<string, LANRAVANSiamXml>();
+                Dictionary<string, LANRAVANSiamXml> providerClassToSiamXmlDictionary = new Dictionary<string, LANRAVANSiamXml>();
 
                 foreach (KeyValuePair<string, object> pluginProperty in pluginPropertiesDictionary)
                 {
@@ -85,9 +85,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
                     {
                         providerInfo = item.Value;
 
-                        if (!miks.ContainsKey(providerInfo.sProviderClassName))
+                        if (!providerClassToSiamXmlDictionary.ContainsKey(providerInfo.sProviderClassName))
                         {
-                            miks.Add(providerInfo.sProviderClassName, new LANRAVANSiamXml());
+                            providerClassToSiamXmlDictionary.Add(providerInfo.sProviderClassName, new LANRAVANSiamXml());
                         }
 
                         break;
@@ -101,7 +101,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
                     }
 
                     LANRAVANSiamXml lanravan;
-                    miks.TryGetValue(providerInfo.sProviderClassName, out lanravan);
+                    providerClassToSiamXmlDictionary.TryGetValue(providerInfo.sProviderClassName, out lanravan);
 
                     LANRAVANSiamXml LANRAVANSiamGetXml = new LANRAVANSiamXml();
                     LANRAVANSiamGetXml.CreateSiamGetXml(propertyName);
@@ -138,7 +138,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
                     ciPropertiesDictionary.Add(propertyName, ciProperty);
                 }
 
-                GenerateCompleteXMLString(miks);
+                GenerateCompleteXMLString(providerClassToSiamXmlDictionary);
 
                 AddUnmanageProperties(pluginPropertiesDictionary, this);
             }

@@ -51,9 +51,9 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 			{
 				pluginPropertiesDictionary.Add("FeatureType", LANRAVANPlugin.GetPluginName(featureType));
 			}
-			bool flag = IsPluginUnmanaged(pluginPropertiesDictionary);
-			Dictionary<string, LANRAVANSiamXml> dictionary = new Dictionary<string, LANRAVANSiamXml>();
-			Dictionary<string, PluginComplianceData> dictionary2 = new Dictionary<string, PluginComplianceData>();
+			bool uninstall = IsPluginUnmanaged(pluginPropertiesDictionary);
+			Dictionary<string, LANRAVANSiamXml> providerClassToSiamXmlDictionary = new Dictionary<string, LANRAVANSiamXml>();
+			Dictionary<string, PluginComplianceData> ciSettingsDictionary = new Dictionary<string, PluginComplianceData>();
 			foreach (KeyValuePair<string, object> keyValuePair in pluginPropertiesDictionary)
 			{
 				string key = keyValuePair.Key;
@@ -63,15 +63,15 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 					continue;
 				}
 				ProviderInfo providerInfo = null;
-				using (Dictionary<string, ProviderInfo>.Enumerator enumerator2 = providerInfoDictionary.GetEnumerator())
+				using (Dictionary<string, ProviderInfo>.Enumerator providerInfoEnumerator = providerInfoDictionary.GetEnumerator())
 				{
-					if (enumerator2.MoveNext())
+					if (providerInfoEnumerator.MoveNext())
 					{
-						KeyValuePair<string, ProviderInfo> current2 = enumerator2.Current;
-						providerInfo = current2.Value;
-						if (!dictionary.ContainsKey(providerInfo.sProviderClassName))
+						KeyValuePair<string, ProviderInfo> providerInfoEntry = providerInfoEnumerator.Current;
+						providerInfo = providerInfoEntry.Value;
+						if (!providerClassToSiamXmlDictionary.ContainsKey(providerInfo.sProviderClassName))
 						{
-							dictionary.Add(providerInfo.sProviderClassName, new LANRAVANSiamXml());
+							providerClassToSiamXmlDictionary.Add(providerInfo.sProviderClassName, new LANRAVANSiamXml());
 						}
 					}
 				}
@@ -80,43 +80,43 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
                     LANRAVANPlugin.log.Error("Unable to retrieve the provider information");
 					return ReturnType.UNEXPECTED_VALUE;
 				}
-				dictionary.TryGetValue(providerInfo.sProviderClassName, out LANRAVANSiamXml value2);
-				LANRAVANSiamXml lanraVanSiamXml = new LANRAVANSiamXml();
-				lanraVanSiamXml.CreateSiamGetXml(key);
-				string validationXml = FormatXMLString(lanraVanSiamXml.GetXMLString());
-				if (key.Equals("FeatureType") || key.Equals("Unmanage") | flag)
+				providerClassToSiamXmlDictionary.TryGetValue(providerInfo.sProviderClassName, out LANRAVANSiamXml siamXmlObj);
+				LANRAVANSiamXml siamGetXmlObj = new LANRAVANSiamXml();
+				siamGetXmlObj.CreateSiamGetXml(key);
+				string validationXml = FormatXMLString(siamGetXmlObj.GetXMLString());
+				if (key.Equals("FeatureType") || key.Equals("Unmanage") | uninstall)
 				{
 					string complianceDataModel = string.Format("Write-Host \"{0}\"", value);
 					string remediationDataModel = "Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
-					dictionary2.Add(key, new PluginComplianceData(key, value, complianceDataModel, remediationDataModel));
+					ciSettingsDictionary.Add(key, new PluginComplianceData(key, value, complianceDataModel, remediationDataModel));
 					continue;
 				}
-				string text = ((string)value).Replace("\"", "`\"");
+				string escapedValue = ((string)value).Replace("\"", "`\"");
 				if (key.Equals("PeakPower"))
 				{
-					string complianceDataModel = string.Format("Write-Host \"{0}\"", text);
+					string complianceDataModel = string.Format("Write-Host \"{0}\"", escapedValue);
 					string remediationDataModel = "Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
-					dictionary2.Add(key, new PluginComplianceData(key, value, complianceDataModel, remediationDataModel));
+					ciSettingsDictionary.Add(key, new PluginComplianceData(key, value, complianceDataModel, remediationDataModel));
 				}
-				LANRAVANSiamXml lanraVanSiamXml2 = new LANRAVANSiamXml();
-				lanraVanSiamXml2.CreateSiamPutXml(key, value);
-				value2.CreateSiamPutXml(key, value);
-				string s = FormatXMLString(lanraVanSiamXml2.GetXMLString());
-				s = s.Replace('\'', '"');
-				string complianceDataModel2 = psGenerator.GeneratePSDiscoveryContent(featureType, sPluginName, providerInfo, key, text, validationXml);
-				string remediationDataModel2 = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, validationXml, s, key, text);
+				LANRAVANSiamXml siamPutXmlObj = new LANRAVANSiamXml();
+				siamPutXmlObj.CreateSiamPutXml(key, value);
+				siamXmlObj.CreateSiamPutXml(key, value);
+				string sSiamPutXml = FormatXMLString(siamPutXmlObj.GetXMLString());
+				sSiamPutXml = sSiamPutXml.Replace('\'', '"');
+				string complianceDataModel2 = psGenerator.GeneratePSDiscoveryContent(featureType, sPluginName, providerInfo, key, escapedValue, validationXml);
+				string remediationDataModel2 = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, validationXml, sSiamPutXml, key, escapedValue);
 				if (key.Equals("PeakPower"))
 				{
-					dictionary2.Add("PeakPowerSetter", new PluginComplianceData("PeakPowerSetter", "PeakPowerSetterValue", complianceDataModel2, remediationDataModel2));
+					ciSettingsDictionary.Add("PeakPowerSetter", new PluginComplianceData("PeakPowerSetter", "PeakPowerSetterValue", complianceDataModel2, remediationDataModel2));
 				}
 				else
 				{
-					dictionary2.Add(key, new PluginComplianceData(key, value, complianceDataModel2, remediationDataModel2));
+					ciSettingsDictionary.Add(key, new PluginComplianceData(key, value, complianceDataModel2, remediationDataModel2));
 				}
 			}
-			GenerateCompleteXMLString(dictionary);
+			GenerateCompleteXMLString(providerClassToSiamXmlDictionary);
 			AddUnmanageProperties(pluginPropertiesDictionary, this);
-			return AddDataToCIPropertiesDictionary(dictionary2);
+			return AddDataToCIPropertiesDictionary(ciSettingsDictionary);
 		}
 	}
 }
