@@ -111,7 +111,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore {
                 return null;
             }
 
-            return (ConfigurationItem)mikci.GetConfigurationItem(configurationItemName);
+            return mikci.GetConfigurationItem(configurationItemName);
         }
 
         public ConfigurationItem GetConfigurationItem(string authoringScopeID, string logicalName, int packageVersion)
@@ -127,7 +127,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore {
                 return null;
             }
 
-            return (ConfigurationItem)mikci.GetConfigurationItem(authoringScopeID, logicalName, packageVersion);
+            return mikci.GetConfigurationItem(authoringScopeID, logicalName, packageVersion);
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
         }
         private string GetHardwareInventoryInboxPath()
         {
-            string sHardwareInventoryInboxPath1 = (string)WinRegistry.Read(RegistryHive.LocalMachine, @"SOFTWARE\IXVEVO\LANRAVAN\Paths", "HardwareInventoryInboxPath");
+            string sHardwareInventoryInboxPath1 = WinRegistry.Read(RegistryHive.LocalMachine, @"SOFTWARE\IXVEVO\LANRAVAN\Paths", "HardwareInventoryInboxPath");
             string sInboxPath = this.sHardwareInventoryInboxPath;
             if (sHardwareInventoryInboxPath1 != null)
             {

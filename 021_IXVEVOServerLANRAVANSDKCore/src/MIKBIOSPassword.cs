@@ -36,13 +36,13 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
         private void GetBCUBinaryLocation()
         {
             // check whether the binary location is existed in the registry path IXVEVO\\LANRAVAN\\Paths
-            string savedBCUInstallLocation = (string)WinRegistry.Read(Microsoft.Win32.RegistryHive.LocalMachine,
+            string savedBCUInstallLocation = WinRegistry.Read(Microsoft.Win32.RegistryHive.LocalMachine,
                                                         "SOFTWARE\\IXVEVO\\LANRAVAN\\Paths",
                                                         "BcuBinaryPath");
 
             if(savedBCUInstallLocation == null)
             {
-                savedBCUInstallLocation = (string)WinRegistry.Read(Microsoft.Win32.RegistryHive.LocalMachine,
+                savedBCUInstallLocation = WinRegistry.Read(Microsoft.Win32.RegistryHive.LocalMachine,
                                                          "SOFTWARE\\Wow6432Node\\IXVEVO\\LANRAVAN\\Paths",
                                                          "BcuBinaryPath");
                 if(savedBCUInstallLocation == null)
