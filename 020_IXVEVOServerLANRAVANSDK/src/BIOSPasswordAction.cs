@@ -204,8 +204,7 @@ namespace IXVEVO.Server.LANRAVAN.SDK
                 mStream.Position = 0;
                 StreamReader sReader = new StreamReader(mStream);
                 String formattedXML = sReader.ReadToEnd();
-                string finalXML = formattedXML.Replace("\"", "'");
-                return finalXML;
+                return formattedXML.Replace("\"", "'");
             }
 
             catch (Exception)

@@ -95,8 +95,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore {
 
             // The cast throws InvalidCastException if the item found is not a baseline, while a
             // null result passes through as null.
-            BaselineConfigurationItem ci = (BaselineConfigurationItem)GetConfigurationItem(authoringScopeID, logicalName, 0);
-            return ci;
+            return (BaselineConfigurationItem)GetConfigurationItem(authoringScopeID, logicalName, 0);
         }
 
         public ConfigurationItem GetConfigurationItem(string configurationItemName)

@@ -674,8 +674,7 @@ namespace IXVEVO.Server.LANRAVAN.SDKCore
             try
             {
                 string query = "select * from SMS_ConfigurationItem";
-                IResultObject result = m_MIKSCCM.RunQuery(query);
-                return result;
+                return m_MIKSCCM.RunQuery(query);
 
             }
             catch (Exception ex)
