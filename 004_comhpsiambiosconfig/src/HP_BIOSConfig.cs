@@ -285,7 +285,7 @@ namespace com.hp.siam.biosconfig
 
             response = SetBiosSettingValue(operation.Name, operation.Value, operation.BeamParams, null);
             
-            State.logger.traceout("SiamPutItemResponse.Code = {0}", (int)response.Code);
+            State.logger.traceout("SiamPutItemResponse.Code = {0}", response.Code);
             return response;
         }
 
@@ -497,7 +497,7 @@ namespace com.hp.siam.biosconfig
 
                     break;
             }
-            State.logger.traceout("SiamExecResponseMethodItem.Code = {0}", (int)response.Code);
+            State.logger.traceout("SiamExecResponseMethodItem.Code = {0}", response.Code);
 
             return response;
         }
