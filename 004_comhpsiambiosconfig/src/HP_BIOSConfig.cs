@@ -705,10 +705,9 @@ namespace com.hp.siam.biosconfig
         [ManagementTask]
         static public int Reset(int reset, string biosPassword)
         {
-            int option = reset;
             SiamPutItemResponse siamPutResponse = null;
             BiosPasswordHelper.CreateBase64String(biosPassword, ref biosPassword);
-            switch (option)
+            switch (reset)
             {
                 case 3:
                     {
