@@ -709,7 +709,7 @@ namespace com.hp.siam.biosconfig
             BiosPasswordHelper.CreateBase64String(biosPassword, ref biosPassword);
             switch (reset)
             {
-                case 3:
+                case (int)ResetOptions.All:
                     {
                         siamPutResponse = SetBiosSettingValue("_ResetFactoryDefaults", "Yes",null, biosPassword);
 
