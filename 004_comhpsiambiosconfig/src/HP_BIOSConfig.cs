@@ -658,15 +658,15 @@ namespace com.hp.siam.biosconfig
                         else
                         {
                             // Invoke the commands of SIP
-                            foreach (SiamExecParameter paramz in item.Parameters)
+                            foreach (SiamExecParameter parameter in item.Parameters)
                             {
-                                if (paramz.Name.Equals("put"))
+                                if (parameter.Name.Equals("put"))
                                 {
-                                    if (!string.IsNullOrEmpty(paramz.Value))
+                                    if (!string.IsNullOrEmpty(parameter.Value))
                                     {
-                                        State.logger.verbose("SetComponentManagedMode(), b.Name = {0}", paramz.Name);
-                                        State.logger.verbose("SetComponentManagedMode(), b.Name = {0}", paramz.Value);
-                                        string strPUTXMLDoc = paramz.Value;
+                                        State.logger.verbose("SetComponentManagedMode(), b.Name = {0}", parameter.Name);
+                                        State.logger.verbose("SetComponentManagedMode(), b.Name = {0}", parameter.Value);
+                                        string strPUTXMLDoc = parameter.Value;
                                         State.logger.verbose("SetComponentManagedMode(), strPUTXMLDoc = {0}", strPUTXMLDoc);
                                         put(strPUTXMLDoc, out xmlResponse);
                                     }
