@@ -234,53 +234,48 @@ namespace com.hp.siam.tpm
             switch (operation.Name.ToUpper())
             {
                 case "CURRENTTPMVERSION":
-                    ItemDispositionCode responseCodeCTV = ItemDispositionCode.Success;
                     enCURRENT_VER eCurrentFirmwareVersion;
                     GetCurrentFirmwareVersion(out eCurrentFirmwareVersion);
 
                     siamGetResponseItem = new SiamGetItemResponse
                     {
-                        Code = (int)responseCodeCTV,
+                        Code = (int)ItemDispositionCode.Success,
                         Name = operation.Name,
                         Value = eCurrentFirmwareVersion.ToString(),
                         Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Success]
                     };
                     break;
                 case "ID":
-                    ItemDispositionCode responseCodeID = ItemDispositionCode.Success;
                     siamGetResponseItem = new SiamGetItemResponse
                     {
-                        Code = (int)responseCodeID,
+                        Code = (int)ItemDispositionCode.Success,
                         Name = operation.Name,
                         Value = HP_TPMFirmware.correlationId,
                         Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Success]
                     };
                     break;
                 case "DESCRIPTION":
-                    ItemDispositionCode responseCodeDescr = ItemDispositionCode.Success;
                     siamGetResponseItem = new SiamGetItemResponse
                     {
-                        Code = (int)responseCodeDescr,
+                        Code = (int)ItemDispositionCode.Success,
                         Name = operation.Name,
                         Value = HP_TPMFirmware.name,
                         Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Success]
                     };
                     break;
                 case "PUBLISHER":
-                    ItemDispositionCode responseCodePub = ItemDispositionCode.Success;
                     siamGetResponseItem = new SiamGetItemResponse
                     {
-                        Code = (int)responseCodePub,
+                        Code = (int)ItemDispositionCode.Success,
                         Name = operation.Name,
                         Value = HP_TPMFirmware.publisher,
                         Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Success]
                     };
                     break;
                 case "VERSION":
-                    ItemDispositionCode responseCodeVer = ItemDispositionCode.Success;
                     siamGetResponseItem = new SiamGetItemResponse
                     {
-                        Code = Convert.ToInt32(responseCodeVer),
+                        Code = Convert.ToInt32(ItemDispositionCode.Success),
                         Name = operation.Name,
                         Value = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(),
                         Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Success]
@@ -288,10 +283,9 @@ namespace com.hp.siam.tpm
                     break;
                 default:
                     State.logger.verbose("Item not recognized: " + operation.Name);
-                    ItemDispositionCode responseCodeDef = ItemDispositionCode.Failure;
                     siamGetResponseItem = new SiamGetItemResponse
                     {
-                        Code = Convert.ToInt32(responseCodeDef),
+                        Code = Convert.ToInt32(ItemDispositionCode.Failure),
                         Name = operation.Name,
                         Value = "",
                         Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Failure]
@@ -380,10 +374,9 @@ namespace com.hp.siam.tpm
             {
                 default:
                     State.logger.verbose("Item not recognized: " + operation.Name);
-                    ItemDispositionCode rValDef = ItemDispositionCode.Failure;
                     SiamPutItemResponse siamPutResponseItemDef = new SiamPutItemResponse
                     {
-                        Code = Convert.ToInt32(rValDef),
+                        Code = Convert.ToInt32(ItemDispositionCode.Failure),
                         Name = operation.Name,
                         Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Failure]
                     };
