@@ -438,13 +438,13 @@ namespace com.hp.siam.tpm
                         {
                             if (!State.managedMode.SetComponentManagedMode(execDirective, State.RegisteredProviderCorrelationIdentifier))
                             {
-                                SiamExecResponseMethodItem siamPutResponseItemDef = new SiamExecResponseMethodItem
+                                SiamExecResponseMethodItem siamExecResponseItemDef = new SiamExecResponseMethodItem
                                 {
                                     Code = Convert.ToInt32(ItemDispositionCode.Failure),
                                     Method = execDirective.Method,
                                     Info = SiamDirective.ItemDispositionCodeDictionary[ItemDispositionCode.Failure]
                                 };
-                                siamExecResponse.responses.Add(siamPutResponseItemDef);
+                                siamExecResponse.responses.Add(siamExecResponseItemDef);
                                 continue;
                             }
                         }
