@@ -561,7 +561,7 @@ namespace com.hp.siam.tpm
                             bool bProceedToAlternatePath = true;
                             if (enTPM_STATUS_CODE.TPM_STATUS_INVALID_IMAGE_INFO == GetTPMStatusCode(iExitCode))
                             {
-                                string compatibleFirmwareFile = sFirmwareFile;
+                                string originalFirmwareFile = sFirmwareFile;
                                 switch (sFirmwareFile)
                                 {
                                     case "TPM12_6.41.197.0_to_TPM12_6.43.245.0.BIN":
@@ -586,13 +586,13 @@ namespace com.hp.siam.tpm
 
                                     default:
                                         bProceedToAlternatePath = false;
-                                        State.logger.verbose(String.Format("DetermineFirmwareBinFile(), {0} failed due to invalid image but there is no alternate firmware file to use", compatibleFirmwareFile));
+                                        State.logger.verbose(String.Format("DetermineFirmwareBinFile(), {0} failed due to invalid image but there is no alternate firmware file to use", originalFirmwareFile));
                                         break;
                                 }
 
                                 if (bProceedToAlternatePath)
                                 {
-                                    State.logger.verbose(String.Format("DetermineFirmwareBinFile(), {0} failed due to invalid image, trying with {1}", compatibleFirmwareFile, sFirmwareFile));
+                                    State.logger.verbose(String.Format("DetermineFirmwareBinFile(), {0} failed due to invalid image, trying with {1}", originalFirmwareFile, sFirmwareFile));
                                     iExitCode = tpmwmi.UpdateTPMFirmware(sFirmwareFile);
 
                                     // if both attempts fail then try with another
