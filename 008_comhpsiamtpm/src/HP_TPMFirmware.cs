@@ -612,7 +612,7 @@ namespace com.hp.siam.tpm
                             }
                             else
                             {
-                                if (bReboot && (eStatusCode == 0 || eStatusCode == enTPM_STATUS_CODE.TPM_STATUS_SUCCESS_REBOOT || eStatusCode == enTPM_STATUS_CODE.TPM_STATUS_SUCCESS_ROLLBACK))
+                                if (bReboot && (eStatusCode == enTPM_STATUS_CODE.TPM_STATUS_SUCCESS || eStatusCode == enTPM_STATUS_CODE.TPM_STATUS_SUCCESS_REBOOT || eStatusCode == enTPM_STATUS_CODE.TPM_STATUS_SUCCESS_ROLLBACK))
                                 {
                                     State.logger.information("Restarting system to complete TPM firmware update.");
                                     RebootSystem();
