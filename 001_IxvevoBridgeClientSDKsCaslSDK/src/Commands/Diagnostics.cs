@@ -48,12 +48,12 @@ namespace Ixvevo.Bridge.Client.SDKs.CaslSDK.Commands
 
                     if (CaslSdkHelper.eBiosFeatureWareantyYearDigits != InitializationType.NotInitialized)
                     {
-                        byte[] warranryDateRaw = new byte[128];
+                        byte[] warrantyDateRaw = new byte[128];
                         // This replaces the preallocated buffer, so the array length is whatever
                         // the firmware returned.
-                        warranryDateRaw = WarrantyResponse["returnData"].ToObject<byte[]>();
+                        warrantyDateRaw = WarrantyResponse["returnData"].ToObject<byte[]>();
 
-                        bRetVal = CaslSdkHelper.ConvertWarrantyArrayToString(warranryDateRaw, ref szWarranty);
+                        bRetVal = CaslSdkHelper.ConvertWarrantyArrayToString(warrantyDateRaw, ref szWarranty);
                     }
                 }
             }
