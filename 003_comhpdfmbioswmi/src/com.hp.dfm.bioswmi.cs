@@ -582,14 +582,14 @@ namespace com.hp.dfm.bioswmi
 
         private bool? checkPassword()
         {
-            BiosSetting finallyread;
-            if (TryReadSetting("Setup Password", out finallyread) == BiosMethodReturnCodes.NotSupported)
+            BiosSetting setupPasswordSetting;
+            if (TryReadSetting("Setup Password", out setupPasswordSetting) == BiosMethodReturnCodes.NotSupported)
             {
                 return null;
             }
-            if (finallyread is BiosPasswordSetting)
+            if (setupPasswordSetting is BiosPasswordSetting)
             {
-                return (finallyread as BiosPasswordSetting).IsSet;
+                return (setupPasswordSetting as BiosPasswordSetting).IsSet;
             }
             else
             {
