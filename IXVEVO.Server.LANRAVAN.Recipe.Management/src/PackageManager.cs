@@ -32,7 +32,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
 
 
         private static IDictionary<string, WebClient> downloadClients = new Dictionary<string, WebClient>();
-        private static readonly object objLock = new object();
+        private static readonly object downloadClientsLock = new object();
 
         //new delegate defined for progress callback
         public delegate void ProgressChange(string ID, string progress);
@@ -71,7 +71,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             try
             {
                 WebClient client;
-                lock (objLock)
+                lock (downloadClientsLock)
                 {
                     client = downloadClients[id];
                 }
@@ -95,15 +95,15 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         {
             try
             {
-                lock (objLock)
+                lock (downloadClientsLock)
                 {
-                foreach (KeyValuePair<string, WebClient> pair in downloadClients.ToList())
-                {
-                    WebClient client = downloadClients[pair.Key];
-                    client.CancelAsync();
-                    client.Dispose();
-                    downloadClients.Remove(pair.Key);
-                }
+                    foreach (KeyValuePair<string, WebClient> pair in downloadClients.ToList())
+                    {
+                        WebClient client = downloadClients[pair.Key];
+                        client.CancelAsync();
+                        client.Dispose();
+                        downloadClients.Remove(pair.Key);
+                    }
                 }
             }
             catch (Exception ex)
@@ -168,7 +168,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         client.Proxy = proxyEnv;
                     }
                     downloaded = FileDownloadAsync(id, new Uri(uri), tempFile, callback).Result;
-                    lock (objLock)
+                    lock (downloadClientsLock)
                     {
                         downloadClients.Remove(id);
                     }
@@ -205,7 +205,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         {
             using (WebClient client = PackageManager.client = new WebClient())
             {
-                lock (objLock)
+                lock (downloadClientsLock)
                 {
                     downloadClients[id] = client;
                 }
@@ -394,7 +394,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
         {
             bool ret = false;
             string filePath = Path.Combine(this.path, id);
-            lock (objLock)
+            lock (downloadClientsLock)
             {
                 downloadClients.Remove(id);
             }
