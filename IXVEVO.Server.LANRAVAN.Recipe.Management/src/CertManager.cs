@@ -84,6 +84,7 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
             catch (Exception ex)
             {
                 log.Error("Certificate Validation failed:" + ex.ToString());
+                return false;
             }
 
             return true;
@@ -138,9 +139,8 @@ namespace IXVEVO.Server.LANRAVAN.Recipe.Management
                         foreach (PackageDigitalSignature s in pkgDsm.Signatures)
 
                         {
-                            if (PackageDigitalSignatureManager.VerifyCertificate(cert) != X509ChainStatusFlags.NoError)
+                            if (PackageDigitalSignatureManager.VerifyCertificate(cert) != X509ChainStatusFlags.NoError || s.Verify(cert) != VerifyResult.Success)
                             {
-                                s.Verify(cert);
                                 log.Error("Invalid Package Signature.");
                                 status = false;
                                 break;

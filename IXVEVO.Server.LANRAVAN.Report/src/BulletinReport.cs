@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using IXVEVO.Server.LANRAVAN.Logger;
 using IXVEVO.ManageabilityData.Interfaces;
@@ -91,10 +92,11 @@ namespace IXVEVO.Server.LANRAVAN.Report
 
             try
             {
+                ReportIOUtils.CheckReportName(sReportName);
                 BulletinReport loadedReport;
                 using (Stream reader = new FileStream(reportPath, FileMode.Open, FileAccess.ReadWrite))
                 {
-                    BinaryFormatter formatter = new BinaryFormatter();
+                    BinaryFormatter formatter = new BinaryFormatter { Binder = new ReportBinder() };
 
                     loadedReport = (BulletinReport)formatter.Deserialize(reader);
                     reader.Dispose();
@@ -110,6 +112,26 @@ namespace IXVEVO.Server.LANRAVAN.Report
             {
                 LogService.GetInstance().Error(e, "Load");
                 return false;
+            }
+        }
+
+        /// <summary>Lets a saved report bring back only the report assembly's own types, plain values and lists of them.</summary>
+        private sealed class ReportBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, true);
+                if (!IsReportType(type))
+                {
+                    throw new SerializationException("A saved report can't hold " + type.FullName);
+                }
+                return type;
+            }
+
+            private static bool IsReportType(Type type)
+            {
+                return type.Assembly == typeof(BulletinReport).Assembly || type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(DateTime) ||
+                    (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments().All(IsReportType));
             }
         }
 

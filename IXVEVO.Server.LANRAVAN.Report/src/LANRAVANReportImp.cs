@@ -47,6 +47,7 @@ namespace IXVEVO.Server.LANRAVAN.Report
         {
             try
             {
+                ReportIOUtils.CheckReportName(sFilePath);
                 name = sFilePath;
                 lastUpdatedTime = DateTime.Now;
                 string reportPath = string.Format(@"{0}\{1}.{2}", ReportIOUtils.GetReportFolderPath(), sFilePath, "hwreport");
@@ -72,6 +73,15 @@ namespace IXVEVO.Server.LANRAVAN.Report
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IXVEVO", "Reports");
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>A report's name names a file in the report folder: one with folder parts is refused.</summary>
+        public static void CheckReportName(string reportName)
+        {
+            if (reportName.IndexOfAny(new[] { '\\', '/', ':' }) >= 0)
+            {
+                throw new ArgumentException("A report name can't name a folder: " + reportName);
+            }
         }
     }
 

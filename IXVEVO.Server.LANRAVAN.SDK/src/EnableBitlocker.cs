@@ -17,7 +17,6 @@ namespace IXVEVO.Server.LANRAVAN.SDK
             ContinueOnError = false;
             CreateRecoverPassword = RecoveryPasswordOptions.AD_OPTION;
             Enabled = true;
-            Mode = null;
             PIN = null;
             StartupKeyDrive = null;
             SupportedEnvironmet = "FullOS";

@@ -84,6 +84,12 @@ namespace com.hp.dfm.biosalias
             return sSettingName;
          }
         
+        //Keeps the setup password out of the log
+        private static string LoggableValue(string sAliasName, string sAliasValue)
+        {
+            return sAliasName == "Setup Password" || GetActualSettingName(sAliasName) == "Setup Password" ? "********" : sAliasValue;
+        }
+
         /// <summary>
         /// To get the actual setting value list appropriate value to alias setting value
         /// </summary>
@@ -92,7 +98,7 @@ namespace com.hp.dfm.biosalias
         /// <returns>List of actual setting value appropriate to given alias setting value</returns>
         public static List<string> GetActualSettingValueList(string sAliasName, string sAliasValue)
         {
-            Global.Log.TraceIn("GetActualSettingValueList(), sAliasName = '{0}' and sAliasValue = '{1}'", sAliasName, sAliasValue);
+            Global.Log.TraceIn("GetActualSettingValueList(), sAliasName = '{0}' and sAliasValue = '{1}'", sAliasName, LoggableValue(sAliasName, sAliasValue));
             
             //In some cases there can be more than 1 actual vaue for a given alias value
             List<string> ListofActualSettingValues = new List<string>();
@@ -147,7 +153,7 @@ namespace com.hp.dfm.biosalias
             if (ListofActualSettingValues.Count <= 0)
             {
                 ListofActualSettingValues.Add(sAliasValue);
-                Global.Log.Verbose("GetActualSettingValueList(), actual setting value is not found, hence set alias value = '{0}' as actual value = '{1}'", sAliasValue,sAliasValue);
+                Global.Log.Verbose("GetActualSettingValueList(), actual setting value is not found, hence set alias value = '{0}' as actual value = '{1}'", LoggableValue(sAliasName, sAliasValue), LoggableValue(sAliasName, sAliasValue));
             }
 
             Global.Log.TraceOut("GetActualSettingValueList(), Actual setting value = '{0}'", ListofActualSettingValues);

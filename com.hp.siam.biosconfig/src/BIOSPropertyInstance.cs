@@ -287,7 +287,7 @@ namespace com.hp.siam.biosconfig
 		[ManagementTask]
         public uint Set(String value, String existvalue="")
         {
-            return (uint)biosconfSettings.SetSetupPassword(value, existvalue);
+            return (uint)biosconfSettings.WriteSetting(sLableName, value, existvalue);
         }
 
         [ManagementTask]

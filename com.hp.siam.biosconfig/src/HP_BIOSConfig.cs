@@ -16,6 +16,7 @@ using com.hp.siam.utilities;
 
 using System.Runtime.InteropServices;
 using System.Management;
+using System.Xml.Linq;
 
 
 
@@ -353,7 +354,7 @@ namespace com.hp.siam.biosconfig
                     sSettingName = BEAMParam.Name;
                     if (sSettingName == "Setup Password")
                     {
-                        sSettingValue = "<utf-16/>" + sSettingValue;
+                        sSettingValue = "<utf-16/>" + BEAMParam.Value;
                     }
                     else
                     {
@@ -640,6 +641,7 @@ namespace com.hp.siam.biosconfig
                     foreach (SiamDirective instruction in requestDirectives)
                     {
                         SiamExec item = (SiamExec)instruction;
+                        ItemDispositionCode? putCode = null;
                         if (item.Method.Equals("SetComponentManagedMode"))
                         {
                             if (!State.managedMode.SetComponentManagedMode(item, State.RegisteredProviderCorrelationIdentifier))
@@ -665,10 +667,10 @@ namespace com.hp.siam.biosconfig
                                     if (!string.IsNullOrEmpty(parameter.Value))
                                     {
                                         State.logger.verbose("SetComponentManagedMode(), b.Name = {0}", parameter.Name);
-                                        State.logger.verbose("SetComponentManagedMode(), b.Name = {0}", parameter.Value);
                                         string strPUTXMLDoc = parameter.Value;
-                                        State.logger.verbose("SetComponentManagedMode(), strPUTXMLDoc = {0}", strPUTXMLDoc);
-                                        put(strPUTXMLDoc, out xmlResponse);
+                                        State.logger.verbose("SetComponentManagedMode(), strPUTXMLDoc of {0} characters", strPUTXMLDoc.Length); // its values may hold the setup password
+                                        putCode = put(strPUTXMLDoc, out xmlResponse) == (int)DocumentDispositionCode.Success &&
+                                            XElement.Parse(xmlResponse).Elements().All(putItem => (string)putItem.Attribute("code") == "0") ? ItemDispositionCode.Success : ItemDispositionCode.Failure;
                                     }
                                     else
                                     {
@@ -679,7 +681,12 @@ namespace com.hp.siam.biosconfig
                         }
 
                         State.logger.verbose("Adding directive {0}", item.Method);
-                        siamExecResponse.responses.Add(evaluateExecOperation(item));
+                        siamExecResponse.responses.Add(putCode == null ? evaluateExecOperation(item) : new SiamExecResponseMethodItem
+                        {
+                            Code = (int)putCode,
+                            Method = item.Method,
+                            Info = SiamDirective.ItemDispositionCodeDictionary[putCode.Value]
+                        });
                     }
 
                     iRet = (int)siamExecResponse.toXml(DocumentDispositionCode.Success, out xmlResponse);

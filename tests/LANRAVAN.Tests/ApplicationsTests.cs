@@ -197,6 +197,9 @@ namespace LANRAVAN.Tests
             IXVEVO.Server.LANRAVAN.SDK.EnableBitlocker step = new IXVEVO.Server.LANRAVAN.SDK.EnableBitlocker(connection, "BitLocker", "Enable BitLocker")
                 { Mode = IXVEVO.Server.LANRAVAN.SDK.RecoveryPasswordMode.TPMAndPIN, PIN = "135790" };
             Assert.Equal("135790", new IXVEVO.Server.LANRAVAN.SDK.LANRAVANTaskSequence(connection).CreateEnableBitlockerStep(step)["PIN"].StringValue);
+            // Left unset, the mode is TPM
+            Assert.Equal(IXVEVO.Server.LANRAVAN.SDK.RecoveryPasswordMode.TPM, new IXVEVO.Server.LANRAVAN.SDK.LANRAVANTaskSequence(connection)
+                .CreateEnableBitlockerStep(new IXVEVO.Server.LANRAVAN.SDK.EnableBitlocker(connection, "BitLocker", "Enable BitLocker"))["Mode"].StringValue);
         }
 
         [Fact]

@@ -103,6 +103,16 @@ namespace LANRAVAN.Tests
             Assert.Contains("\nUEFI Boot Order (Boot Options)", Run("HP_BIOSSettingInstance"));
             Assert.Contains("\nStartup Delay (sec.) min 0 max 60", Run("HP_BIOSPropertyInstance"));
             Assert.Contains("\nUEFIBootOrder", Run("HP_BIOSCommandInstance"));
+            // A property instance's Set writes its own setting
+            Assert.Equal(0u, new BIOSPropertyInstance("Startup Delay (sec.)", 0, 60).Set("5"));
+            try
+            {
+                Assert.Equal("5", Items(Run("HP_BIOSConfig get StartupDelay")).Single().Value);
+            }
+            finally
+            {
+                Run("HP_BIOSConfig put StartupDelay 0");
+            }
         }
 
         [Fact]
@@ -161,6 +171,9 @@ namespace LANRAVAN.Tests
             Assert.True(State.IsManaged);
             Assert.Equal((int)ItemDispositionCode.Unrecognized + "/0", Code(Items(Run("HP_BIOSConfig exec SetComponentManagedMode")).Single()));
             Assert.Equal((int)ItemDispositionCode.Unrecognized + "/0", Code(Items(Run("HP_BIOSConfig exec Reboot")).Single()));
+            // An item carrying a put document answers with the put's outcome
+            Assert.Equal("0/0", Code(Items(Run("HP_BIOSConfig exec ApplySettings \"put=<si:request xmlns:si='urn:siam'><si:put_value name='StartupDelay' interpretAs='string'>0</si:put_value></si:request>\"")).Single()));
+            Assert.Equal((int)ItemDispositionCode.Failure + "/0", Code(Items(Run("HP_BIOSConfig exec ApplySettings \"put=<si:request xmlns:si='urn:siam'><si:put_value name='NoSuchAlias' interpretAs='string'>1</si:put_value></si:request>\"")).Single()));
 
             Assert.Equal((int)ItemDispositionCode.Failure + "/0", Code(Items(Run("HP_TPMFirmware get Firmware")).Single()));
             XElement update = Items(Run("HP_TPMFirmware exec UpdateTPMFirmware targetVersion=TPM2.0")).Single();

@@ -76,6 +76,8 @@ namespace LANRAVAN.Tests
             }
 
             Assert.Equal(new[] { "/store/certs.zip", "/store/pilot.zip" }, server.Served);
+            // Certificates that can't be fetched are reported so
+            Assert.StartsWith("DownloadCert: False\n", Run("recipedownload " + id + " pilot.zip certs.zip"));
             Assert.False(Directory.Exists(RecipeFolder(id)));
             // The refused download leaves no temporary copy behind
             Assert.DoesNotContain(Directory.GetDirectories(Path.Combine(Path.GetTempPath(), "IXVEVO")), folder => File.Exists(Path.Combine(folder, id)));

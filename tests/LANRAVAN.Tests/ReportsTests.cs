@@ -209,6 +209,9 @@ namespace LANRAVAN.Tests
                         "Customer Advisory,1,\"Wednesday, 05 August 2026\",\"Network adapter firmware update\",sp2002" }, File.ReadAllLines(csv));
                     Run("bulletin generate " + MiniNotBios);
                     Assert.Equal("Load: True\n" + or, Run("bulletin load \"" + name + "\""));
+                    // A name is a file in the report folder, never a path
+                    Assert.Equal("Load: False", Run("bulletin load \"../Reports/" + name + "\""));
+                    Assert.Equal("Save: False", Run("bulletin save \"../" + name + "\""));
                 }
                 finally
                 {

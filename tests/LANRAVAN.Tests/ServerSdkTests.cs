@@ -86,6 +86,16 @@ namespace LANRAVAN.Tests
         }
 
         [Fact]
+        public void ASureClickSettingsRemediationPutsItsValue()
+        {
+            string baseline = NewName();
+            Run("create SURE_CLICK_POLICY \"" + baseline + "\" SureClickEnabled=True");
+
+            ScriptSetting setting = Item("SURE_CLICK_POLICY", baseline).Settings.ChildSimpleSettings.OfType<ScriptSetting>().Single(s => s.Name == "SureClickEnabled");
+            Assert.Matches("put_value name=.SureClickEnabled.[^>]*>True</si:put_value>", setting.RemediationScript.Script);
+        }
+
+        [Fact]
         public void AnApostropheInTheBaselineNameIsQuotedInThePoliciesScripts()
         {
             string baseline = "Bob's " + NewName();

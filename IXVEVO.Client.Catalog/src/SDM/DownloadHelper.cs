@@ -68,6 +68,10 @@ namespace IXVEVO.Client.Catalog.SDM
             {
                 MessageBox.Show("Download has been canceled.");
             }
+            else if (e.Error != null)
+            {
+                Log.Error(e.Error.Message);
+            }
             else
             {
                 _completed = true;
@@ -128,6 +132,7 @@ namespace IXVEVO.Client.Catalog.SDM
             catch (Exception ex)
             {
                 Log.Error(ex.Message);
+                throw;
             }
         }
     }

@@ -151,6 +151,8 @@ namespace IXVEVO.Server.LANRAVAN.SDK.Plugins
 					{
 						//Changed source/destination XML. This will be used for Remediation method.
 						LANRAVANSiamXml destinationSiamXml = new LANRAVANSiamXml();
+						destinationSiamXml.CreateSiamPutXml(key, pluginPropertyValue);
+						siamXml.CreateSiamPutXml(key, pluginPropertyValue);
 						sChangedSourceXML = FormatXMLString(destinationSiamXml.GetXMLString());
 
 						sDiscoveryScript = psGenerator.GeneratePSDiscoveryContent(featureType, sPluginName, providerInfo, key, pluginPropertyValue, sSourceXML);
