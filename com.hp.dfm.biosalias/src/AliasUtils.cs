@@ -85,8 +85,12 @@ namespace com.hp.dfm.biosalias
          }
         
         //Keeps the setup password out of the log
-        private static string LoggableValue(string sAliasName, string sAliasValue)
+        public static string LoggableValue(string sAliasName, string sAliasValue)
         {
+            if (string.IsNullOrEmpty(sAliasName))
+            {
+                return sAliasValue;
+            }
             return sAliasName == "Setup Password" || GetActualSettingName(sAliasName) == "Setup Password" ? "********" : sAliasValue;
         }
 

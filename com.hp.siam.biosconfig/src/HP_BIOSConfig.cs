@@ -293,15 +293,7 @@ namespace com.hp.siam.biosconfig
         //Keeps password values out of the log
         private static string loggableValue(string sSettingName, string sSettingValue)
         {
-            if (string.IsNullOrEmpty(sSettingName))
-            {
-                return sSettingValue;
-            }
-            if (sSettingName == "Setup Password" || AliasUtils.GetActualSettingName(sSettingName) == "Setup Password")
-            {
-                return "********";
-            }
-            return sSettingValue;
+            return AliasUtils.LoggableValue(sSettingName, sSettingValue);
         }
 
         private static SiamPutItemResponse SetBiosSettingValue(string sSettingName, string sSettingValue, List<BeamParam>? BEAMParams, string? biosPassword)
